@@ -1,0 +1,44 @@
+using UnityEngine;
+
+
+/// <summary>
+/// When a phase is active and the push succeeds, it plays effects and uses up the phase. It always
+/// moves on to Move, whether or not the push happened.
+/// </summary>
+public class MonsterGetawayPatternBossHeadhunter : MonsterGetawayPattern
+{
+    public override void EnterAction()
+    {
+        BossHeadhunter headhunter = this.owner as BossHeadhunter;
+
+        bool isActivePhase = headhunter.PhaseMgr.IsActivePhase(headhunter);
+
+        if (isActivePhase)
+        {
+            bool isCanPush = headhunter.PushWholeZombiesToWall();
+
+            if (isCanPush == true)
+            {
+                headhunter.PlayPushZombieFX();
+                App.Instance.Sound.Fx.Play(eSFXType.Battle, "Battle_Boss_PushZombie");
+                // The phase is used up only when the push actually happened, so a failed push
+                // leaves the phase active for the next getaway.
+                headhunter.PhaseMgr.UpdateUsedPhase();
+            }
+        }
+
+        headhunter.SetCurrentState(ePawnState.Move);
+    }
+
+    public override void DoingAction()
+    {
+
+    }
+
+    public override void ExitAction()
+    {
+
+
+    }
+
+}

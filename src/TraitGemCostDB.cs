@@ -1,0 +1,7 @@
+/// <summary>
+/// The gem cost for one trait step.
+/// </summary>
+public class TraitGemCostDB
+{
+    public int GemCost;
+}
