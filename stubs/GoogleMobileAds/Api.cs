@@ -1,0 +1,197 @@
+// Stand-in for the Google Mobile Ads Unity plugin (GoogleMobileAds.Api): ads load and show at once.
+using System;
+
+namespace GoogleMobileAds.Api
+{
+    public static class MobileAds
+    {
+        // Test-only switch: while false, every LoadAd raises OnAdFailedToLoad instead of loading.
+        public static bool Fill = true;
+
+        // True while an OnAdFailedToLoad is being raised. A LoadAd made from inside that handler is left
+        // pending (never answered), so a handler that asks again at once does not recurse forever.
+        static bool reportingFailure;
+
+        // Raises the load result and returns whether the ad is now loaded.
+        internal static bool Load(object ad, string name, EventHandler<EventArgs> onLoaded,
+                                  EventHandler<AdFailedToLoadEventArgs> onFailed)
+        {
+            if (reportingFailure)
+            {
+                Console.WriteLine("[ads] " + name + " load requested while reporting a failure: left pending");
+                return false;
+            }
+            if (!Fill)
+            {
+                var args = new AdFailedToLoadEventArgs { Message = "No fill" };
+                Console.WriteLine("[ads] " + name + " failed to load: " + args.Message);
+                reportingFailure = true;
+                try
+                {
+                    if (onFailed != null)
+                        onFailed(ad, args);
+                }
+                finally
+                {
+                    reportingFailure = false;
+                }
+                return false;
+            }
+            Console.WriteLine("[ads] " + name + " loaded");
+            if (onLoaded != null)
+                onLoaded(ad, EventArgs.Empty);
+            return true;
+        }
+
+        internal static void Raise(object ad, string name, string what, EventHandler<EventArgs> handler)
+        {
+            Console.WriteLine("[ads] " + name + " " + what);
+            if (handler != null)
+                handler(ad, EventArgs.Empty);
+        }
+    }
+
+    public class AdRequest
+    {
+        public class Builder
+        {
+            public AdRequest Build()
+            {
+                return new AdRequest();
+            }
+        }
+    }
+
+    public class AdSize
+    {
+        public static readonly AdSize Banner = new AdSize();
+    }
+
+    public enum AdPosition
+    {
+        Top,
+    }
+
+    public class AdFailedToLoadEventArgs : EventArgs
+    {
+        public string Message { get; set; }
+    }
+
+    public class BannerView
+    {
+        public event EventHandler<EventArgs> OnAdLoaded;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+
+        readonly string name;
+
+        public BannerView(string adUnitId, AdSize adSize, AdPosition position)
+        {
+            name = "banner " + adUnitId + " (" + position + ")";
+        }
+
+        public void LoadAd(AdRequest request)
+        {
+            MobileAds.Load(this, name, OnAdLoaded, OnAdFailedToLoad);
+        }
+
+        public void Hide()
+        {
+            Console.WriteLine("[ads] " + name + " hidden");
+        }
+
+        public void Destroy()
+        {
+            Console.WriteLine("[ads] " + name + " destroyed");
+        }
+    }
+
+    public class InterstitialAd
+    {
+        public event EventHandler<EventArgs> OnAdLoaded;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+        public event EventHandler<EventArgs> OnAdOpening;
+        public event EventHandler<EventArgs> OnAdClosed;
+
+        readonly string name;
+        bool loaded;
+
+        public InterstitialAd(string adUnitId)
+        {
+            name = "interstitial " + adUnitId;
+        }
+
+        public void LoadAd(AdRequest request)
+        {
+            loaded = MobileAds.Load(this, name, OnAdLoaded, OnAdFailedToLoad);
+        }
+
+        public bool IsLoaded()
+        {
+            return loaded;
+        }
+
+        // Without a loaded ad nothing is shown and no event is raised.
+        public void Show()
+        {
+            if (!loaded)
+            {
+                Console.WriteLine("[ads] " + name + " show called with no ad loaded");
+                return;
+            }
+            loaded = false;
+            MobileAds.Raise(this, name, "opening", OnAdOpening);
+            MobileAds.Raise(this, name, "closed", OnAdClosed);
+        }
+
+        public void Destroy()
+        {
+            loaded = false;
+            Console.WriteLine("[ads] " + name + " destroyed");
+        }
+    }
+
+    public class RewardBasedVideoAd
+    {
+        public static readonly RewardBasedVideoAd Instance = new RewardBasedVideoAd();
+
+        public event EventHandler<EventArgs> OnAdLoaded;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+        public event EventHandler<EventArgs> OnAdOpening;
+        public event EventHandler<EventArgs> OnAdStarted;
+        public event EventHandler<EventArgs> OnAdRewarded;
+        public event EventHandler<EventArgs> OnAdClosed;
+
+        string name = "rewarded video";
+        bool loaded;
+
+        RewardBasedVideoAd()
+        {
+        }
+
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            name = "rewarded video " + adUnitId;
+            loaded = MobileAds.Load(this, name, OnAdLoaded, OnAdFailedToLoad);
+        }
+
+        public bool IsLoaded()
+        {
+            return loaded;
+        }
+
+        // Without a loaded ad nothing is shown and no event is raised.
+        public void Show()
+        {
+            if (!loaded)
+            {
+                Console.WriteLine("[ads] " + name + " show called with no ad loaded");
+                return;
+            }
+            loaded = false;
+            MobileAds.Raise(this, name, "opening", OnAdOpening);
+            MobileAds.Raise(this, name, "started", OnAdStarted);
+            MobileAds.Raise(this, name, "rewarded", OnAdRewarded);
+            MobileAds.Raise(this, name, "closed", OnAdClosed);
+        }
+    }
+}
