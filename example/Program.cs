@@ -15,6 +15,8 @@ static class Program
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         var input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
 
+        // The player loads the game's scripts, then its first scene.
+        System.Reflection.Assembly.Load("Game");
         SceneManager.LoadScene("App");
         SceneManager.SetActiveScene(SceneManager.GetSceneByName("App"));
         Host.Frame();

@@ -576,6 +576,14 @@ public partial class App : MonoBehaviour
         Instance.AdbricksMgr.SendPlayInfo(eAdbricksType.AutoLaunchTimeDecreasedFromCandy);
         return true;
     }
+    /// <summary>
+    /// A level can go up while the table holds a row for the next one.
+    /// </summary>
+    bool allowLevelUp<T>(int level, Dictionary<int, T> table)
+    {
+        return table.ContainsKey(level + 1);
+    }
+
     //좀비선물의 등급상승 확률증가율 패키지
     public bool LevelUpUpgradeChance()
     {
@@ -1540,6 +1548,36 @@ public partial class App : MonoBehaviour
     }
 
     public Page CurrentPage { get; private set; }
+
+    /// <summary>
+    /// Opens a part of a page: for the lobby, its research group.
+    /// </summary>
+    public void SwitchPage(PageType page, bool reload, PageLobby_Function function)
+    {
+        throw new NotImplementedException();
+    }
+
+    /// <summary>
+    /// Leaves the lobby for the battle of the given stage.
+    /// </summary>
+    public void GotoBattle(int stage)
+    {
+        throw new NotImplementedException();
+    }
+
+    /// <summary>
+    /// The research report of the player's progress.
+    /// </summary>
+    public ResearchReport Report
+    {
+        get
+        {
+            if (report == null)
+                report = new ResearchReport();
+            return report;
+        }
+    }
+    private ResearchReport report;
     #endregion 
 
     #region 언어
@@ -1577,6 +1615,11 @@ public partial class App : MonoBehaviour
         public string Word(int stringID)
         {
             return words[stringID];
+        }
+
+        public string Boss(int nameID)
+        {
+            return Word(nameID);
         }
 
         /// <summary>

@@ -223,16 +223,16 @@ public class BossDrChicken : Monster
     public void DestroyPhase1LastFence()
     {
         // 이미 등록한 이벤트가 없다면 해당 이벤트를 재실행 하지 않는다.
-        if ( cancelSubscribeList.Count == 0 )
+        if ( fenceCanclerList.Count == 0 )
             return;
 
         // 이벤트 구독 해지.
-        foreach ( var action in cancelSubscribeList )
+        foreach ( var action in fenceCanclerList )
         {
             action();
         }
 
-        cancelSubscribeList.Clear();
+        fenceCanclerList.Clear();
 
         // isBossActing stays true for the whole one-second pause and is cleared in the callback
         // below.

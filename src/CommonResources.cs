@@ -344,7 +344,7 @@ public static class CommonResources
                                 }
                         }
                         //2. 안 피해도 됨 타입
-                        else if (CommonResources.bossAttackOrder.AttackOrder == BossStageAttackOrder.eAttackOrder.IgnoreStaff)
+                        else if (CommonResources.bossAttackOrder.AttackOrder == BossStageAttackOrder.eAttackOrder.Free)
                         {
                                 foreach (var checkMonster in CurrentMonsters)
                                 {
@@ -729,4 +729,15 @@ public static class CommonResources
 
                 return monster;
         }
+
+        /// <summary>
+        /// Set while the lobby is on its way into a battle.
+        /// </summary>
+        public static bool IsMoveToBattle = false;
+
+        /// <summary>
+        /// Set when research was made before the research report existed, so the report has to
+        /// note it.
+        /// </summary>
+        public static bool IsExistPrevResearchReport = false;
 }

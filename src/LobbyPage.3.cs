@@ -527,7 +527,7 @@ public partial class LobbyPage : App.Page
                 lockCur = curT.interactable && !App.UserProperty.NationalTitleToggleUnlock[curIndex];
                 if (lockCur)
                 {
-                    bind.NationalTitleUI.LocakStackText.text = App.Lang.Word(ElanIndex.NATIONAL_TITLE_LOCK_MESSAGE).Replace("|", $"{App.Lang.Boss(App.GameData.MonsterDic[bind.NationalTitleUI.NationalTitleStage[i]].Name)}");
+                    bind.NationalTitleUI.LocakStackText.text = App.Lang.Word(ElanIndex.NATIONAL_TITLE_LOCK_MESSAGE).Replace("|", $"{App.Lang.Boss(App.GameData.MonsterDic[bind.NationalTitleUI.NationalTitleStage[i]].NameID)}");
                 }
             }
             // Mode m가 아닌 이상 항상 이펙트의 가장 마지막 항목과 오브젝트의 index가 1 차이남

@@ -843,4 +843,710 @@ public partial class LobbyPage : App.Page
         bind.DispatchUI.RefreshInfo();
         App.Blocker.SetActive(false);
     }
+
+    /// <summary>
+    /// Said after every change of gold or candy, so the windows can refresh their buttons.
+    /// </summary>
+    public Broadcaster OnAddMoney { get { return onAddMoney.Broadcaster; } }
+
+    IDisposable onChangeShopListCanceller = null;
+
+    /// <summary>
+    /// Runs once the lobby scene has loaded: binds it, then loads the lobby for as long as the
+    /// page lives.
+    /// </summary>
+    private void initializeUIs()
+    {
+        bind = mainAsset.Bind;
+        up = App.UserProperty;
+
+        bindMainGUI();
+
+        IDisposable loading = Observable.FromCoroutine(lobbyLoading).Subscribe();
+        OnDisposed.SubscribeOnce(loading.Dispose);
+    }
+
+    public override void OnApplicationWakeUp()
+    {
+    }
+
+    private void canceller(IDisposable cancel)
+    {
+        if (cancel != null)
+            cancel.Dispose();
+    }
+
+    /// <summary>
+    /// Changes gold through App and shows the new amount; false when there is not enough.
+    /// </summary>
+    private bool changeGold(long gold, bool playSound = true, bool splash = true)
+    {
+        if (!App.ChangeGold(gold, playSound, splash))
+            return false;
+
+        bind.GoldText.text = App.Lang.Gold(up.Gold.Value, false);
+        onAddMoney.Say();
+        return true;
+    }
+
+    /// <summary>
+    /// Changes candy through App and shows the new amount; false when there is not enough.
+    /// </summary>
+    private bool changeGem(long gem, bool playSound = true, bool splash = true)
+    {
+        if (!App.ChangeGem(gem, playSound, splash))
+            return false;
+
+        bind.GemText.text = string.Format("{0:#,##0}", up.Gem.Value);
+        onAddMoney.Say();
+        return true;
+    }
+
+    /// <summary>
+    /// Closes the research windows.
+    /// </summary>
+    private void firmingUIClear()
+    {
+        bind.FirmingUIGroup.SetActive(false);
+    }
+
+    private void SetZombieDisableTouch()
+    {
+        App.SetZombieDisableTouch();
+    }
+
+    private void SetZombieEnableTouch()
+    {
+        App.SetZombieEnableTouch();
+    }
+
+    /// <summary>
+    /// Puts the zombies back in ID order, which the dispatch window leaves reversed.
+    /// </summary>
+    private void zombieStandInLine()
+    {
+        App.SortUserZombies();
+    }
+
+    /// <summary>
+    /// Pairs each stage button with its stage number, stage 1 first, and with its lock icon.
+    /// </summary>
+    private void initializeSelectBattleStage()
+    {
+        for (int i = 0; i < bind.StageButtons.Length; i++)
+        {
+            stageBttnDic.Add(bind.StageButtons[i], i + 1);
+            stageBttnLockIconDic.Add(bind.StageButtons[i], bind.StageLockIcons[i]);
+        }
+    }
+
+    #region Firming battle
+    private void initializeResearchBattleUI()
+    {
+        var items = bind.FirmingBattleUI.Item;
+
+        for (int i = 0; i < items.Length; i++)
+        {
+            UIFirmingBattleItem item = items[i];
+
+            battleUIRefresh(item);
+
+            var subs = item.LevelUpBttn.OnClickAsObservable().Subscribe(_ =>
+            {
+                levelUpBattleFactor(item.Itemtype);
+            });
+
+            OnDisposed.SubscribeOnce(subs.Dispose);
+        }
+
+        // Gold and candy changes refresh the rows while the panel is visible.
+        var s = OnAddMoney.Subscribe(() =>
+        {
+            if (bind.FirmingBattleUI.gameObject.activeSelf)
+            {
+                for (int i = 0; i < items.Length; i++)
+                {
+                    battleUIRefresh(items[i]);
+                }
+            }
+        });
+
+        OnDisposed.SubscribeOnce(s);
+    }
+
+    private void battleUIRefresh(UIFirmingBattleItem b)
+    {
+        int lv = up.BattleLevelDic[b.Itemtype];
+        long cost = getBattleLevelUpCost(b.Itemtype, lv);
+        bool isGold = isGoldBattleFirm(b.Itemtype);
+
+        // Max when lv is the last level of the upgrade's table.
+        bool isMaxLevel = (lv + 1) == getBattleLevelCount(b.Itemtype);
+        float currValue = getBattleFactor(b.Itemtype, lv);
+        float levelUpValue = isMaxLevel ? 0 : getBattleFactor(b.Itemtype, lv + 1);
+
+        b.ItemValue.text = string.Format("{0} %", currValue);
+        b.LevelUpValue.text = string.Format("+ {0} %", levelUpValue - currValue);
+        b.Level.text = isMaxLevel ? "MAX" : lv.ToString();
+        b.IsMaxLevel = isMaxLevel;
+        b.MaxLevelMask.SetActive(isMaxLevel);
+
+        if (!isMaxLevel)
+        {
+            b.LevelUpCost.text = isGold ? App.Lang.Gold(cost, true) : cost.ToString();
+
+            bool enough = (isGold ? up.Gold.Value : up.Gem.Value) >= cost;
+            b.LevelUpBttn.enabled = enough;
+            b.LevelUpBttn.image.color = enough ? enableColor : Color.gray;
+        }
+    }
+
+    /// <summary>
+    /// Pays the next level of a battle upgrade, gold for the gold upgrades and candy for the
+    /// others; false when it is at max or cannot be paid.
+    /// </summary>
+    private bool levelUpBattleFactor(eBattleFirmType type)
+    {
+        int lv = up.BattleLevelDic[type];
+        long cost = getBattleLevelUpCost(type, lv);
+        bool isGold = isGoldBattleFirm(type);
+
+        if ((isGold ? up.Gold.Value : up.Gem.Value) < cost)
+            return false;
+
+        bool isLevelUp = false;
+
+        switch (type)
+        {
+            case eBattleFirmType.AttackPowerGold: isLevelUp = App.LevelUpAddAttackPowerRatio(); break;
+            case eBattleFirmType.CriticalChanceGold: isLevelUp = App.LevelUpCriticalChance(); break;
+            case eBattleFirmType.CriticalRatioGold: isLevelUp = App.LevelUpCriticalRatio(); break;
+            case eBattleFirmType.AddGoldGold: isLevelUp = App.LevelUpAddMoney(); break;
+            case eBattleFirmType.AttackPowerGem: isLevelUp = App.LevelUpAddAttackPowerRatioGem(); break;
+            case eBattleFirmType.CriticalChanceGem: isLevelUp = App.LevelUpCriticalChanceGem(); break;
+            case eBattleFirmType.CriticalRatioGem: isLevelUp = App.LevelUpCriticalRatioGem(); break;
+            case eBattleFirmType.AddGoldGem: isLevelUp = App.LevelUpAddMoneyGem(); break;
+            case eBattleFirmType.ReduceAutoAttackGem: isLevelUp = App.LevelUpAutoAttackReduceRatio(); break;
+        }
+
+        if (!isLevelUp)
+            return false;
+
+        App.GameData.RefreshStatusValues();
+
+        // The rows refresh on the money change, with the new level already in place.
+        if (isGold)
+            changeGold(-cost, true, false);
+        else
+            changeGem(-cost, true, false);
+
+        return true;
+    }
+
+    private bool isGoldBattleFirm(eBattleFirmType type)
+    {
+        return type == eBattleFirmType.AttackPowerGold || type == eBattleFirmType.CriticalChanceGold
+            || type == eBattleFirmType.CriticalRatioGold || type == eBattleFirmType.AddGoldGold;
+    }
+
+    private int getBattleLevelCount(eBattleFirmType type)
+    {
+        GameData gd = App.GameData;
+
+        if (isGoldBattleFirm(type))
+            return gd.BattleFactorDic.Count;
+        if (type == eBattleFirmType.ReduceAutoAttackGem)
+            return gd.AutoAttackTimeDic.Count;
+        return gd.BattleFactorGemDic.Count;
+    }
+
+    private long getBattleLevelUpCost(eBattleFirmType type, int lv)
+    {
+        GameData gd = App.GameData;
+
+        if (isGoldBattleFirm(type))
+            return gd.BattleFactorDic[lv].Cost;
+        if (type == eBattleFirmType.ReduceAutoAttackGem)
+            return gd.AutoAttackTimeDic[lv].GemCost;
+        return gd.BattleFactorGemDic[lv].GemCost;
+    }
+
+    private float getBattleFactor(eBattleFirmType type, int lv)
+    {
+        GameData gd = App.GameData;
+
+        switch (type)
+        {
+            case eBattleFirmType.AttackPowerGold: return gd.BattleFactorDic[lv].AddAttackPowerRatio;
+            case eBattleFirmType.CriticalChanceGold: return gd.BattleFactorDic[lv].CriticalChance;
+            case eBattleFirmType.CriticalRatioGold: return gd.BattleFactorDic[lv].CriticalRatio;
+            case eBattleFirmType.AddGoldGold: return gd.BattleFactorDic[lv].AddMoney;
+            case eBattleFirmType.AttackPowerGem: return gd.BattleFactorGemDic[lv].AddAttackPowerRatio;
+            case eBattleFirmType.CriticalChanceGem: return gd.BattleFactorGemDic[lv].CriticalChance;
+            case eBattleFirmType.CriticalRatioGem: return gd.BattleFactorGemDic[lv].CriticalRatio;
+            case eBattleFirmType.AddGoldGem: return gd.BattleFactorGemDic[lv].AddMoney;
+            default: return gd.AutoAttackTimeDic[lv].ReduceRatio;
+        }
+    }
+    #endregion
+
+    /// <summary>
+    /// One row per invention, cloned from the template; the pick button levels up a random
+    /// invention for candy and each row's sell button sells its levels back.
+    /// </summary>
+    private void initializeInventionUI()
+    {
+        var item = bind.InventionUI.Item.gameObject;
+        var parentT = item.transform.parent;
+
+        var types = (eInvention[])Enum.GetValues(typeof(eInvention));
+
+        for (int i = 0; i < types.Length; i++)
+        {
+            GameObject itemCopy = null;
+
+            // The template itself becomes the first row; only later rows are cloned.
+            if (i > 0)
+            {
+                itemCopy = Instantiate(item);
+                itemCopy.name = string.Format("Invention Item {0}", i);
+                itemCopy.transform.SetParent(parentT);
+                itemCopy.transform.localScale = Vector3.one;
+            }
+            else
+            {
+                itemCopy = item;
+            }
+
+            UIInventionItem itemInfo = itemCopy.GetComponent<UIInventionItem>();
+            itemInfo.Type = types[i];
+            itemInfo.NameID = (int)types[i];
+
+            inventionSellBttnDic.Add(itemInfo.SellButton, itemInfo);
+
+            var sellSub = itemInfo.SellButton.OnClickAsObservable().Subscribe(_ => showInventionSellPopup(itemInfo));
+            OnDisposed.SubscribeOnce(sellSub.Dispose);
+        }
+
+        var pickSub = bind.InventionUI.AddInvention.OnClickAsObservable().Subscribe(_ =>
+        {
+            if (!changeGem(-App.GameData.InventionPickGemCost, true, false))
+                return;
+
+            eInvention type = getRandomInvention();
+            up.InventionLevelDic[type]++;
+            up.InventionDateDic[type] = App.CurrentTime;
+            App.GameData.RefreshStatusValues();
+
+            inventionListRefresh();
+        });
+        OnDisposed.SubscribeOnce(pickSub.Dispose);
+
+        var s = OnAddMoney.Subscribe(() =>
+        {
+            if (bind.InventionUI.gameObject.activeSelf)
+            {
+                inventionPickButtonRefresh();
+            }
+        });
+        OnDisposed.SubscribeOnce(s);
+
+        inventionListRefresh();
+    }
+
+    /// <summary>
+    /// Asks before selling an invention; Yes gives back its sell price in candy and sets it back
+    /// to level 0.
+    /// </summary>
+    private void showInventionSellPopup(UIInventionItem itemInfo)
+    {
+        UIInventionSellPopup popup = bind.InventionUI.SellPopup;
+
+        App.FadeInWindow(popup.gameObject).Subscribe(_ =>
+        {
+            List<IDisposable> disposer = new List<IDisposable>();
+
+            Action close = () =>
+            {
+                for (int i = 0; i < disposer.Count; i++)
+                {
+                    disposer[i].Dispose();
+                }
+
+                App.FadeOutWindow(popup.gameObject).Subscribe();
+            };
+
+            disposer.Add(popup.Yes.OnClickAsObservable().First().Subscribe(yes =>
+            {
+                eInvention type = itemInfo.Type;
+
+                changeGem(getInventionSellPrice(type, up.InventionLevelDic[type]), true, true);
+                up.InventionLevelDic[type] = 0;
+                App.GameData.RefreshStatusValues();
+
+                inventionListRefresh();
+                close();
+            }));
+            disposer.Add(popup.No.OnClickAsObservable().First().Subscribe(no => close()));
+            disposer.Add(popup.Background.OnClickAsObservable().First().Subscribe(no => close()));
+        });
+    }
+
+    /// <summary>
+    /// Makes the user's zombies in the lobby; dispatched ones stay hidden until they come back.
+    /// </summary>
+    private IEnumerator createUserZombies()
+    {
+        zombieParent = App.SetZombieParent(new GameObject("Zombies"));
+        zombieParent.transform.SetParent(bind.transform);
+
+        List<Zombie> zombies = new List<Zombie>();
+        List<ZombieStatus> statuses = App.GetUserZombies();
+        Vector4 fence = CommonResources.LobbyFence;
+
+        for (int i = 0; i < statuses.Count; i++)
+        {
+            ZombieStatus status = statuses[i];
+
+            GameObject zomGo = Instantiate(status.Prefab);
+            zomGo.transform.SetParent(zombieParent.transform);
+            zomGo.transform.position = new Vector3(UnityEngine.Random.Range(fence.x, fence.y), UnityEngine.Random.Range(fence.z, fence.w), 0f);
+
+            Zombie zom = zomGo.GetComponent<Zombie>();
+            zom.SetZombieStatus(status, eScene.Lobby);
+            zomGo.SetActive(true);
+            zom.InitializeState(ePawnState.Lobby_Stroll);
+
+            if (status.LobbyData.IsDispatched)
+                zomGo.SetActive(false);
+
+            zombies.Add(zom);
+
+            yield return null;
+        }
+
+        App.SetCurrentZombies(zombies);
+    }
+
+    /// <summary>
+    /// Shows what the account level unlocks: the Overload product, from level 35.
+    /// </summary>
+    private void funcByAccountLevel()
+    {
+        var items = bind.FirmingProductUI.Item;
+
+        for (int i = 0; i < items.Length; i++)
+        {
+            if (items[i].Itemtype == eProductFirmType.Overload)
+            {
+                productUIRefresh(items[i]);
+            }
+        }
+    }
+
+    private IEnumerator overloadComposite()
+    {
+        throw new NotImplementedException();
+    }
+
+    /// <summary>
+    /// Adds one newbie to the stack every NewbieProductTime seconds, up to MaxZombieStackCount.
+    /// </summary>
+    private IEnumerator productTimeUpdate()
+    {
+        while (true)
+        {
+            if (up.NewbieStackCount < App.GameData.MaxZombieStackCount)
+            {
+                up.NewbieTimer += Time.deltaTime;
+
+                if (up.NewbieTimer >= App.GameData.NewbieProductTime)
+                {
+                    up.NewbieTimer = 0f;
+                    up.NewbieStackCount++;
+                    bind.CurrentStackText.text = string.Format("({0}", up.NewbieStackCount);
+                }
+            }
+
+            yield return null;
+        }
+    }
+
+    /// <summary>
+    /// Unless paused, takes a newbie from the stack into the lobby at the auto product interval,
+    /// while there is room.
+    /// </summary>
+    private IEnumerator autoProductTimeUpdate()
+    {
+        while (true)
+        {
+            if (!up.PauseAutoProduct)
+            {
+                up.AutoProductNewbieTimer += Time.deltaTime;
+
+                float productTime = App.GameData.ProductAutoDic[up.ProductLevelDic[eProductFirmType.AutoProductTime]].AutoProductTime;
+
+                if (up.AutoProductNewbieTimer >= productTime)
+                {
+                    up.AutoProductNewbieTimer = 0f;
+
+                    if (up.NewbieStackCount > 0 && up.ZombieList.Count < App.GameData.MaxZombieInvenCount)
+                    {
+                        up.NewbieStackCount--;
+                        bind.CurrentStackText.text = string.Format("({0}", up.NewbieStackCount);
+
+                        ZombieStatus status = App.GetNewbie();
+                        GameObject zomGo = Instantiate(status.Prefab);
+                        zomGo.transform.SetParent(App.ZombieParent.transform);
+                        zomGo.transform.position = App.NewbieStartTransform.position;
+
+                        Zombie zom = zomGo.GetComponent<Zombie>();
+                        App.AddUserZombies(zom, status);
+                        zomGo.SetActive(true);
+                        zom.InitializeState(ePawnState.Lobby_Create);
+
+                        bind.CurrentZomCountText.text = up.ZombieList.Count.ToString();
+                    }
+                }
+            }
+
+            yield return null;
+        }
+    }
+
+    /// <summary>
+    /// Unless paused, merges the first pair of zombies that can be merged at the auto composite
+    /// interval.
+    /// </summary>
+    private IEnumerator autoCompositeTimeUpdate()
+    {
+        while (true)
+        {
+            if (!up.PauseAutoComposite)
+            {
+                up.AutoCompositeTimer += Time.deltaTime;
+
+                float compositeTime = App.GameData.ProductAutoDic[up.ProductLevelDic[eProductFirmType.AutoCompositeTime]].AutoCompositeTime;
+
+                if (up.AutoCompositeTimer >= compositeTime)
+                {
+                    up.AutoCompositeTimer = 0f;
+
+                    int state;
+                    App.AutoCompositeZombie(out state);
+                }
+            }
+
+            yield return null;
+        }
+    }
+
+    /// <summary>
+    /// Every second: hides the buff icons whose time is over and refreshes the reward-ad buttons
+    /// of the candy shop by their cooldowns.
+    /// </summary>
+    private IEnumerator refreshCoolTimeText()
+    {
+        while (true)
+        {
+            bind.BuffIconGold.gameObject.SetActive(up.CoolTimeDic[eCoolTime.ADGoldBuff] > App.CurrentTime);
+            bind.BuffIconAttack.gameObject.SetActive(up.CoolTimeDic[eCoolTime.ADAttBuff] > App.CurrentTime);
+            bind.BuffIconSpeed.gameObject.SetActive(up.CoolTimeDic[eCoolTime.ADSpeedBuff] > App.CurrentTime);
+
+            refreshButton();
+
+            yield return new WaitForSeconds(1f);
+        }
+    }
+
+    /// <summary>
+    /// Past stage 50, shows every second how long the showdown stays open.
+    /// </summary>
+    private IEnumerator refreshShowdownCoolTimeText()
+    {
+        if (up.MaxClearedStage <= 50)
+            yield break;
+
+        while (true)
+        {
+            TimeSpan remainTime = up.CoolTimeDic[eCoolTime.ShowdownClose] - App.CurrentTime;
+            bind.ShowdownButton.CoolTimeText.text = remainTime > TimeSpan.Zero ? App.Lang.TimeSecToHHMMSS((int)remainTime.TotalSeconds) : string.Empty;
+
+            yield return new WaitForSeconds(1f);
+        }
+    }
+
+    /// <summary>
+    /// Shows the library notice icons when a library reward is waiting.
+    /// </summary>
+    private void checkRewardNotice()
+    {
+        bind.LibraryMonsterUI.IsExistLibMonReward();
+        bind.LibraryZombieUI.IsExistLibZomReward();
+    }
+
+    /// <summary>
+    /// Called once for each level gained.
+    /// </summary>
+    private void changeAccountLevel(int level)
+    {
+        bind.AwarenessUI.AccountLevel.text = level.ToString();
+
+        funcByAccountLevel();
+
+        App.RequestLevelUpBroadcast();
+    }
+
+    /// <summary>
+    /// Pays candy for the next level of a product upgrade; false when it is at max or cannot be
+    /// paid. The first level of auto product starts its timer at once.
+    /// </summary>
+    private bool levelUpProductFactor(eProductFirmType type, long cost)
+    {
+        if (up.Gem.Value < cost)
+            return false;
+
+        bool isLevelUp = false;
+
+        switch (type)
+        {
+            case eProductFirmType.MaxZombieInven: isLevelUp = App.LevelUpMaxZombieInvenCount(); break;
+            case eProductFirmType.MaxNewbieStack: isLevelUp = App.LevelUpMaxNewbieStackCount(); break;
+            case eProductFirmType.NewbieReduceProductTime: isLevelUp = App.LevelUpNewbieReduceProductTime(); break;
+            case eProductFirmType.AutoCompositeTime: isLevelUp = App.LevelUpAutoCompositeTime(); break;
+            case eProductFirmType.AutoProductTime: isLevelUp = App.LevelUpAutoProductTime(); break;
+            case eProductFirmType.UpgradeChance: isLevelUp = App.LevelUpUpgradeChance(); break;
+            case eProductFirmType.Overload: throw new NotImplementedException();
+        }
+
+        if (!isLevelUp)
+            return false;
+
+        App.GameData.RefreshStatusValues();
+
+        bind.MaxZombieCountText.text = string.Format("/{0}", App.GameData.MaxZombieInvenCount);
+        bind.MaxStackText.text = string.Format("/{0})", App.GameData.MaxZombieStackCount);
+
+        if (type == eProductFirmType.AutoProductTime && up.ProductLevelDic[type] == 1)
+        {
+            bind.AutoProductObj.SetActive(true);
+            IDisposable cancel = Observable.FromMicroCoroutine(autoProductTimeUpdate).Subscribe();
+            OnDisposed.SubscribeOnce(() => cancel.Dispose());
+        }
+        else if (type == eProductFirmType.AutoCompositeTime && up.ProductLevelDic[type] == 1)
+        {
+            bind.AutoCompositeObj.SetActive(true);
+            IDisposable cancel = Observable.FromMicroCoroutine(autoCompositeTimeUpdate).Subscribe();
+            OnDisposed.SubscribeOnce(() => cancel.Dispose());
+        }
+
+        // The product rows refresh on the money change, with the new level already in place.
+        changeGem(-cost, true, false);
+
+        return true;
+    }
+
+    /// <summary>
+    /// Pays gold for the next level of a zombie; passing level 100 gives it its first trait.
+    /// False when it cannot be paid.
+    /// </summary>
+    private bool levelUpZombieLevel(int zomID, long cost)
+    {
+        if (!changeGold(-cost, true, false))
+            return false;
+
+        up.ZombieLevelDic[zomID]++;
+
+        if (up.ZombieLevelDic[zomID] > 100 && up.ZombieTraitDic[zomID] == eTraitType.NoTrait)
+        {
+            up.ZombieTraitDic[zomID] = getRandomTrait(eTraitType.NoTrait);
+        }
+
+        zombieLevelUpButtonRefresh();
+
+        return true;
+    }
+
+    /// <summary>
+    /// Pays candy to change a zombie's trait for another one; false when it cannot be paid.
+    /// </summary>
+    private bool changeZombieTrait(int zomID, int cost)
+    {
+        if (!changeGem(-cost, true, false))
+            return false;
+
+        up.ZombieTraitDic[zomID] = getRandomTrait(up.ZombieTraitDic[zomID]);
+
+        zombieLevelUpButtonRefresh();
+
+        return true;
+    }
+
+    /// <summary>
+    /// A trait other than the given one, drawn by the traits' pick chances.
+    /// </summary>
+    private eTraitType getRandomTrait(eTraitType current)
+    {
+        var traitDic = App.GameData.TraitDic;
+        var keys = new List<eTraitType>();
+        int maxValue = 0;
+
+        foreach (var key in traitDic.Keys)
+        {
+            if (key == current)
+                continue;
+
+            keys.Add(key);
+            maxValue += traitDic[key].PickChance;
+        }
+
+        float rand = UnityEngine.Random.value * maxValue;
+        int compareValue = 0;
+
+        foreach (var key in keys)
+        {
+            compareValue += traitDic[key].PickChance;
+
+            if (rand <= compareValue)
+                return key;
+        }
+
+        return keys[keys.Count - 1];
+    }
+
+    private void adjustIconPosition(UIFirmingZombieItem itemInfo)
+    {
+    }
+
+    private void gachaProceed(bool proceed)
+    {
+        throw new NotImplementedException();
+    }
+
+    private void changeGameMode(eGameMode mode)
+    {
+        throw new NotImplementedException();
+    }
+
+    private BalloonOption createBalloonOption(Color bodyMsgColor, Color fillColor, Color bodyBackgroundColor, Color bodyBackgroundOutlineColor, Color anchorColor)
+    {
+        return new BalloonOption
+        {
+            BodyMsgColor = bodyMsgColor,
+            FillColor = fillColor,
+            BodyBackgroundColor = bodyBackgroundColor,
+            BodyBackgroundOutlineColor = bodyBackgroundOutlineColor,
+            AnchorColor = anchorColor,
+        };
+    }
+
+    private GameObject Instantiate(GameObject original)
+    {
+        return UnityEngine.Object.Instantiate(original);
+    }
+
+    private void Destroy(GameObject obj)
+    {
+        UnityEngine.Object.Destroy(obj);
+    }
 }

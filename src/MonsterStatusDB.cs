@@ -6,6 +6,10 @@ using UnityEngine;
 public class MonsterStatusDB
 {
     public int  NameID;
+    /// <summary>
+    /// The component class that the monster's prefab carries.
+    /// </summary>
+    public string Class;
     public float   MaxHP;
     public float   MaxShield;
     public long    Reward;

@@ -92,7 +92,7 @@ public class StageBonusItem : MonoBehaviour
     /// Plays the pickup effect, hides the item and runs its action at once; the stream emits and
     /// completes when the effect finishes.
     /// </summary>
-    public IObservable<Unit> OnPickedBox()
+    public UniRx.IObservable<Unit> OnPickedBox()
     {
         return Observable.Create<Unit>( observer =>
         {
@@ -111,7 +111,7 @@ public class StageBonusItem : MonoBehaviour
             gameObject.SetActive(false);
             ItemAction();
 
-            Action fxCancel = preservedItemFX.OnFinishFX.Subscribe( _ =>
+            Action fxCancel = preservedItemFX.OnFinishFX.Subscribe( () =>
             {
                 observer.OnNext(Unit.Default);
                 observer.OnCompleted();

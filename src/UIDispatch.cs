@@ -419,4 +419,14 @@ public class UIDispatch : MonoBehaviour {
             canceler.Dispose();
         }
     }
+
+    public void SetZombieInfoByZombieIndex(int index, bool isDispatched)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void SetZombieInfoInDispatchUIIndex(Zombie zombie, int index)
+    {
+        throw new NotImplementedException();
+    }
 }

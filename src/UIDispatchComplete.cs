@@ -12,4 +12,14 @@ public class UIDispatchComplete : MonoBehaviour {
     public GameObject GemTextObj;
     public GameObject BonusObj;
     public Text BonusGold;
+
+    public void DispatchCompleteReportUpdate()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void SetZombieInformationInDispatchCompleteUIIndex(Zombie zombie, int index)
+    {
+        throw new System.NotImplementedException();
+    }
 }

@@ -75,4 +75,19 @@ public class UILibraryMonster : UIScrollView
         else
             return false;
     }
+
+    /// <summary>
+    /// The monster whose information the library shows.
+    /// </summary>
+    public int CurrentMonIndex { get; set; }
+
+    public void ChangeMonsterInfo(int monIndex)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void SetExpressionByToggle()
+    {
+        throw new System.NotImplementedException();
+    }
 }

@@ -294,4 +294,20 @@ public class UILibraryZombie : UIScrollView
             this.txtCanceler[i]();
         }
     }
+
+    /// <summary>
+    /// The zombie list and the zombie whose information the library shows.
+    /// </summary>
+    public int CurrentZombieTypeIndex { get; set; }
+    public int CurrentZombieIndex { get; set; }
+
+    public void ChangeZomList(int typeIndex, bool refresh)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void ChangeZomInfo(int zombieIndex)
+    {
+        throw new System.NotImplementedException();
+    }
 }

@@ -291,13 +291,13 @@ public class UserProperty
             // left untouched.
             if (!isOldType)
             {
-                foreach (var type in Enum.GetValues(typeof(eFile)))
+                foreach (var file in Enum.GetValues(typeof(eFile)))
                 {
-                    if ((eFile)type == eFile.Version)
+                    if ((eFile)file == eFile.Version)
                         continue;
                     // Throws, and so returns FileError, if any file's hash key is missing from the
                     // Version data.
-                    hashDic[((eFile)type).ToString()] = (string)dic[((eFile)type).ToString()];
+                    hashDic[((eFile)file).ToString()] = (string)dic[((eFile)file).ToString()];
                 }
             }
         }
@@ -1494,4 +1494,14 @@ public class UserProperty
     {
         removeTopAD = false;
     }
+
+    /// <summary>
+    /// The mode that the challenge mission popup has selected.
+    /// </summary>
+    public eGameMode CurrentGameMode { get; set; }
+
+    /// <summary>
+    /// Whether each toggle of the challenge mission popup is unlocked, one per mode.
+    /// </summary>
+    public bool[] NationalTitleToggleUnlock = new bool[Enum.GetValues(typeof(eGameMode)).Length];
 }

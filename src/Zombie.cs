@@ -992,7 +992,7 @@ public class Zombie : Pawn
 						return;
 					}
 				}
-				else if(CommonResources.bossAttackOrder.AttackOrder == BossStageAttackOrder.eAttackOrder.BossFirst)
+				else if(CommonResources.bossAttackOrder.AttackOrder == BossStageAttackOrder.eAttackOrder.Free)
 				{
 					AttackByCollisionEnter(coll, hitMonster);
 				}

@@ -1,46 +1,30 @@
-// Stand-in for the Google Mobile Ads Unity plugin (GoogleMobileAds.Api): ads load and show at once.
+// Stand-in for the Google Mobile Ads Unity plugin (GoogleMobileAds.Api): an ad loads on the next frame and
+// shows at once, reporting the reward.
 using System;
 
 namespace GoogleMobileAds.Api
 {
     public static class MobileAds
     {
-        // Test-only switch: while false, every LoadAd raises OnAdFailedToLoad instead of loading.
+        // Test-only switch: while false, every LoadAd answers with OnAdFailedToLoad instead of loading.
         public static bool Fill = true;
 
-        // True while an OnAdFailedToLoad is being raised. A LoadAd made from inside that handler is left
-        // pending (never answered), so a handler that asks again at once does not recurse forever.
-        static bool reportingFailure;
-
-        // Raises the load result and returns whether the ad is now loaded.
-        internal static bool Load(object ad, string name, EventHandler<EventArgs> onLoaded,
-                                  EventHandler<AdFailedToLoadEventArgs> onFailed)
+        // The service answers a load on the next frame, as a network service answers later.
+        internal static void Load(object ad, string name, Action onLoaded, EventHandler<AdFailedToLoadEventArgs> onFailed)
         {
-            if (reportingFailure)
+            bool fill = Fill;
+            UnityEngine.Host.Schedule(UnityEngine.Time.time, () =>
             {
-                Console.WriteLine("[ads] " + name + " load requested while reporting a failure: left pending");
-                return false;
-            }
-            if (!Fill)
-            {
-                var args = new AdFailedToLoadEventArgs { Message = "No fill" };
-                Console.WriteLine("[ads] " + name + " failed to load: " + args.Message);
-                reportingFailure = true;
-                try
+                if (!fill)
                 {
+                    var args = new AdFailedToLoadEventArgs { Message = "No fill" };
+                    Console.WriteLine("[ads] " + name + " failed to load: " + args.Message);
                     if (onFailed != null)
                         onFailed(ad, args);
+                    return;
                 }
-                finally
-                {
-                    reportingFailure = false;
-                }
-                return false;
-            }
-            Console.WriteLine("[ads] " + name + " loaded");
-            if (onLoaded != null)
-                onLoaded(ad, EventArgs.Empty);
-            return true;
+                onLoaded();
+            });
         }
 
         internal static void Raise(object ad, string name, string what, EventHandler<EventArgs> handler)
@@ -91,7 +75,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            MobileAds.Load(this, name, OnAdLoaded, OnAdFailedToLoad);
+            MobileAds.Load(this, name, () => MobileAds.Raise(this, name, "loaded", OnAdLoaded), OnAdFailedToLoad);
         }
 
         public void Hide()
@@ -122,7 +106,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            loaded = MobileAds.Load(this, name, OnAdLoaded, OnAdFailedToLoad);
+            MobileAds.Load(this, name, () => { loaded = true; MobileAds.Raise(this, name, "loaded", OnAdLoaded); }, OnAdFailedToLoad);
         }
 
         public bool IsLoaded()
@@ -171,7 +155,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request, string adUnitId)
         {
             name = "rewarded video " + adUnitId;
-            loaded = MobileAds.Load(this, name, OnAdLoaded, OnAdFailedToLoad);
+            MobileAds.Load(this, name, () => { loaded = true; MobileAds.Raise(this, name, "loaded", OnAdLoaded); }, OnAdFailedToLoad);
         }
 
         public bool IsLoaded()

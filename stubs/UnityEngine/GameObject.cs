@@ -16,6 +16,7 @@ namespace UnityEngine
         bool active = true;
 
         public Transform transform { get; private set; }
+        public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public Scene scene { get; internal set; }

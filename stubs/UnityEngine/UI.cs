@@ -41,10 +41,16 @@ namespace UnityEngine.UI
     {
         public bool interactable { get; set; } = true;
         public ColorBlock colors { get; set; } = new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white, disabledColor = Color.white };
-        public Graphic targetGraphic { get; set; }
+        Graphic target;
+        /// <summary>The graphic that shows the state; on a prefab, the Image on the same object.</summary>
+        public Graphic targetGraphic
+        {
+            get { return target ?? (target = GetComponent<Image>()); }
+            set { target = value; }
+        }
         public Image image
         {
-            get { return (targetGraphic as Image) ?? (Image)(targetGraphic = GetComponent<Image>()); }
+            get { return targetGraphic as Image; }
             set { targetGraphic = value; }
         }
     }

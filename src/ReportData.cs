@@ -1,0 +1,6 @@
+/// <summary>
+/// One entry of the research report.
+/// </summary>
+public class ReportData
+{
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using UniRx;
+
+/// <summary>
+/// The message window of the auto product and auto composite buttons.
+/// </summary>
+public class UIAutoMessage : MonoBehaviour
+{
+    public UniRx.IObservable<Unit> FadeInWindow(int speed)
+    {
+        return App.Instance.FadeInWindow(gameObject, speed);
+    }
+}
