@@ -26,6 +26,8 @@ static class Program
         {
             var words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0].StartsWith("#")) continue;
+            // A NAME may hold spaces: it is the rest of the line (for drag, up to the last two words).
+            string name = string.Join(" ", words, 1, Math.Max(0, words.Length - (words[0] == "drag" ? 3 : 1)));
             Console.WriteLine("> " + line.Trim());
             switch (words[0])
             {
@@ -33,14 +35,14 @@ static class Program
                     Host.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
                     break;
                 case "click":
-                    if (!Host.Click(words[1])) Console.WriteLine("(no active button " + words[1] + ")");
+                    if (!Host.Click(name)) Console.WriteLine("(no active button " + name + ")");
                     break;
                 case "key":
-                    Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+                    Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), name, true));
                     break;
                 case "drag":
-                    if (!Host.Drag(words[1], float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture)))
-                        Console.WriteLine("(no active object " + words[1] + ")");
+                    if (!Host.Drag(name, float.Parse(words[words.Length - 2], CultureInfo.InvariantCulture), float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture)))
+                        Console.WriteLine("(no active object " + name + ")");
                     break;
                 case "screen":
                     foreach (var text in Host.ScreenTexts()) Console.WriteLine("  [" + text.Key + "] " + text.Value);

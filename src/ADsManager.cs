@@ -395,4 +395,12 @@ public class ADsManager : MonoBehaviour
         return isTarget;
 
     }
+
+    /// <summary>
+    /// The rewarded and interstitial ads are requested as soon as the app starts.
+    /// </summary>
+    void Start()
+    {
+        Initialize();
+    }
 }

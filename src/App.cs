@@ -53,9 +53,9 @@ public partial class App : MonoBehaviour
     #region System Control part
 
     /// <summary>
-    /// Shrinks the UI guide from the top by the banner height in canvas units, or removes the
-    /// banner when the user has turned it off. The guide is cached so RemoveBannerAD can reset it
-    /// later.
+    /// Loads the banner and shrinks the UI guide from the top by the banner height in canvas units,
+    /// or removes the banner when the user has turned it off. The guide is cached so RemoveBannerAD
+    /// can reset it later.
     /// </summary>
     public void TopBannerControl( Canvas canvas, RectTransform guide )
     {
@@ -67,6 +67,8 @@ public partial class App : MonoBehaviour
             RemoveBannerAD();
             return;
         }
+
+        StartCoroutine(ADs.InitializeBannerAd());
 
         float canvasScale = Screen.height;      //캔버스 스케일
 
@@ -236,6 +238,7 @@ public partial class App : MonoBehaviour
             warning.RBActive = true;
             warning.RBttnText = Lang.Word(90000004);
             warning.RBttnAction = () => { TimeErrorCode = eErrorTime.Ignored; };
+            warning.BackAction = () => { TimeErrorCode = eErrorTime.Ignored; };
             ShowPopupWindow(warning);
 
             return false;
@@ -334,9 +337,9 @@ public partial class App : MonoBehaviour
         {
             // Low-level accounts and players whose best zombie ID is below 106 never see
             // interstitials.
-            if (UserProperty.AccountLevel <= 11 || UserProperty.MaxGradeZombieID < 106) return false;
+            if (UserProperty.AccountLevel <= 11 || UserProperty.MaxGradeZombieID < 106) { onClosed(); return false; }
 
-            if (ADs.IsTestDevice() && PhoneInfo.IsInDeveloperZone()) return false;   // 개발자 권한이 있는 사람은 광고가 노출되지 않는다.
+            if (ADs.IsTestDevice() && PhoneInfo.IsInDeveloperZone()) { onClosed(); return false; }   // 개발자 권한이 있는 사람은 광고가 노출되지 않는다.
 
             // Both times are UTC, so device time zones do not shift the interval.
             var timeFromLastAD = CurrentTime - LastSeenInterstitialADTime;
@@ -986,6 +989,8 @@ public partial class App : MonoBehaviour
         if (UserProperty.Gold.Value < cost)
         {            
             ShowSplash(Lang.Word(40000));
+            // The dropped zombie strolls again instead of standing picked.
+            zoms[0].SetCurrentState(ePawnState.Lobby_Stroll);
             return;
         }
 
@@ -1550,19 +1555,26 @@ public partial class App : MonoBehaviour
     public Page CurrentPage { get; private set; }
 
     /// <summary>
-    /// Opens a part of a page: for the lobby, its research group.
+    /// Opens a part of a page: for the lobby, its research group, after the interstitial that
+    /// entering research may show.
     /// </summary>
     public void SwitchPage(PageType page, bool reload, PageLobby_Function function)
     {
-        throw new NotImplementedException();
+        var lobby = (LobbyPage)CurrentPage;
+        RequestInterstitialAD(0, Intermezzo.EnterResearch, lobby.OpenResearch);
     }
 
     /// <summary>
-    /// Leaves the lobby for the battle of the given stage.
+    /// Leaves the lobby for the battle of the given stage: the lobby's scene is unloaded first, as
+    /// the title's is before the lobby comes.
     /// </summary>
     public void GotoBattle(int stage)
     {
-        throw new NotImplementedException();
+        CommonResources.IsMoveToBattle = true;
+        new SceneAsset<Scene_Lobby>("Scene_Lobby").GetUnloadObservable().DoOnCompleted(() =>
+        {
+            new BattlePage(this, stage);
+        }).Subscribe();
     }
 
     /// <summary>
@@ -1697,13 +1709,13 @@ public partial class App : MonoBehaviour
         }
 
         /// <summary>
-        /// ts.Hours only holds 0 to 23. Example: 90 min shows 1 hour; under an hour the raw minutes
-        /// are shown.
+        /// Whole hours, the days counted in. Example: 90 min shows 1 hour; under an hour the raw
+        /// minutes are shown.
         /// </summary>
         public string TimeMinToHH(int digit)
         {
             TimeSpan ts = TimeSpan.FromMinutes(digit);
-            int tsHour = ts.Hours;
+            int tsHour = (int)ts.TotalHours;
             
             // 시 단위 이상임.
             if(tsHour != 0)
@@ -1729,9 +1741,9 @@ public partial class App : MonoBehaviour
 
             TimeSpan ts = TimeSpan.FromSeconds(digit);
 
-            if(ts.Hours > 0)
+            if(ts.TotalHours >= 1)
             {
-                HH = string.Format("{0:00}:", ts.Hours );
+                HH = string.Format("{0:00}:", (int)ts.TotalHours );
             }
 
             MM = string.Format("{0:00}:", ts.Minutes );
@@ -1745,7 +1757,7 @@ public partial class App : MonoBehaviour
             TimeSpan ts = TimeSpan.FromMinutes(digit);
 
             string HHMM = string.Empty;
-            int hour  = ts.Hours;
+            int hour  = (int)ts.TotalHours;
             int min   = ts.Minutes;
 
             if(hour != 0 && min != 0)

@@ -80,6 +80,10 @@ public class ZombieElements : MonoBehaviour
 /// </summary>
 public class StageElements : MonoBehaviour
 {
+    public GameObject GetStage(int mapID)
+    {
+        return Resources.Load<GameObject>("Stages/" + mapID);
+    }
 }
 
 /// <summary>

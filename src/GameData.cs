@@ -39,6 +39,9 @@ public class GameData
     public float DispatchGetCandyDefaultChance;
     public TimeSpan ShowdownOpenDuration;
     public TimeSpan ShowdownCoolTime;
+    public TimeSpan OverloadDuration;
+    public float OverloadCompositeTime;
+    public double ProductExp;
     public int MaxZombieID;
     public int MaxNormalMonsterID;
     public int MaxBossMonsterID;
@@ -68,6 +71,7 @@ public class GameData
                 {
                     NameID = r.Int("NameID"), Class = r["Class"], MaxHP = r.Float("MaxHP"), MaxShield = r.Float("MaxShield"),
                     Reward = r.Long("Reward"), GemReward = r.Int("GemReward"), LibKillReward = r.Long("LibKillReward"),
+                    MoveSpeed = r.Float("MoveSpeed"), StateDuration = r.Float("StateDuration"), PushDist = r.Float("PushDist"),
                 };
             foreach (var r in read(eTable.Zombie))
             {
@@ -169,6 +173,9 @@ public class GameData
         DispatchGetCandyDefaultChance = index["DispatchGetCandyDefaultChance"].Float("Value");
         ShowdownOpenDuration = TimeSpan.FromMinutes(index["ShowdownOpenDuration"].Double("Value"));
         ShowdownCoolTime = TimeSpan.FromMinutes(index["ShowdownCoolTime"].Double("Value"));
+        OverloadDuration = TimeSpan.FromMinutes(index["OverloadDuration"].Double("Value"));
+        OverloadCompositeTime = index["OverloadCompositeTime"].Float("Value");
+        ProductExp = index["ProductExp"].Double("Value");
         foreach (eCoolTime type in Enum.GetValues(typeof(eCoolTime)))
             CoolTimeADBuff[type] = TimeSpan.FromMinutes(index["CoolTime" + type].Double("Value"));
         var traitCosts = index["TraitGemCost"].List("Value");
@@ -236,6 +243,7 @@ public class GameData
         return new MonsterStatus
         {
             ID = id, MaxHP = db.MaxHP, MaxShield = db.MaxShield, Reward = db.Reward,
+            MoveSpeed = db.MoveSpeed, StateDuration = db.StateDuration, PushDist = db.PushDist,
             Prefab = (CommonResources.IsBossID(id) ? elements.GetBossPrefab(id) : elements.GetPrefab(id)).gameObject,
         };
     }

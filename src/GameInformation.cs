@@ -10,6 +10,6 @@ public static class GameInformation
     /// </summary>
     public static DateTime ReportUpdateDate
     {
-        get { throw new NotImplementedException(); }
+        get { return new DateTime(2018, 1, 1); }
     }
 }

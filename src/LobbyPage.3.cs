@@ -89,6 +89,7 @@ public partial class LobbyPage : App.Page
         bind.AccountLevelUpUI.gameObject.SetActive(false);
         bind.SubResearchButtonParent.SetActive(false);
         bind.DispatchCompleteUI.gameObject.SetActive(false);
+        bind.DispatchCancelUI.gameObject.SetActive(false);
         bind.DispatchUI.gameObject.SetActive(false);
         bind.RewardsParent.SetActive(false);
         bind.ReportUI.gameObject.SetActive(false);
@@ -175,6 +176,8 @@ public partial class LobbyPage : App.Page
             // 컴포지트 매니아 특성에 따른 할인
             cost = (long)(cost * App.GameData.LobbyStatusDic[eLobbyStatus.DiscountComposite]);
             changeGold(-cost, false, true);
+            // The gold that a merge costs counts as account EXP.
+            App.AddExp(cost, changeAccountLevel);
 
             bind.CurrentZomCountText.text = up.ZombieList.Count.ToString();
             // 백키로 팝업이 닫히는 연출중이라면 연출하지 않음
@@ -268,6 +271,9 @@ public partial class LobbyPage : App.Page
         // 도감 보상 알림
         bind.LibraryMonsterUI.RewardNoticeIcon = bind.NoticeRewardLibMon;
         bind.LibraryZombieUI.RewardNoticeIcon = bind.NoticeRewardLibZom;
+        // The libraries pay their rewards through the lobby, which shows the new amounts.
+        bind.LibraryMonsterUI.ChangeGold = changeGold;
+        bind.LibraryZombieUI.ChangeGem = changeGem;
         // The notice icons must be assigned above before this check reads them.
         checkRewardNotice();
         // 보상을 받으면 도감 보상 알림이 갱신되야 함
@@ -477,11 +483,25 @@ public partial class LobbyPage : App.Page
                     stageBttnLockIconDic[curButton].SetActive(false);
                     // Each unlocked stage button listens for a single click per opening of the
                     // window; the handles are kept so they can be cleared when the window closes.
-                    IDisposable cancel = Observable.First(curButton.OnClickAsObservable()).Subscribe((_) => App.GotoBattle(stageNumber));
+                    IDisposable cancel = Observable.First(curButton.OnClickAsObservable()).Subscribe((_) =>
+                    {
+                        App.BackKeyExecute.Pop();
+                        App.GotoBattle(stageNumber);
+                    });
                     // 팝업 버튼에서 일어난 일이라서 팝업 버튼의 카테고리로 등록
                     popupBttnCancelers.Add(cancel);
                 }
             }
+            // The back key closes the window and gives the battle button and the zombies back; a
+            // stage button takes this entry off as it leaves for the battle.
+            App.BackKeyExecute.Push(() =>
+            {
+                App.FadeOutWindow(bind.StageSelectUI.gameObject, 24).Subscribe((__) =>
+                {
+                    bind.ToBattleButton.enabled = true;
+                    SetZombieEnableTouch();
+                });
+            });
             Observable.Repeat(Observable.First(App.FadeInWindow(bind.StageSelectUI.gameObject, 24).OnFinishedShowAsObservable())).Subscribe((_) =>
             {
             });
@@ -625,6 +645,9 @@ public partial class LobbyPage : App.Page
         {
             SetZombieDisableTouch();
             App.Sound.Fx.Play(eSFXType.UI, "UI_ListOpen");
+            // Opening the shop tries the store again if it was not connected at load.
+            initializeCandyShopGoods(true);
+            candyShopInfoRefresh();
             Observable.Repeat(Observable.First(App.FadeInWindow(bind.CandyShopUI.gameObject, 24).OnFinishedShowAsObservable())).Subscribe((_) =>
             {
                 // Any scroll listener from an earlier opening is removed before a new one is
@@ -956,12 +979,13 @@ bind.AutoProductOKBttn.enabled ? new Color(1, 174f / 255f, 0) : new Color(0.4f, 
             {
                 SetZombieDisableTouch();
                 App.Sound.Fx.Play(eSFXType.UI, "UI_ListOpen");
+                dispatchUIRefresh();
                 Observable.Repeat(Observable.First(App.FadeInWindow(bind.DispatchUI.gameObject, 24, false).OnFinishedShowAsObservable()))
                 .Subscribe((_) =>
                 {
                     bind.DispatchUI.SetZombieInfoByZombieIndex(0, false);
                 });
-                Observable.First(App.FadeOutWindow(bind.DispatchUI.gameObject, 24).OnFinishedHideAsObservable())
+                Observable.First(App.FadeInWindow(bind.DispatchUI.gameObject, 24).OnFinishedHideAsObservable())
                 .Subscribe((_) =>
                 {
                     bind.DispatchUI.gameObject.SetActive(false);
@@ -972,6 +996,7 @@ bind.AutoProductOKBttn.enabled ? new Color(1, 174f / 255f, 0) : new Color(0.4f, 
             {
                 SetZombieDisableTouch();
                 App.Sound.Fx.Play(eSFXType.UI, "UI_ListOpen");
+                dispatchUIRefresh();
                 Observable.Repeat(Observable.First(App.FadeInWindow(bind.DispatchUI.gameObject, 24, false).OnFinishedShowAsObservable())).Subscribe((_) =>
                 {
                     // 종료된 파견이면 0번 파견에 대한 정보를 보여준다.
@@ -983,7 +1008,7 @@ bind.AutoProductOKBttn.enabled ? new Color(1, 174f / 255f, 0) : new Color(0.4f, 
                         bind.DispatchCompleteUI.SetZombieInformationInDispatchCompleteUIIndex(this.dispatchZombies[i], i);
                     }
                 });
-                Observable.First(App.FadeOutWindow(bind.DispatchUI.gameObject, 24).OnFinishedHideAsObservable()).Subscribe((_) =>
+                Observable.First(App.FadeInWindow(bind.DispatchUI.gameObject, 24).OnFinishedHideAsObservable()).Subscribe((_) =>
                 {
                     bind.DispatchUI.gameObject.SetActive(false);
                 });
@@ -1001,7 +1026,7 @@ bind.AutoProductOKBttn.enabled ? new Color(1, 174f / 255f, 0) : new Color(0.4f, 
                         bind.DispatchUI.SetZombieInfoInDispatchUIIndex(this.dispatchZombies[i], i);
                     }
                 });
-                Observable.First(App.FadeOutWindow(bind.DispatchUI.gameObject, 24).OnFinishedHideAsObservable()).Subscribe((_) =>
+                Observable.First(App.FadeInWindow(bind.DispatchUI.gameObject, 24).OnFinishedHideAsObservable()).Subscribe((_) =>
                 {
                     bind.DispatchUI.gameObject.SetActive(false);
                 });
@@ -1015,6 +1040,39 @@ bind.AutoProductOKBttn.enabled ? new Color(1, 174f / 255f, 0) : new Color(0.4f, 
             {
                 bind.DispatchUI.gameObject.SetActive(false);
             });
+        });
+        // Go sends the picked zombies; while a dispatch is away it asks to call it back.
+        Observable.Repeat(Observable.First(bind.DispatchUI.GoButton.OnClickAsObservable())).Subscribe((_) =>
+        {
+            if (up.Dispatch.IsDispatched)
+            {
+                App.FadeInWindow(bind.DispatchCancelUI.gameObject, 24).Subscribe();
+                return;
+            }
+
+            if (bind.DispatchUI.CandidZombie.Count == 0)
+            {
+                App.ShowSplash(App.Lang.Word(5300000));
+                return;
+            }
+
+            startDispatch(bind.DispatchUI.CurrentSetMinute, bind.DispatchUI.CandidZombie);
+            App.FadeOutWindow(bind.DispatchUI.gameObject, 24).Subscribe();
+        });
+        // The call-back question: yes brings the zombies back without a reward.
+        Observable.Repeat(Observable.First(bind.DispatchCancelUI.Yes.OnClickAsObservable())).Subscribe((_) =>
+        {
+            cancelDispatch();
+            App.FadeOutWindow(bind.DispatchCancelUI.gameObject, 24).Subscribe();
+            App.FadeOutWindow(bind.DispatchUI.gameObject, 24).Subscribe();
+        });
+        Observable.Repeat(Observable.First(bind.DispatchCancelUI.No.OnClickAsObservable())).Subscribe((_) =>
+        {
+            App.FadeOutWindow(bind.DispatchCancelUI.gameObject, 24).Subscribe();
+        });
+        Observable.Repeat(Observable.First(bind.DispatchCancelUI.BackgroundBttn.OnClickAsObservable())).Subscribe((_) =>
+        {
+            App.FadeOutWindow(bind.DispatchCancelUI.gameObject, 24).Subscribe();
         });
         // 리포트 팝업           
         Observable.Repeat(Observable.First(bind.ReportButton.OnClickAsObservable())).Subscribe((_) =>

@@ -860,14 +860,26 @@ public partial class LobbyPage : App.Page
         bind = mainAsset.Bind;
         up = App.UserProperty;
 
+        bind.AchieveUI.ChangeGem = changeGem;
+        bind.RewardsUI.ChangeGold = changeGold;
+        bind.RewardsUI.ChangeGem = changeGem;
+
         bindMainGUI();
 
         IDisposable loading = Observable.FromCoroutine(lobbyLoading).Subscribe();
         OnDisposed.SubscribeOnce(loading.Dispose);
     }
 
+    /// <summary>
+    /// Back from a pause: the machine has made newbies for the time away since the last save, as
+    /// at start, when the clock is not behind that save.
+    /// </summary>
     public override void OnApplicationWakeUp()
     {
+        if (App.IsSafeTime())
+            up.AddNewbieStack(App.CurrentTime - up.LastSavedTime);
+
+        bind.CurrentStackText.text = string.Format("({0}", up.NewbieStackCount);
     }
 
     private void canceller(IDisposable cancel)
@@ -1244,9 +1256,28 @@ public partial class LobbyPage : App.Page
         }
     }
 
+    /// <summary>
+    /// While the overload lasts, merges the first pair that can be merged every
+    /// OverloadCompositeTime seconds.
+    /// </summary>
     private IEnumerator overloadComposite()
     {
-        throw new NotImplementedException();
+        float timer = 0f;
+
+        while (up.OverloadRemainTime > TimeSpan.Zero)
+        {
+            timer += Time.deltaTime;
+
+            if (timer >= App.GameData.OverloadCompositeTime)
+            {
+                timer = 0f;
+
+                int state;
+                App.AutoCompositeZombie(out state);
+            }
+
+            yield return null;
+        }
     }
 
     /// <summary>
@@ -1265,6 +1296,8 @@ public partial class LobbyPage : App.Page
                     up.NewbieTimer = 0f;
                     up.NewbieStackCount++;
                     bind.CurrentStackText.text = string.Format("({0}", up.NewbieStackCount);
+
+                    App.AddExp(App.GameData.ProductExp, changeAccountLevel);
                 }
             }
 
@@ -1399,7 +1432,8 @@ public partial class LobbyPage : App.Page
 
     /// <summary>
     /// Pays candy for the next level of a product upgrade; false when it is at max or cannot be
-    /// paid. The first level of auto product starts its timer at once.
+    /// paid. The first level of auto product starts its timer at once. Overload has no level: it
+    /// starts an overload once its cool time has passed.
     /// </summary>
     private bool levelUpProductFactor(eProductFirmType type, long cost)
     {
@@ -1416,7 +1450,7 @@ public partial class LobbyPage : App.Page
             case eProductFirmType.AutoCompositeTime: isLevelUp = App.LevelUpAutoCompositeTime(); break;
             case eProductFirmType.AutoProductTime: isLevelUp = App.LevelUpAutoProductTime(); break;
             case eProductFirmType.UpgradeChance: isLevelUp = App.LevelUpUpgradeChance(); break;
-            case eProductFirmType.Overload: throw new NotImplementedException();
+            case eProductFirmType.Overload: isLevelUp = up.CoolTimeDic[eCoolTime.Overload] < App.CurrentTime; break;
         }
 
         if (!isLevelUp)
@@ -1438,6 +1472,17 @@ public partial class LobbyPage : App.Page
             bind.AutoCompositeObj.SetActive(true);
             IDisposable cancel = Observable.FromMicroCoroutine(autoCompositeTimeUpdate).Subscribe();
             OnDisposed.SubscribeOnce(() => cancel.Dispose());
+        }
+        else if (type == eProductFirmType.Overload)
+        {
+            // Each overload runs for OverloadDuration and can be bought again after its cool time.
+            up.OverloadRemainTime = App.GameData.OverloadDuration;
+            up.CoolTimeDic[eCoolTime.Overload] = App.CurrentTime + App.GameData.CoolTimeADBuff[eCoolTime.Overload];
+
+            IDisposable cancel = Observable.FromCoroutine(executeOverload).Subscribe();
+            OnDisposed.SubscribeOnce(() => cancel.Dispose());
+            IDisposable cancel2 = Observable.FromMicroCoroutine(overloadComposite).Subscribe();
+            OnDisposed.SubscribeOnce(() => cancel2.Dispose());
         }
 
         // The product rows refresh on the money change, with the new level already in place.
@@ -1514,18 +1559,49 @@ public partial class LobbyPage : App.Page
         return keys[keys.Count - 1];
     }
 
+    /// <summary>
+    /// The icons keep the place that their card gives them.
+    /// </summary>
     private void adjustIconPosition(UIFirmingZombieItem itemInfo)
     {
     }
 
+    /// <summary>
+    /// The lobby zombies take no touch while research proceeds, and take it again once it stops.
+    /// </summary>
     private void gachaProceed(bool proceed)
     {
-        throw new NotImplementedException();
+        if (proceed)
+            SetZombieDisableTouch();
+        else
+            SetZombieEnableTouch();
     }
 
+    /// <summary>
+    /// Opens the research group with its lists brought up to date.
+    /// </summary>
+    public void OpenResearch()
+    {
+        for (int i = 0; i < bind.FirmingBattleUI.Item.Length; i++)
+        {
+            battleUIRefresh(bind.FirmingBattleUI.Item[i]);
+        }
+
+        productLevelUpButtonRefresh();
+        zombieLevelUpButtonRefresh();
+        orderFirmingZombieUI();
+        inventionListRefresh();
+
+        App.FadeInWindow(bind.FirmingUIGroup).Subscribe();
+    }
+
+    /// <summary>
+    /// Sets the game mode and shows it chosen in the challenge mission popup.
+    /// </summary>
     private void changeGameMode(eGameMode mode)
     {
-        throw new NotImplementedException();
+        up.CurrentGameMode = mode;
+        bind.NationalTitleUI.Toggles[(int)mode].isOn = true;
     }
 
     private BalloonOption createBalloonOption(Color bodyMsgColor, Color fillColor, Color bodyBackgroundColor, Color bodyBackgroundOutlineColor, Color anchorColor)

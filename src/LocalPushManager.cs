@@ -44,12 +44,12 @@ public class LocalPushManager : MonoBehaviour {
 			return;
 		}
 
+		CancelAllNotification();
+
 		if (userProperty != null && !userProperty.PushNotice)
 		{
 			return;
 		}
-
-		CancelAllNotification();
 
 		// 컨텐츠별 등록알림을 위해 시간 구하기
 		var dispatchNotIgniteCoolTime = userProperty.Dispatch.ScheduledFinishTime - app.CurrentTime;
@@ -70,7 +70,7 @@ public class LocalPushManager : MonoBehaviour {
 			
 			var curIndexPushTime = pushDictionary[pushIndex];
 
-			if (TimeSpan.Zero < curIndexPushTime && curIndexPushTime <= _pd.Value)
+			if (TimeSpan.Zero < _pd.Value && (!haveNextPush || _pd.Value <= curIndexPushTime))
 			{
 				// 카오스메이커가 0일때는 무시하는 부분
 				if (_pd.Key == PushType.Showdown && userProperty.MonsterKillCountDic[2001] == 0)
@@ -89,7 +89,7 @@ public class LocalPushManager : MonoBehaviour {
 		}
 
 		// 카오스메이커가 30분 전인 경우라면, 카오스메이커가 나타날 시간에 알림이 온다.
-		if (pushIndex != PushType.Dispatch && pushDictionary[pushIndex].TotalMinutes < 30f && userProperty.MonsterKillCountDic[2001] > 0)
+		if (pushIndex == PushType.Showdown && pushDictionary[pushIndex].TotalMinutes < 30f && userProperty.MonsterKillCountDic[2001] > 0)
 		{
 			pushIndex = PushType.ShowDownOpened;
 		}
@@ -155,13 +155,6 @@ public class LocalPushManager : MonoBehaviour {
 	}
 	public void CancelAllNotification()
 	{
-		if(userProperty == null)
-			return;
-
-		if (!userProperty.PushNotice)
-		{
-			return;
-		}
 		NPBinding.NotificationService.CancelAllLocalNotification();
 	}
 	

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -50,6 +49,9 @@ public class Monster : Pawn
 
         MonsterID       = status.ID;
         KillReward      = status.Reward;
+        moveSpeed       = status.MoveSpeed;
+        StateDuration   = status.StateDuration;
+        pushDist        = status.PushDist;
 
         maxHP           = status.MaxHP;
         currentHP       = maxHP;
@@ -69,9 +71,21 @@ public class Monster : Pawn
         setBossInfo();
     }
 
+    /// <summary>
+    /// The user's battle firming (attack, strikes, speed, critical hits, gold and candy) is all on
+    /// the zombies' side; none of it changes a monster.
+    /// </summary>
     public void SetMonsterFirmUpStatue(Dictionary<eBattleStatus, float> firmUpDic)
     {
-        throw new NotImplementedException();
+    }
+
+    /// <summary>
+    /// The monster's bound is its circle collider, as the zombie's is.
+    /// </summary>
+    protected override void Initialize()
+    {
+        base.Initialize();
+        boundRange = GetComponent<CircleCollider2D>().radius;
     }
 
     /// <summary>
@@ -171,18 +185,26 @@ public class Monster : Pawn
         SetCurrentState(ePawnState.Death);
     }
 
+    /// <summary>
+    /// One tick of an infection: a trait hit at the monster itself, so it is not pushed anywhere.
+    /// </summary>
     public void InfectionDotDamage(float damage)
     {
-        throw new NotImplementedException();
+        SetDamage(damage, false, transform.position, null, true);
     }
 
+    /// <summary>
+    /// Throws the zombie away from the monster with the given force; it slows down, and the next
+    /// wall it meets stops it.
+    /// </summary>
     public void PushZombieToWall(Zombie zombie, bool noDamage, float power)
     {
-        throw new NotImplementedException();
+        Vector2 awayDir = (zombie.transform.position - transform.position).normalized;
+        zombie.PushSlowZombie(awayDir * power, 5, noDamage);
     }
 
     public void RedhoodPushZombieToWall(Zombie zombie)
     {
-        throw new NotImplementedException();
+        PushZombieToWall(zombie, false, 25f);
     }
 }

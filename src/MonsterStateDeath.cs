@@ -3,6 +3,7 @@ using UnityEngine;
 public class MonsterStateDeath : FSMState
 {
     private MonsterDeathPattern deathPattern;
+    private bool isDeathAniFinished;
 
 
     /// <summary>
@@ -45,12 +46,21 @@ public class MonsterStateDeath : FSMState
 
     public override void Enter()
     {
+        isDeathAniFinished = false;
         deathPattern.EnterAction();
     }
 
     public override void Doing()
     {
         deathPattern.DoingAction();
+
+        // The Death clip is empty here, so it has ended by the next frame; its end is reported as
+        // the animator state's AniStateBehaviour reports it.
+        if (!isDeathAniFinished)
+        {
+            isDeathAniFinished = true;
+            owner.Animator.gameObject.SendMessage("OnFinishAniState", ePawnState.Death);
+        }
     }
 
     public override void Exit()

@@ -1,12 +1,13 @@
-using System;
 using UnityEngine;
 
 /// <summary>
-/// How a monster enters the field; the type picks each boss's own entrance.
+/// How a monster enters the field; the type picks each boss's own entrance. A monster appears
+/// where it was placed, stands for its state duration and then idles.
 /// </summary>
 public class MonsterStateSpawn : FSMState
 {
     private eMonsterSpawnType spawnType;
+    private float elapsedTime;
 
     public MonsterStateSpawn(Monster _owner)
     {
@@ -22,16 +23,21 @@ public class MonsterStateSpawn : FSMState
 
     public override void Enter()
     {
-        throw new NotImplementedException();
+        elapsedTime = 0f;
+        owner.Animator.SetBool("IsMove", false);
     }
 
     public override void Doing()
     {
-        throw new NotImplementedException();
+        elapsedTime += Time.deltaTime;
+
+        if (elapsedTime > owner.StateDuration)
+        {
+            owner.SetCurrentState(ePawnState.Idle);
+        }
     }
 
     public override void Exit()
     {
-        throw new NotImplementedException();
     }
 }

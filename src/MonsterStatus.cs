@@ -11,4 +11,7 @@ public class MonsterStatus
         public float MaxHP;
         public float MaxShield;
         public long Reward;
+        public float MoveSpeed;
+        public float StateDuration;
+        public float PushDist;
 }

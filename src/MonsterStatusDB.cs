@@ -18,4 +18,8 @@ public class MonsterStatusDB
     public GameObject  Prefab;
 
     public long LibKillReward;
+
+    public float   MoveSpeed;
+    public float   StateDuration;
+    public float   PushDist;
 }

@@ -57,6 +57,7 @@ public class Scene_Lobby : MonoBehaviour
     public UIShowdownButton ShowdownButton;
     public UIShowdownWindow ShowdownWindow;
     public UINewZombieArrive NewZombieArriveUI;
+    public UIHelpMessage HelpMessage;
 
     [Header("Library")]
     public Button LibraryZombieButton;
@@ -127,13 +128,19 @@ public class Scene_Lobby : MonoBehaviour
             App.Instance.FadeOutWindow(AutoCompositeMsg.gameObject).Subscribe();
     }
 
+    /// <summary>
+    /// No ad is offered for auto product (the message says so), so OK only closes the message.
+    /// </summary>
     public void OnAutoProductOkClick(Unit u)
     {
-        throw new System.NotImplementedException();
+        OnOkClick(u);
     }
 
+    /// <summary>
+    /// No ad is offered for auto composite (the message says so), so OK only closes the message.
+    /// </summary>
     public void OnAutoCompositeOkClick(Unit u)
     {
-        throw new System.NotImplementedException();
+        OnOkClick(u);
     }
 }

@@ -17,8 +17,11 @@ public class UICandyShop : MonoBehaviour
     /// </summary>
     public Button CurrentProduct { get; set; }
 
+    /// <summary>
+    /// The viewer is closed with the shop, so no product is shown in it any more.
+    /// </summary>
     public void DisposeDescCanceller()
     {
-        throw new System.NotImplementedException();
+        CurrentProduct = null;
     }
 }

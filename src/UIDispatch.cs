@@ -13,7 +13,10 @@ using UniRx.Triggers;
 /// </summary>
 public class UIDispatch : MonoBehaviour {
 
-    public Button[] SlotButtons;
+    /// <summary>
+    /// One slot for each zombie that the largest dispatch row allows.
+    /// </summary>
+    public Button[] SlotButtons = new Button[10];
     public Transform ItemParent;
 
     public Text LimitDiscript;
@@ -420,13 +423,38 @@ public class UIDispatch : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// Shows dispatch INDEX (the user has the one, 0): open for picking, or, while it is away, its
+    /// duration and gold with the picking locked; the Go button then asks to call it back.
+    /// </summary>
     public void SetZombieInfoByZombieIndex(int index, bool isDispatched)
     {
-        throw new NotImplementedException();
+        AutoPutBttn.interactable = !isDispatched;
+        TimeSlider.interactable = !isDispatched;
+
+        if (isDispatched)
+        {
+            EmptyText.SetActive(false);
+            TimeText.text = App.Lang.TimeMinToHHMM(up.Dispatch.Duration);
+            ExpectGoldText.text = App.Lang.Gold(up.Dispatch.GoldReward);
+        }
     }
 
+    /// <summary>
+    /// Puts an icon copy of a dispatched zombie in slot INDEX.
+    /// </summary>
     public void SetZombieInfoInDispatchUIIndex(Zombie zombie, int index)
     {
-        throw new NotImplementedException();
+        var zomObj = Instantiate(App.ZomElements.GetPrefab(zombie.ZombieID).gameObject);
+
+        Zombie copy = zomObj.GetComponent<Zombie>();
+        copy.ZombieID = zombie.ZombieID;
+        copy.LobbyData = zombie.LobbyData;
+        copy.GetComponent<SortingGroup>().sortingOrder += 10;
+        copy.SetIconMode(true);
+
+        zomObj.transform.SetParent(Slots[index].ZomInSlotParent);
+        zomObj.transform.localPosition = Vector3.zero;
+        Slots[index].ZomInSlot = copy;
     }
 }

@@ -6,5 +6,14 @@ using Prilarix;
 /// </summary>
 public class UIFirmingBattle : UIScrollView {
 
-    public UIFirmingBattleItem[] Item;
+    /// <summary>
+    /// One row per battle upgrade, in the order of eBattleFirmType.
+    /// </summary>
+    public UIFirmingBattleItem[] Item = new UIFirmingBattleItem[9];
+
+    void Awake()
+    {
+        for (int i = 0; i < Item.Length; i++)
+            Item[i].Itemtype = (eBattleFirmType)i;
+    }
 }

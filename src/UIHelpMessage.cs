@@ -12,7 +12,7 @@ using System;
 [RequireComponent(typeof(UIStringController))]
 public class UIHelpMessage : MonoBehaviour
 {
-    public int[] HelpMessageIDs;
+    public int[] HelpMessageIDs = { 5400011, 5400012, 5400013 };
 
     UIStringController selfString;
     readonly float refreshTime = 7f;

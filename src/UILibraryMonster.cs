@@ -76,18 +76,48 @@ public class UILibraryMonster : UIScrollView
             return false;
     }
 
+    private bool inInitProgress;
+
     /// <summary>
-    /// The monster whose information the library shows.
+    /// The tab that the library shows: 0 the normal monsters, 1 the bosses.
     /// </summary>
     public int CurrentMonIndex { get; set; }
 
+    /// <summary>
+    /// Shows tab MONINDEX. The first call builds both tabs over the next frames, then shows it.
+    /// </summary>
     public void ChangeMonsterInfo(int monIndex)
     {
-        throw new System.NotImplementedException();
+        CurrentMonIndex = monIndex;
+        if (!initialized && !inInitProgress)
+        {
+            inInitProgress = true;
+            StartCoroutine(initializeAndShow());
+        }
     }
 
+    private IEnumerator initializeAndShow()
+    {
+        yield return Initialize();
+        inInitProgress = false;
+        SetExpressionByToggle();
+    }
+
+    /// <summary>
+    /// Shows the tab that CurrentMonIndex names, as a tap on its tab button does (the buttons answer
+    /// once the tabs are built), and brings the other tab's kill counts and rewards up to date too.
+    /// </summary>
     public void SetExpressionByToggle()
     {
-        throw new System.NotImplementedException();
+        if (CurrentMonIndex == 0)
+        {
+            BossTab.RefreshUI();
+            NormalTab.TabBttn.onClick.Invoke();
+        }
+        else
+        {
+            NormalTab.RefreshUI();
+            BossTab.TabBttn.onClick.Invoke();
+        }
     }
 }

@@ -9,5 +9,5 @@ public class UILibraryMonsterLine : MonoBehaviour
     /// Slots of one row, filled from index 0 in ID order; it needs as many entries as the tab
     /// places per row.
     /// </summary>
-    public UILibraryMonsterItem[] MonItem;
+    public UILibraryMonsterItem[] MonItem = new UILibraryMonsterItem[5];
 }

@@ -296,18 +296,39 @@ public class UILibraryZombie : UIScrollView
     }
 
     /// <summary>
-    /// The zombie list and the zombie whose information the library shows.
+    /// The list that the library shows (it has the one, 0: the zombies by grade) and the zombie
+    /// whose level and rewards were asked for last.
     /// </summary>
     public int CurrentZombieTypeIndex { get; set; }
     public int CurrentZombieIndex { get; set; }
 
+    /// <summary>
+    /// Shows list TYPEINDEX. The first call builds it over the next frames, then shows the levels
+    /// and rewards; later calls show them again when REFRESH says so.
+    /// </summary>
     public void ChangeZomList(int typeIndex, bool refresh)
     {
-        throw new System.NotImplementedException();
+        CurrentZombieTypeIndex = typeIndex;
+        if (!this.initialized && !this.InInitProgress)
+            StartCoroutine(initializeAndShow());
+        else if (refresh && this.initialized)
+            RefreshUI();
     }
 
+    private IEnumerator initializeAndShow()
+    {
+        yield return Initialize();
+        RefreshUI();
+    }
+
+    /// <summary>
+    /// Keeps ZOMBIEINDEX as the zombie asked for and, once the list is built, shows every zombie's
+    /// level and the rewards left to claim.
+    /// </summary>
     public void ChangeZomInfo(int zombieIndex)
     {
-        throw new System.NotImplementedException();
+        CurrentZombieIndex = zombieIndex;
+        if (this.initialized)
+            RefreshUI();
     }
 }

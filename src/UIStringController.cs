@@ -10,7 +10,8 @@ namespace Prilarix
     [RequireComponent(typeof(Text))]
     public class UIStringController : MonoBehaviour
     {
-        public int StringID;
+        // The lobby scene sets the help message's first text.
+        public int StringID = 5400010;
 
         /// <summary>
         /// Raised once the text has been set for the first time.

@@ -3,7 +3,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The first-play guide: a few messages shown one after another over the lobby. Going through
-/// them marks the tutorial done (200) and saves.
+/// them marks the tutorial done (past 200, where the lobby stops running it and the
+/// cross-promotion may show) and saves.
 /// </summary>
 public class UITutorial : MonoBehaviour
 {
@@ -11,7 +12,7 @@ public class UITutorial : MonoBehaviour
     public Text Message;
     public Button NextButton;
 
-    public const int Done = 200;
+    public const int Done = 300;
     static readonly int[] stepWords = { 430001, 430002, 430003 };
     int step;
 

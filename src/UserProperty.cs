@@ -739,6 +739,8 @@ public class UserProperty
         {
             byte[] read = File.ReadAllBytes(PhoneInfo.GetSavePath(type));
             str = Encoding.Default.GetString(read);
+            // The file as read is its cloud copy too, as setSaveData keeps it on a save.
+            dataForCloudDic[type.ToString()] = str;
         }
         catch (Exception)
         {
@@ -857,6 +859,9 @@ public class UserProperty
         // The Version file goes last because it holds the hashes that setSaveData has just
         // refreshed for each of the other files.
         SaveVersion();
+
+        app.CloudSaveMgr.SetString(GetSaveDataForCloud());
+        app.CloudSaveMgr.SynchroniseManually();
     }
 
     public string GetSaveDataForCloud()

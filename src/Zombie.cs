@@ -813,10 +813,9 @@ public class Zombie : Pawn
 
 		//-- event --//
 		float elapsedTime		= 0.0f;
-		// Ticks once a second, starting immediately. Elapsed time adds only one frame's delta per
-		// tick, so the loop length depends on frame time rather than a ten-second limit.
+		// Ticks once a second, starting immediately, for ten seconds.
 		while(elapsedTime < 10.1f){
-			elapsedTime			+= Time.deltaTime;
+			elapsedTime			+= 1f;
 
 			targetMonster.InfectionDotDamage(dmg);
 

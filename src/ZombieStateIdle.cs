@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -6,6 +5,9 @@ using UnityEngine;
 /// </summary>
 public class ZombieStateIdle : FSMState
 {
+    private Zombie zombie;
+    private float elapsedTime;
+
     /// <summary>
     /// How long the zombie stands still.
     /// </summary>
@@ -14,20 +16,31 @@ public class ZombieStateIdle : FSMState
     public ZombieStateIdle(Zombie _owner)
     {
         owner = _owner;
+        zombie = _owner;
+        IdiotTime = 1f;
     }
 
     public override void Enter()
     {
-        throw new NotImplementedException();
+        elapsedTime = 0f;
+        zombie.Animator.SetBool("IsMove", false);
     }
 
+    /// <summary>
+    /// IdiotTime is read each frame, so a freeze that changes it right after entering still
+    /// counts.
+    /// </summary>
     public override void Doing()
     {
-        throw new NotImplementedException();
+        elapsedTime += Time.deltaTime;
+
+        if (elapsedTime >= IdiotTime)
+        {
+            zombie.SetCurrentState(ePawnState.Move);
+        }
     }
 
     public override void Exit()
     {
-        throw new NotImplementedException();
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Google Mobile Ads Unity plugin (GoogleMobileAds.Api): an ad loads on the next frame and
-// shows at once, reporting the reward.
+// shows at once, reporting the reward; a load that finds no ad fails a second later, as a request does.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -9,29 +9,38 @@ namespace GoogleMobileAds.Api
         // Test-only switch: while false, every LoadAd answers with OnAdFailedToLoad instead of loading.
         public static bool Fill = true;
 
-        // The service answers a load on the next frame, as a network service answers later.
+        // The service answers a load on the next frame, as a network service answers later; a load that finds
+        // no ad answers after a second.
         internal static void Load(object ad, string name, Action onLoaded, EventHandler<AdFailedToLoadEventArgs> onFailed)
         {
-            bool fill = Fill;
-            UnityEngine.Host.Schedule(UnityEngine.Time.time, () =>
+            if (!Fill)
             {
-                if (!fill)
+                UnityEngine.Host.Schedule(UnityEngine.Time.time + 1f, () =>
                 {
                     var args = new AdFailedToLoadEventArgs { Message = "No fill" };
                     Console.WriteLine("[ads] " + name + " failed to load: " + args.Message);
-                    if (onFailed != null)
-                        onFailed(ad, args);
-                    return;
-                }
-                onLoaded();
-            });
+                    Call(onFailed, ad, args);
+                });
+                return;
+            }
+            UnityEngine.Host.Schedule(UnityEngine.Time.time, onLoaded);
         }
 
         internal static void Raise(object ad, string name, string what, EventHandler<EventArgs> handler)
         {
             Console.WriteLine("[ads] " + name + " " + what);
-            if (handler != null)
-                handler(ad, EventArgs.Empty);
+            Call(handler, ad, EventArgs.Empty);
+        }
+
+        // The ad objects outlive the app that listens to them; a listener whose object is destroyed (an app
+        // started before in the same process, as tests do) is not called.
+        static void Call<T>(EventHandler<T> handler, object ad, T args)
+        {
+            if (handler == null)
+                return;
+            foreach (EventHandler<T> each in handler.GetInvocationList())
+                if (!(each.Target is UnityEngine.Object o) || o)
+                    each(ad, args);
         }
     }
 

@@ -49,7 +49,7 @@ namespace UnityEngine
         // ----- frames -----
         public static void Frame() { Frame(null); }
 
-        /// <summary>One frame; input events given by the host are delivered before the updates.</summary>
+        /// <summary>One frame; input events given by the host are delivered after the new objects' Start, before the updates.</summary>
         public static void Frame(Action inputEvents)
         {
             frame++;
@@ -57,8 +57,8 @@ namespace UnityEngine
             inFrame = true;
             try
             {
-                if (inputEvents != null) Guard(inputEvents);
                 foreach (var c in Components<MonoBehaviour>(true).Where(c => !c.started)) { c.started = true; Call(c, "Start"); }
+                if (inputEvents != null) Guard(inputEvents);
                 foreach (var c in Components<MonoBehaviour>(true).Where(c => c.started)) { Cache(c); c.update?.Invoke(); }
                 StepCoroutines(false);
                 foreach (var s in scheduled.Where(s => s.At <= time).ToArray())
@@ -358,17 +358,19 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Clicks the button NAME as a touch would; false when there is none or its canvas does not take touches.</summary>
+        /// <summary>Clicks the button (or toggle) NAME as a touch would; false when there is none or its canvas does not take touches.</summary>
         public static bool Click(string name)
         {
-            var button = FindButton(name);
+            UI.Selectable button = FindButton(name);
+            var toggle = button == null ? Components<UI.Toggle>(true).FirstOrDefault(b => PathEndsWith(b.transform, name)) : null;
+            if (toggle != null) button = toggle;
             if (button == null || !button.interactable) return false;
             for (var t = button.transform; t != null; t = t.parent)
             {
                 var raycaster = t.gameObject.GetComponents<UI.GraphicRaycaster>().FirstOrDefault();
                 if (raycaster != null) { if (!raycaster.enabled) return false; break; }
             }
-            Frame(() => button.onClick.Invoke());
+            Frame(() => { if (toggle != null) toggle.isOn = !toggle.isOn; else ((UI.Button)button).onClick.Invoke(); });
             return true;
         }
 
@@ -404,6 +406,7 @@ namespace UnityEngine
         /// <summary>Sends OnApplicationQuit to every object, as the player does when the app closes.</summary>
         public static void Quit()
         {
+            if (QuitRequested) return;
             SendToAll("OnApplicationQuit");
             QuitRequested = true;
         }

@@ -82,7 +82,7 @@ namespace UnityEngine
                     for (int i = 0; i < list.Count; i++)
                     {
                         if (list[i] != null) { if (!typeof(Object).IsAssignableFrom(et) && !et.IsValueType) Fill(list[i], path); continue; }
-                        if (typeof(Object).IsAssignableFrom(et)) { if (owner != null) list[i] = Make(et, f.Name + i, owner, path); }
+                        if (typeof(Object).IsAssignableFrom(et)) { if (owner != null) list[i] = Make(et, f.Name + i, Frame(et, f.Name + i, owner), path); }
                         else if (!et.IsValueType && et != typeof(string)) { list[i] = Activator.CreateInstance(et, true); Fill(list[i], path); }
                     }
                 }
@@ -118,6 +118,16 @@ namespace UnityEngine
             var asset = (Object)Activator.CreateInstance(type, true);
             asset.name = name;
             return asset;
+        }
+
+        /// <summary>
+        /// As a scene lays out a row of slots, each element of an array or list of objects sits in a
+        /// frame of its own (NAME + "Frame"), which the code may show or hide as the element's parent.
+        /// </summary>
+        static GameObject Frame(Type type, string name, GameObject owner)
+        {
+            if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) return owner;
+            return Create(typeof(GameObject), name + "Frame", owner.transform, owner.isAsset);
         }
 
         static Object Nested(Type type, string name, GameObject owner, List<Type> path)

@@ -56,8 +56,8 @@ namespace UnityEngine
             {
                 var dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
                 var file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(path) + ".*").OrderBy(f => f).FirstOrDefault() : null;
-                if (file == null) return null;
-                asset = new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
+                // A text asset is read each time, so a file changed while the game runs is seen.
+                return file == null ? null : new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
             }
             else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {

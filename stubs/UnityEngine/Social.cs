@@ -1,5 +1,5 @@
-// Stand-in for Unity's Social API (the phone's game service). Sign-in answers as a guest: no
-// account is signed in, so nothing else is reached.
+// Stand-in for Unity's Social API (the phone's game service). Sign-in answers as a guest (no
+// account is signed in) unless a test names the account.
 using System;
 
 namespace UnityEngine.SocialPlatforms
@@ -24,14 +24,21 @@ namespace UnityEngine
 
     public static class Social
     {
-        class GuestUser : ILocalUser
+        /// <summary>Tests only: the account that signs in; while null, sign-in answers as a guest.</summary>
+        public static string SignedInUserForTests;
+
+        class LocalUser : ILocalUser
         {
-            public bool authenticated { get { return false; } }
-            public string id { get { return string.Empty; } }
-            public void Authenticate(Action<bool> callback) { Debug.Log("[social] sign-in: guest"); callback(false); }
+            public bool authenticated { get { return SignedInUserForTests != null; } }
+            public string id { get { return SignedInUserForTests ?? string.Empty; } }
+            public void Authenticate(Action<bool> callback)
+            {
+                Debug.Log("[social] sign-in: " + (authenticated ? id : "guest"));
+                callback(authenticated);
+            }
         }
 
-        public static ILocalUser localUser { get; } = new GuestUser();
+        public static ILocalUser localUser { get; } = new LocalUser();
 
         public static void LoadAchievements(Action<IAchievement[]> callback) { callback(new IAchievement[0]); }
     }

@@ -58,7 +58,7 @@ namespace UnityEngine
         }
 
         public static void OpenURL(string url) { Debug.Log("[url] " + url); }
-        public static void Quit() { Debug.Log("[app] quit"); Host.QuitRequested = true; }
+        public static void Quit() { Debug.Log("[app] quit"); Host.Quit(); }
     }
 
     public static class SleepTimeout

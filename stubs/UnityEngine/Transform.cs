@@ -44,7 +44,13 @@ namespace UnityEngine
             Host.ActivationChanged(gameObject, before);
         }
 
-        public Transform GetChild(int index) { return children[index]; }
+        /// <summary>On a placeholder, a child that the code looks up and that it lacks is added as a placeholder.</summary>
+        public Transform GetChild(int index)
+        {
+            while (index >= children.Count && gameObject.isPlaceholder)
+                Placeholder.Child(gameObject, "Child" + children.Count, typeof(Transform));
+            return children[index];
+        }
 
         public Transform Find(string n)
         {
