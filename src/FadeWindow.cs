@@ -32,7 +32,8 @@ public class FadeInWindow
 }
 
 /// <summary>
-/// Fades a window out through its CanvasGroup and hides it.
+/// Fades a window out through its CanvasGroup and hides it; the lobby's zombies, which a window
+/// takes touch from, can be touched again.
 /// </summary>
 public class FadeOutWindow
 {
@@ -56,6 +57,7 @@ public class FadeOutWindow
         }
         window.SetActive(false);
         group.alpha = 1f;
+        App.Instance.SetZombieEnableTouch();
     }
 }
 

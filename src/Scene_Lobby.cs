@@ -118,6 +118,25 @@ public class Scene_Lobby : MonoBehaviour
     public UICard Card;
 
     /// <summary>
+    /// Lays out what the scene holds: the research panels inside the research group, and the
+    /// windows that the lobby opens itself closed at first.
+    /// </summary>
+    void Awake()
+    {
+        foreach (var panel in new Component[] { FirmingZombieUI, FirmingBattleUI, FirmingProductUI, InventionUI })
+            panel.transform.SetParent(FirmingUIGroup.transform, false);
+        RewardsUI.transform.SetParent(RewardsParent.transform, false);
+        AchieveUI.transform.SetParent(AchievesParent.transform, false);
+        AutoProductMsgText.transform.SetParent(AutoProductMsg.transform, false);
+        AutoCompositeMsgText.transform.SetParent(AutoCompositeMsg.transform, false);
+
+        foreach (var window in new GameObject[] { FirmingUIGroup, StageSelectUI, NationalTitleUI.gameObject, AchievesParent, ConfigUI.gameObject,
+            LibraryZombieUI.gameObject, LibraryMonsterUI.gameObject, CandyReceivePopup.gameObject, NewZombieArriveUI.gameObject,
+            MyBalloon.gameObject, DispatchRemainTime.gameObject })
+            window.SetActive(false);
+    }
+
+    /// <summary>
     /// Closes whichever auto message is open.
     /// </summary>
     public void OnOkClick(Unit u)

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using UniRx;
 
 /// <summary>
 /// The achievements window: a tab for each kind of goal (composite, kill, launch, play time), each
@@ -22,6 +23,8 @@ public class UIAchieve : MonoBehaviour
     public Text[] RewardTexts = new Text[3];
     public Button[] RewardButtons = new Button[3];
 
+    public Button CloseButton;
+
     public Func<long, bool, bool, bool> ChangeGem { private get; set; }
 
     eAchieveItem firstItem = eAchieveItem.Composite_A;
@@ -32,6 +35,8 @@ public class UIAchieve : MonoBehaviour
         KillTab.onClick.AddListener(() => show(eAchieveItem.Kill_A));
         LaunchTab.onClick.AddListener(() => show(eAchieveItem.Launch_A));
         PlayTimeTab.onClick.AddListener(() => show(eAchieveItem.PlayTime_A));
+        // The window is the group that holds this list.
+        CloseButton.onClick.AddListener(() => App.Instance.FadeOutWindow(transform.parent.gameObject).Subscribe());
 
         for (int i = 0; i < RewardButtons.Length; i++)
         {

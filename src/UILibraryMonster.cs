@@ -3,6 +3,7 @@ using System.Collections;
 using Prilarix;
 using BitBenderGames;
 using UnityEngine.UI;
+using UniRx;
 
 /// <summary>
 /// Monster library with normal and boss tabs.
@@ -13,6 +14,13 @@ public class UILibraryMonster : UIScrollView
     public UILibraryMonsterBoss BossTab;
 
     public GameObject RewardNoticeIcon { get; set; }
+
+    public Button CloseButton;
+
+    void Start()
+    {
+        CloseButton.onClick.AddListener(() => App.Instance.FadeOutWindow(gameObject).Subscribe());
+    }
 
     private bool initialized;
     public bool Initialized { get { return initialized; } }

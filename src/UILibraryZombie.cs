@@ -33,11 +33,14 @@ public class UILibraryZombie : UIScrollView
     private readonly Color setEnableColor = new Color(61f / 255f, 136f / 255f, 189f / 255f, 1f);
     private readonly Color disableColor = new Color(51f / 255f, 51f / 255f, 51f / 255f, 51f / 255f);
 
+    public Button CloseButton;
+
     private void Awake()
     {
         this.up = App.Instance.UserProperty;
         this.gd = App.Instance.GameData;
         this.App = App.Instance;
+        CloseButton.onClick.AddListener(() => this.App.FadeOutWindow(gameObject).Subscribe());
     }
 
     public System.Func<long, bool, bool, bool> ChangeGem { private get; set; }
