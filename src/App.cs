@@ -1565,15 +1565,15 @@ public partial class App : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaves the lobby for the battle of the given stage: the lobby's scene is unloaded first, as
-    /// the title's is before the lobby comes.
+    /// Leaves the lobby for the battle of the given stage (or showdown stage): the lobby's scene is
+    /// unloaded first, as the title's is before the lobby comes.
     /// </summary>
-    public void GotoBattle(int stage)
+    public void GotoBattle(int stage, bool isShowdown = false)
     {
         CommonResources.IsMoveToBattle = true;
         new SceneAsset<Scene_Lobby>("Scene_Lobby").GetUnloadObservable().DoOnCompleted(() =>
         {
-            new BattlePage(this, stage);
+            new BattlePage(this, stage, isShowdown);
         }).Subscribe();
     }
 

@@ -8,7 +8,8 @@ using UniRx.Triggers;
 /// <summary>
 /// The battle page: binds the battle scene, brings in the stage's monsters and the user's zombies,
 /// launches a zombie at each touch, and when the stage is cleared or no zombie is left pays the
-/// reward and goes back to the lobby.
+/// reward and goes back to the lobby. A boss stage opens with the boss's alert and music; a
+/// showdown runs the stages of its series one after another with the showdown reward rule.
 /// </summary>
 public class BattlePage : App.Page
 {
@@ -17,7 +18,8 @@ public class BattlePage : App.Page
     private SceneAsset<Scene_Battle> mainAsset = new SceneAsset<Scene_Battle>("Scene_Battle");
     private Scene_Battle bind;
 
-    private readonly int stage;
+    private int stage;
+    private readonly bool isShowdown;
     private List<Zombie> zombies = new List<Zombie>();
     private Vector3 launchPos;
     private Vector3 lobbyCameraPos;
@@ -34,10 +36,11 @@ public class BattlePage : App.Page
     private bool isFinished;
     private float playTime;
 
-    public BattlePage(App app, int stage)
+    public BattlePage(App app, int stage, bool isShowdown = false)
         : base(app)
     {
         this.stage = stage;
+        this.isShowdown = isShowdown;
         App.CurrentScene = eScene.Battle;
 
         mainAsset.GetLoadObservable().DoOnCompleted(initializeBattle).Subscribe();
@@ -63,14 +66,14 @@ public class BattlePage : App.Page
         lobbyCameraPos = camTransform.position;
         camTransform.position = new Vector3(lobbyCameraPos.x, App.MainCamera.orthographicSize, lobbyCameraPos.z);
 
-        var stageInfo = App.GameData.StageDic[stage];
+        var stageInfo = isShowdown ? App.GameData.ShowdownDic[stage] : App.GameData.StageDic[stage];
         bind.StageMover.MoveSpeed = stageInfo.StageSpeed;
         bind.StageMover.CurrentMapID = stage;
         bind.StageMover.CreateStageObj(App.StageElements.GetStage(stage));
         bind.StageMover.DoSomethingSpecialToMap(0);
 
         CommonResources.Initialize();
-        CommonResources.IsShowdownStage = false;
+        CommonResources.IsShowdownStage = isShowdown;
         placeWalls();
 
         App.BattleGoldCoin = bind.GoldCoinPool;
@@ -82,14 +85,13 @@ public class BattlePage : App.Page
         {
             CommonResources.OnWaitEnqueue.Subscribe(o => waitQueue.Add(o)),
             CommonResources.OnWaitDequeue.Subscribe(o => waitQueue.Remove(o)),
-            CommonResources.OnStageClear.SubscribeOnce(() => finishBattle(true)),
+            CommonResources.OnStageClear.Subscribe(onStageClear),
             CommonResources.OnGameOver.SubscribeOnce(() => finishBattle(false)),
         };
         OnDisposed.SubscribeOnce(() => cancels.ForEach(cancel => cancel()));
 
-        var monsters = createMonsters();
-        CommonResources.isBossStage = monsters.Exists(mon => CommonResources.IsBossID(mon.MonsterID));
-        CommonResources.SetNewMonsters(monsters);
+        // The stage's own bosses; the forms they turn into wait hidden.
+        var bosses = createMonsters().FindAll(mon => CommonResources.IsBossID(mon.MonsterID) && mon.gameObject.activeSelf);
 
         launchPos = new Vector3(0f, CommonResources.ZombieSpawnHeightCenter, 0f);
         bind.TouchPad.transform.position = launchPos;
@@ -98,12 +100,22 @@ public class BattlePage : App.Page
         createBonusItem();
         createJosajang();
 
-        bind.StageText.text = string.Format(App.Lang.Word(5500000), stage);
+        showStageText();
         bind.ResultUI.SetActive(false);
-        App.Sound.Bgm.Change("Battle", 0.5f, true);
+        bind.BossAlertText.gameObject.SetActive(false);
 
         bind.UpdateAsObservable().Subscribe(_ => updateBattle());
-        IDisposable opening = Observable.FromCoroutine(bind.Curtain.StageOpening).Subscribe();
+        IDisposable opening;
+        if (bosses.Count > 0)
+        {
+            App.Sound.Bgm.Change(CommonResources.GetBossBgmName(bosses[0].MonsterID), 0.5f, true);
+            opening = Observable.FromCoroutine(() => bossStageOpening(bosses)).Subscribe();
+        }
+        else
+        {
+            App.Sound.Bgm.Change("Battle", 0.5f, true);
+            opening = Observable.FromCoroutine(bind.Curtain.StageOpening).Subscribe();
+        }
         OnDisposed.SubscribeOnce(opening.Dispose);
 
         if (zombies.Count == 0)
@@ -136,14 +148,67 @@ public class BattlePage : App.Page
     }
 
     /// <summary>
-    /// The stage table's monsters, each at a random spot in the upper half of the field.
+    /// The stage's name, or the showdown's number and its stage in the series.
+    /// </summary>
+    private void showStageText()
+    {
+        if (isShowdown)
+            bind.StageText.text = string.Format(App.Lang.Word(5500501), stage / 10 - 9, stage % 10);
+        else
+            bind.StageText.text = string.Format(App.Lang.Word(5500000), stage);
+    }
+
+    /// <summary>
+    /// The boss's alert over the closed curtain, then the field opens and the bosses start; no
+    /// zombie can be launched until then.
+    /// </summary>
+    private IEnumerator bossStageOpening(List<Monster> bosses)
+    {
+        App.TouchBlockInBattle = true;
+        bind.BossAlertText.text = string.Format(App.Lang.Word(5500500), App.Lang.Word(App.GameData.MonsterDic[bosses[0].MonsterID].NameID));
+        bind.BossAlertText.gameObject.SetActive(true);
+
+        yield return new WaitForSeconds(2f);
+        bind.BossAlertText.gameObject.SetActive(false);
+        yield return bind.Curtain.BossStageOpening();
+
+        foreach (var boss in bosses)
+            boss.bossStageAlertFinish();
+        App.TouchBlockInBattle = false;
+    }
+
+    /// <summary>
+    /// A showdown goes on with the next stage of its series; otherwise the battle is won.
+    /// </summary>
+    private void onStageClear()
+    {
+        if (isShowdown && App.GameData.ShowdownDic.ContainsKey(stage + 1))
+        {
+            stage++;
+            showStageText();
+            createMonsters();
+        }
+        else
+        {
+            finishBattle(true);
+        }
+    }
+
+    /// <summary>
+    /// The stage's monsters from the stage table (or the showdown table), each at a random spot in
+    /// the upper half of the field. They are the current monsters before they spawn, since a boss's
+    /// spawn adds the monsters it sets up.
     /// </summary>
     private List<Monster> createMonsters()
     {
         var monsters = new List<Monster>();
         Vector4 fence = CommonResources.PlayFence;
+        CommonResources.SetNewMonsters(monsters);
 
-        foreach (var status in App.GetStageMonsters(stage))
+        var statuses = isShowdown ? App.GetShowdownMonsters(stage) : App.GetStageMonsters(stage);
+        CommonResources.isBossStage = statuses.Exists(status => CommonResources.IsBossID(status.ID));
+
+        foreach (var status in statuses)
         {
             GameObject monObj = UnityEngine.Object.Instantiate(status.Prefab);
             monObj.transform.SetParent(bind.MonsterParent);
@@ -152,9 +217,9 @@ public class BattlePage : App.Page
             Monster monster = monObj.GetComponent<Monster>();
             monster.SetMonsterStatus(status);
             monster.SetMonsterFirmUpStatue(App.GameData.BattleStatusDic);
-            monster.InitializeState(ePawnState.Spawn);
 
             monsters.Add(monster);
+            monster.InitializeState(ePawnState.Spawn);
         }
 
         return monsters;
@@ -308,7 +373,9 @@ public class BattlePage : App.Page
         long gold = CommonResources.PopupGoldReward.Value;
         long gem = CommonResources.PopupGemReward.Value;
 
-        if (isClear)
+        if (isClear && isShowdown)
+            up.ShowdownClearDateDic[stage / 10 * 10 + 1] = App.CurrentTime;
+        else if (isClear)
             up.MaxClearedStage = Mathf.Max(up.MaxClearedStage, stage + 1);
         if (gold > up.HighestBattleReward)
             up.HighestBattleReward = gold;

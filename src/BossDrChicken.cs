@@ -313,7 +313,7 @@ public class BossDrChicken : Monster
                 continue;
 
             // 좀비가 대기상태일 경우에는 플레이 스크린 바깥 하단에 처리해준다.
-            zombie.pushZombieToScreenBottom( zombie.transform.position + Vector3.down * 35.0f );
+            zombie.pushZombieToScreenBottom( Vector3.down * 35.0f );
         }
     }
 

@@ -191,9 +191,8 @@ public class BossRadiowaveTV : Monster
 		var zombieOnFieldList = CommonResources.GetZombieOnBattleField();
 		foreach (var zombieOnField in zombieOnFieldList)
 		{
-			// The 30-unit downward target is far enough that the push carries zombies to the
-			// bottom edge.
-			zombieOnField.pushZombieToScreenBottom(zombieOnField.transform.position + Vector3.down * 30);
+			// A downward push of 30 carries zombies to the bottom edge.
+			zombieOnField.pushZombieToScreenBottom(Vector3.down * 30);
 		}
 	}
 

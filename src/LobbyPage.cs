@@ -1393,7 +1393,8 @@ public partial class LobbyPage : App.Page
     }
 
     /// <summary>
-    /// Past stage 50, shows every second how long the showdown stays open.
+    /// Past stage 50, shows every second how long the showdown stays open, or while it is closed
+    /// how long until it opens again; its button takes a touch only while it is open.
     /// </summary>
     private IEnumerator refreshShowdownCoolTimeText()
     {
@@ -1402,8 +1403,11 @@ public partial class LobbyPage : App.Page
 
         while (true)
         {
-            TimeSpan remainTime = up.CoolTimeDic[eCoolTime.ShowdownClose] - App.CurrentTime;
-            bind.ShowdownButton.CoolTimeText.text = remainTime > TimeSpan.Zero ? App.Lang.TimeSecToHHMMSS((int)remainTime.TotalSeconds) : string.Empty;
+            bool isOpen = UIShowdownWindow.IsShowdownOpen();
+            DateTime closeTime = up.CoolTimeDic[eCoolTime.ShowdownClose];
+            TimeSpan remainTime = (isOpen ? closeTime : closeTime + App.GameData.ShowdownCoolTime) - App.CurrentTime;
+            bind.ShowdownButton.CoolTimeText.text = App.Lang.TimeSecToHHMMSS((int)remainTime.TotalSeconds);
+            bind.ShowdownButton.Button.interactable = isOpen;
 
             yield return new WaitForSeconds(1f);
         }

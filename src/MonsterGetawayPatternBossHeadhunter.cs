@@ -21,9 +21,13 @@ public class MonsterGetawayPatternBossHeadhunter : MonsterGetawayPattern
             {
                 headhunter.PlayPushZombieFX();
                 App.Instance.Sound.Fx.Play(eSFXType.Battle, "Battle_Boss_PushZombie");
-                // The phase is used up only when the push actually happened, so a failed push
-                // leaves the phase active for the next getaway.
+                // The phase is used up only when the push actually happened; a failed push gives
+                // the phase back to the next getaway.
                 headhunter.PhaseMgr.UpdateUsedPhase();
+            }
+            else
+            {
+                headhunter.PhaseMgr.ActivatePhase = null;
             }
         }
 

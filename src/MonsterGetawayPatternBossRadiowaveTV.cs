@@ -30,7 +30,7 @@ public class MonsterGetawayPatternBossRadiowaveTV : MonsterGetawayPattern
             var fxObj = bossRadiowaveTV.PlayWholeElectricFX(new Vector2(-6f, 7.8f));
 
             bossRadiowaveTV.PlayWholeElctricSoundFX();
-            bossRadiowaveTV.AttackWholeZomibe();
+            bossRadiowaveTV.StartCoroutine(bossRadiowaveTV.AttackWholeZomibe());
 
             bossRadiowaveTV.IsActiveWholeElectric = true;
 

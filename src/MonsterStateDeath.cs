@@ -47,6 +47,9 @@ public class MonsterStateDeath : FSMState
     public override void Enter()
     {
         isDeathAniFinished = false;
+        // A boss form that its transform has just hidden still plays its death, which drops its
+        // reward.
+        owner.gameObject.SetActive(true);
         deathPattern.EnterAction();
     }
 

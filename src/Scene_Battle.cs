@@ -38,4 +38,8 @@ public class Scene_Battle : MonoBehaviour
     public Text GemText;
     public GameObject ResultUI;
     public Text ResultText;
+    /// <summary>
+    /// Names the boss while its stage opens.
+    /// </summary>
+    public Text BossAlertText;
 }
