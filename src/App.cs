@@ -1511,7 +1511,14 @@ public partial class App : MonoBehaviour
         UserProperty = new UserProperty();
         UserProperty.LoadUserProperty();
         GameData.RefreshStatusValues();
-        
+        ApplyEnergyOptions();
+    }
+
+    /// <summary>
+    /// The frame rate and the screen's sleep follow the user's options.
+    /// </summary>
+    public void ApplyEnergyOptions()
+    {
         // 절전모드 
         if (UserProperty.EnergySave == 3)
             Application.targetFrameRate = 60;

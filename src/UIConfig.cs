@@ -45,15 +45,7 @@ public class UIConfig : MonoBehaviour
         var up = App.Instance.UserProperty;
         option(up);
 
-        // The frame rate and sleep follow the options as they do at load.
-        if (up.EnergySave == 3)
-            Application.targetFrameRate = 60;
-        else if (up.EnergySave == 2)
-            Application.targetFrameRate = 30;
-        else if (up.EnergySave == 1)
-            Application.targetFrameRate = 15;
-
-        Screen.sleepTimeout = up.PreventSleep ? SleepTimeout.NeverSleep : SleepTimeout.SystemSetting;
+        App.Instance.ApplyEnergyOptions();
 
         up.SaveAllData();
         refresh();

@@ -337,19 +337,7 @@ public class UIDispatch : MonoBehaviour {
 
         int refZomID = refZom.ZombieID;
 
-        var prefabZom = App.ZomElements.GetPrefab(refZomID).gameObject;
-        var zomObj = Instantiate(prefabZom);
-
-        Zombie zombie = zomObj.GetComponent<Zombie>();
-        zombie.ZombieID = refZom.ZombieID;
-        zombie.LobbyData = refZom.LobbyData;
-        // Raised sorting order draws the slot copy above the list item.
-        zombie.GetComponent<SortingGroup>().sortingOrder += 10;
-        zombie.SetIconMode(true);
-
-        zomObj.transform.SetParent(Slots[slot].ZomInSlotParent);
-        zomObj.transform.localPosition = Vector3.zero;
-        Slots[slot].ZomInSlot = zombie;
+        SetZombieInfoInDispatchUIIndex(refZom, slot);
         itemList[refZomID].RemainCount--;
 
         RefreshExpectGold();
@@ -441,20 +429,22 @@ public class UIDispatch : MonoBehaviour {
     }
 
     /// <summary>
-    /// Puts an icon copy of a dispatched zombie in slot INDEX.
+    /// Puts an icon copy of the zombie in the slot.
     /// </summary>
-    public void SetZombieInfoInDispatchUIIndex(Zombie zombie, int index)
+    public void SetZombieInfoInDispatchUIIndex(Zombie refZom, int slot)
     {
-        var zomObj = Instantiate(App.ZomElements.GetPrefab(zombie.ZombieID).gameObject);
+        var prefabZom = App.ZomElements.GetPrefab(refZom.ZombieID).gameObject;
+        var zomObj = Instantiate(prefabZom);
 
-        Zombie copy = zomObj.GetComponent<Zombie>();
-        copy.ZombieID = zombie.ZombieID;
-        copy.LobbyData = zombie.LobbyData;
-        copy.GetComponent<SortingGroup>().sortingOrder += 10;
-        copy.SetIconMode(true);
+        Zombie zombie = zomObj.GetComponent<Zombie>();
+        zombie.ZombieID = refZom.ZombieID;
+        zombie.LobbyData = refZom.LobbyData;
+        // Raised sorting order draws the slot copy above the list item.
+        zombie.GetComponent<SortingGroup>().sortingOrder += 10;
+        zombie.SetIconMode(true);
 
-        zomObj.transform.SetParent(Slots[index].ZomInSlotParent);
+        zomObj.transform.SetParent(Slots[slot].ZomInSlotParent);
         zomObj.transform.localPosition = Vector3.zero;
-        Slots[index].ZomInSlot = copy;
+        Slots[slot].ZomInSlot = zombie;
     }
 }

@@ -14,24 +14,12 @@ public class DispatchLibraryTests
     static UserProperty up { get { return App.Instance.UserProperty; } }
     static Scene_Lobby bind { get { return UnityEngine.Object.FindObjectOfType<Scene_Lobby>(); } }
 
-    /// <summary>Runs to the title, sets the user up as a saved game would have it, and opens the lobby.</summary>
-    static void toLobby(Action<UserProperty> setUp = null, string dir = null)
-    {
-        var a = GameRun.ToTitle(dir);
-        if (a.UserProperty.Tutorial < 200)
-            a.UserProperty.Tutorial = 300;
-        setUp?.Invoke(a.UserProperty);
-        a.GameData.RefreshStatusValues();
-        Assert.True(Host.Click("StartButton"));
-        Assert.True(GameRun.RunUntil(() => a.CurrentPage is LobbyPage && a.LoadingCurtain.Process < 1f), "the lobby did not start loading");
-        Assert.True(GameRun.RunUntil(() => a.LoadingCurtain.Process >= 1f && a.RequestWaitBackkey == 0), "the lobby did not load: " + string.Join("\n", Host.Errors));
-    }
 
     /// <summary>Quits (the app saves) and starts again in the same data folder.</summary>
     static void restart(string dir)
     {
         Host.Quit();
-        toLobby(null, dir);
+        GameRun.ToLobby(u => { }, dir);
     }
 
     static void zombies(UserProperty u, params int[] ids)
@@ -67,7 +55,7 @@ public class DispatchLibraryTests
     [Fact]
     public void ADispatchTakesThePickedZombiesAwayAndPaysItsGoldWithTheBonusWhenTheyComeBack()
     {
-        toLobby(u =>
+        GameRun.ToLobby(u =>
         {
             zombies(u, 101, 101, 102, 103);
             u.InventionLevelDic[eInvention.AddDispatchReward] = 1;
@@ -124,7 +112,7 @@ public class DispatchLibraryTests
     public void ADispatchSurvivesARestartAndFinishesByItsSavedTime()
     {
         string dir = GameRun.NewDataDir();
-        toLobby(u => zombies(u, 101, 102), dir);
+        GameRun.ToLobby(u => zombies(u, 101, 102), dir);
         openDispatch();
         click(bind.DispatchUI.AutoPutBttn);
         click(bind.DispatchUI.GoButton);
@@ -153,7 +141,7 @@ public class DispatchLibraryTests
     [Fact]
     public void OpenedAfterTheFinishTimeTheWindowPreparesTheReportWithTheZombiesComingBack()
     {
-        toLobby(u => zombies(u, 101, 102));
+        GameRun.ToLobby(u => zombies(u, 101, 102));
         openDispatch();
         click(bind.DispatchUI.AutoPutBttn);
         click(bind.DispatchUI.GoButton);
@@ -174,7 +162,7 @@ public class DispatchLibraryTests
     [Fact]
     public void GoWithNoZombiePickedAndBattleWithEveryZombieAwayAreRefusedWithTheCodesMessage()
     {
-        toLobby(u => zombies(u, 101, 101));
+        GameRun.ToLobby(u => zombies(u, 101, 101));
         openDispatch();
         click(bind.DispatchUI.GoButton);
         Assert.True(shown("Pick the zombies to send first."));
@@ -192,7 +180,7 @@ public class DispatchLibraryTests
     [Fact]
     public void CancellingADispatchAsksAndYesBringsTheZombiesBackWithoutGold()
     {
-        toLobby(u => zombies(u, 101, 102, 103));
+        GameRun.ToLobby(u => zombies(u, 101, 102, 103));
         openDispatch();
         click(bind.DispatchUI.AutoPutBttn);
         click(bind.DispatchUI.GoButton);
@@ -228,7 +216,7 @@ public class DispatchLibraryTests
     [InlineData(50, 5, 110, 10)]
     public void TheAccountLevelsRowSetsTheHighestZombieTheCountAndTheSliderSteps(int level, int steps, int maxID, int count)
     {
-        toLobby(u =>
+        GameRun.ToLobby(u =>
         {
             u.AccountLevel = level;
             zombies(u, 101, 101, 101, 101, 101, 101, 102, 103, 106, 107, 110);
@@ -277,7 +265,7 @@ public class DispatchLibraryTests
     [Fact]
     public void TheMonsterLibraryShowsKillCountsAndPaysEachKillStepOnce()
     {
-        toLobby(u =>
+        GameRun.ToLobby(u =>
         {
             u.MonsterKillCountDic[1001] = 250;
             u.MonsterKillCountDic[1007] = 40;
@@ -312,7 +300,7 @@ public class DispatchLibraryTests
     [Fact]
     public void TheZombieLibraryPaysEachLevelStepAndTheFullSetOnce()
     {
-        toLobby(u =>
+        GameRun.ToLobby(u =>
         {
             zombies(u, 105);
             u.MaxGradeZombieID = 105;
@@ -350,7 +338,7 @@ public class DispatchLibraryTests
     public void LibraryClaimsAreSavedAndStayClaimedAfterARestart()
     {
         string dir = GameRun.NewDataDir();
-        toLobby(u =>
+        GameRun.ToLobby(u =>
         {
             u.MonsterKillCountDic[1001] = 100;
             u.MonsterKillCountDic[2001] = 10;

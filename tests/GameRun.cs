@@ -50,11 +50,29 @@ public static class GameRun
     /// <summary>Runs through the title's start button to a loaded lobby.</summary>
     public static LobbyPage ToLobby(string dataDir = null)
     {
-        var app = ToTitle(dataDir);
+        return openLobby(ToTitle(dataDir));
+    }
+
+    static LobbyPage openLobby(App app)
+    {
         Assert.True(Host.Click("StartButton"));
         Assert.True(RunUntil(() => app.CurrentPage is LobbyPage && app.LoadingCurtain.Process < 1f), "the lobby did not start loading");
-        Assert.True(RunUntil(() => app.LoadingCurtain.Process >= 1f && app.RequestWaitBackkey == 0), "the lobby did not load");
+        Assert.True(RunUntil(() => app.LoadingCurtain.Process >= 1f && app.RequestWaitBackkey == 0), "the lobby did not load: " + string.Join("\n", Host.Errors));
         return (LobbyPage)app.CurrentPage;
+    }
+
+    /// <summary>
+    /// Runs to the title, sets the loaded user up as a saved game would have it (past the
+    /// tutorial), then opens the lobby.
+    /// </summary>
+    public static LobbyPage ToLobby(Action<UserProperty> setUp, string dataDir = null)
+    {
+        var app = ToTitle(dataDir);
+        if (app.UserProperty.Tutorial < UITutorial.Done)
+            app.UserProperty.Tutorial = UITutorial.Done;
+        setUp(app.UserProperty);
+        app.GameData.RefreshStatusValues();
+        return openLobby(app);
     }
 
     /// <summary>The text of the active Text object NAME.</summary>

@@ -17,17 +17,6 @@ public class LobbyTests
     static UserProperty up { get { return App.Instance.UserProperty; } }
     static Scene_Lobby bind { get { return UnityEngine.Object.FindObjectOfType<Scene_Lobby>(); } }
 
-    /// <summary>Runs to the title, sets the user up as a saved game would have it, and opens the lobby.</summary>
-    static void toLobby(Action<UserProperty> setUp = null, string dir = null)
-    {
-        var a = GameRun.ToTitle(dir);
-        if (a.UserProperty.Tutorial < 200)
-            a.UserProperty.Tutorial = 300;
-        setUp?.Invoke(a.UserProperty);
-        Assert.True(Host.Click("StartButton"));
-        Assert.True(GameRun.RunUntil(() => a.CurrentPage is LobbyPage && a.LoadingCurtain.Process < 1f));
-        Assert.True(GameRun.RunUntil(() => a.LoadingCurtain.Process >= 1f && a.RequestWaitBackkey == 0), "the lobby did not load");
-    }
 
     static void zombies(UserProperty u, params int[] ids)
     {
@@ -92,10 +81,10 @@ public class LobbyTests
     public void TheLobbyShowsTheSavedValuesAndTheZombiesStroll()
     {
         var dir = GameRun.NewDataDir();
-        toLobby(u => { u.Gold.Value = 1234; u.Gem.Value = 56; u.NewbieStackCount = 4; zombies(u, 101, 101, 102); }, dir);
+        GameRun.ToLobby(u => { u.Gold.Value = 1234; u.Gem.Value = 56; u.NewbieStackCount = 4; zombies(u, 101, 101, 102); }, dir);
         Host.Quit();
 
-        toLobby(null, dir);
+        GameRun.ToLobby(u => { }, dir);
 
         Assert.Equal("1,234", GameRun.Text("GoldText"));
         Assert.Equal("56", GameRun.Text("GemText"));
@@ -116,7 +105,7 @@ public class LobbyTests
     public void TheMachineFillsTheStackOverTimeAndForTheTimeAway()
     {
         var dir = GameRun.NewDataDir();
-        toLobby(u =>
+        GameRun.ToLobby(u =>
         {
             u.NewbieStackCount = 4;
             u.ProductLevelDic[eProductFirmType.NewbieReduceProductTime] = 7;
@@ -142,14 +131,14 @@ public class LobbyTests
             { "AutoProductNewbieTimer", 0 }, { "ShowdownClearTime", new Dictionary<string, object>() },
             { "SavedTime", DateTime.UtcNow.AddSeconds(-55).ToString("yyyy-MM-dd HH:mm:ss") },
         }));
-        toLobby(null, dir);
+        GameRun.ToLobby(u => { }, dir);
         Assert.Equal("(4", GameRun.Text("CurrentStackText"));
     }
 
     [Fact]
     public void DraggingAZombieOntoAnotherOfItsKindMergesThemForTheCompositeGold()
     {
-        toLobby(u => { u.Gold.Value = 1000; zombies(u, 101, 101, 101); });
+        GameRun.ToLobby(u => { u.Gold.Value = 1000; zombies(u, 101, 101, 101); });
         var pair = lobbyZombies(101);
 
         dragOnto(pair[0], pair[1]);
@@ -165,7 +154,7 @@ public class LobbyTests
     [Fact]
     public void AMergeNeedsTheGoldAndTwoOfTheSameKind()
     {
-        toLobby(u => { u.Gold.Value = 49; zombies(u, 101, 101, 102); });
+        GameRun.ToLobby(u => { u.Gold.Value = 49; zombies(u, 101, 101, 102); });
         var pair = lobbyZombies(101);
 
         dragOnto(pair[0], pair[1]);
@@ -185,7 +174,7 @@ public class LobbyTests
     [Fact]
     public void TheUpgradeChanceSometimesMakesTheZombieAfterTheNext()
     {
-        toLobby(u => { u.Gold.Value = 1000; u.MaxGradeZombieID = 105; zombies(u, 101, 101); });
+        GameRun.ToLobby(u => { u.Gold.Value = 1000; u.MaxGradeZombieID = 105; zombies(u, 101, 101); });
         app.GameData.UpgradeChance = 1f;
         var pair = lobbyZombies(101);
 
@@ -198,7 +187,7 @@ public class LobbyTests
     [Fact]
     public void HoldingAZombieLocksItAndALockedZombieIsNotMerged()
     {
-        toLobby(u => { u.Gold.Value = 1000; zombies(u, 101, 101); });
+        GameRun.ToLobby(u => { u.Gold.Value = 1000; zombies(u, 101, 101); });
         var pair = lobbyZombies(101);
 
         hold(pair[0]);
@@ -227,7 +216,7 @@ public class LobbyTests
     [Fact]
     public void AutoProductAndAutoCompositeRunOnTheirTimersOnceBought()
     {
-        toLobby(u => { u.Gold.Value = 1000; u.Gem.Value = 100; u.NewbieStackCount = 5; zombies(u, 101, 101); });
+        GameRun.ToLobby(u => { u.Gold.Value = 1000; u.Gem.Value = 100; u.NewbieStackCount = 5; zombies(u, 101, 101); });
         Assert.False(bind.AutoProductObj.activeSelf);
         openResearch();
 
@@ -258,7 +247,7 @@ public class LobbyTests
     [Fact]
     public void OverloadOpensAtLevel35AndMergesUntilItEnds()
     {
-        toLobby(u =>
+        GameRun.ToLobby(u =>
         {
             u.Gold.Value = 1000; u.Gem.Value = 100; u.MaxGradeZombieID = 110;
             u.AccountLevel = 34; u.EXP = app.GameData.AccountDic[34].EXP - 50;
@@ -299,7 +288,7 @@ public class LobbyTests
     [Fact]
     public void MergesAndTheMachineGiveAccountExp()
     {
-        toLobby(u =>
+        GameRun.ToLobby(u =>
         {
             u.Gold.Value = 1000; u.NewbieStackCount = 0; u.EXP = 60; zombies(u, 101, 101);
             u.ProductLevelDic[eProductFirmType.NewbieReduceProductTime] = 7;
@@ -323,7 +312,7 @@ public class LobbyTests
     [Fact]
     public void OneLargeGainRaisesSeveralLevels()
     {
-        toLobby(u => { u.Gold.Value = 10000; u.MaxGradeZombieID = 110; zombies(u, 108, 108); });
+        GameRun.ToLobby(u => { u.Gold.Value = 10000; u.MaxGradeZombieID = 110; zombies(u, 108, 108); });
         var heard = new List<int>();
         app.OnUserLevelUp.Subscribe(heard.Add);
         var pair = lobbyZombies(108);
@@ -340,7 +329,7 @@ public class LobbyTests
     [Fact]
     public void TheBattleButtonOpensStageSelectWithTheClearedStagesOpen()
     {
-        toLobby(u => { u.MaxClearedStage = 3; zombies(u, 101); });
+        GameRun.ToLobby(u => { u.MaxClearedStage = 3; zombies(u, 101); });
 
         Assert.True(Host.Click("ToBattleButton"));
         Assert.True(GameRun.RunUntil(() => bind.StageSelectUI.activeSelf && app.RequestWaitBackkey == 0));
@@ -366,7 +355,7 @@ public class LobbyTests
     [Fact]
     public void TheBackKeyInTheLobbyOpensTheExitWindow()
     {
-        toLobby();
+        GameRun.ToLobby(u => { });
 
         Host.Key(KeyCode.Escape);
         Assert.True(app.UIPopupWindow.gameObject.activeSelf);
@@ -380,7 +369,7 @@ public class LobbyTests
     [Fact]
     public void AfterAPauseTheStackHasTheNewbiesMadeWhileAway()
     {
-        toLobby(u => u.NewbieStackCount = 1);
+        GameRun.ToLobby(u => u.NewbieStackCount = 1);
 
         Host.SendToAll("OnApplicationPause", true);
         up.LastSavedTime = up.LastSavedTime.AddMinutes(-2.1);

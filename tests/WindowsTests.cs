@@ -17,12 +17,7 @@ public class WindowsTests : IDisposable
     /// <summary>Runs to the title, lets the test set the loaded user up, then opens the lobby.</summary>
     static Scene_Lobby lobbyWith(Action<UserProperty> setUp, string dir = null)
     {
-        var app = GameRun.ToTitle(dir);
-        app.UserProperty.Tutorial = 300;
-        setUp(app.UserProperty);
-        Assert.True(Host.Click("StartButton"));
-        Assert.True(GameRun.RunUntil(() => app.CurrentPage is LobbyPage && app.LoadingCurtain.Process < 1f));
-        Assert.True(GameRun.RunUntil(() => app.LoadingCurtain.Process >= 1f && app.RequestWaitBackkey == 0));
+        GameRun.ToLobby(setUp, dir);
         return UnityEngine.Object.FindObjectOfType<Scene_Lobby>();
     }
 
