@@ -72,7 +72,7 @@ public class DispatchLibraryTests
         Assert.Equal(2, bind.DispatchUI.CandidZombie.Count);
         Assert.Equal("x 1", items[101].RemainText.text);
 
-        Host.Frame(() => bind.DispatchUI.TimeSlider.value = 2);
+        Assert.True(Host.Drag("TimeSlider", -1f / 3, 0));
         Assert.Equal(app.Lang.TimeMinToHHMM(20), bind.DispatchUI.TimeText.text);
         // (4 + 2) gold a minute for 20 minutes.
         Assert.Equal(app.Lang.Gold(120), bind.DispatchUI.ExpectGoldText.text);

@@ -347,7 +347,15 @@ namespace UnityEngine
         /// <summary>The active Button whose GameObject is NAME (or ends with the path NAME, as "Item1/BuyButton").</summary>
         public static UI.Button FindButton(string path)
         {
-            return Components<UI.Button>(true).FirstOrDefault(b => PathEndsWith(b.transform, path));
+            return Find(Components<UI.Button>(true), path);
+        }
+
+        /// <summary>The first of the items that NAME names; NAME#N names the N-th of them (from 1, in the order they were made).</summary>
+        static T Find<T>(IEnumerable<T> items, string path) where T : Component
+        {
+            int n, hash = path.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash); else n = 1;
+            return items.Where(c => PathEndsWith(c.transform, path)).ElementAtOrDefault(n - 1);
         }
 
         static bool PathEndsWith(Transform t, string path)
@@ -362,7 +370,7 @@ namespace UnityEngine
         public static bool Click(string name)
         {
             UI.Selectable button = FindButton(name);
-            var toggle = button == null ? Components<UI.Toggle>(true).FirstOrDefault(b => PathEndsWith(b.transform, name)) : null;
+            var toggle = button == null ? Find(Components<UI.Toggle>(true), name) : null;
             if (toggle != null) button = toggle;
             if (button == null || !button.interactable) return false;
             for (var t = button.transform; t != null; t = t.parent)
@@ -374,11 +382,17 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Touches the object NAME, drags it by (dx, dy) world units and releases it, over 1.25 s.</summary>
+        /// <summary>
+        /// Touches the object NAME, drags it by (dx, dy) world units and releases it, over 1.25 s. A slider is one
+        /// world unit long, left to right: the drag moves its value by dx times (maxValue - minValue).
+        /// </summary>
         public static bool Drag(string name, float dx, float dy)
         {
-            var go = objects.FirstOrDefault(o => !o.destroyed && o.activeInHierarchy && PathEndsWith(o.transform, name));
-            if (go == null) return false;
+            var found = Find(objects.Where(o => !o.destroyed && o.activeInHierarchy).Select(o => o.transform), name);
+            if (found == null) return false;
+            var go = found.gameObject;
+            var slider = go.GetComponents<UI.Slider>().FirstOrDefault();
+            float from = slider != null ? slider.value : 0f;
             var cam = Camera.main;
             Vector3 start = cam != null ? cam.WorldToScreenPoint(go.transform.position) : go.transform.position;
             Vector3 end = cam != null ? cam.WorldToScreenPoint(go.transform.position + new Vector3(dx, dy, 0)) : start;
@@ -389,7 +403,11 @@ namespace UnityEngine
             {
                 var p = Vector3.Lerp(start, end, Mathf.Min(1f, i / (float)moveFrames));
                 Input.Touch(p, i <= moveFrames ? TouchPhase.Moved : TouchPhase.Stationary);
-                Frame(() => { if (go) Send(go, "OnMouseDrag", null); });
+                Frame(() =>
+                {
+                    if (go) Send(go, "OnMouseDrag", null);
+                    if (slider != null && slider.isActiveAndEnabled && slider.interactable) slider.value = from + dx * Mathf.Min(1f, i / (float)moveFrames) * (slider.maxValue - slider.minValue);
+                });
             }
             Input.Touch(end, TouchPhase.Ended);
             Frame(() => { if (go) { Send(go, "OnMouseUp", null); Send(go, "OnMouseUpAsButton", null); } });
