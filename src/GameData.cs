@@ -63,6 +63,14 @@ public class GameData
     {
         try
         {
+            // The words come first, so that the check-data popup's exit window has them when another table fails.
+            foreach (var r in read(eTable.Localize))
+            {
+                var word = new LocalizeDB();
+                foreach (eLang lang in Enum.GetValues(typeof(eLang)))
+                    word.Word[lang] = r[lang.ToString()].Replace("\\n", "\n");
+                LocalizeDic[r.Int("ID")] = word;
+            }
             parseIndex(read(eTable.Index));
             StageDic = parseStages(read(eTable.Stage));
             ShowdownDic = parseStages(read(eTable.Showdown));
@@ -141,13 +149,6 @@ public class GameData
                     invention.Value[lv] = new InventionLvDB { Factor = float.Parse(factors[lv - 1], CultureInfo.InvariantCulture) };
                 InventionDic[r.Enum<eInvention>("Type")] = invention;
                 InventionPickBasePercentDic[r.Enum<eInvention>("Type")] = r.Int("PickPercent");
-            }
-            foreach (var r in read(eTable.Localize))
-            {
-                var word = new LocalizeDB();
-                foreach (eLang lang in Enum.GetValues(typeof(eLang)))
-                    word.Word[lang] = r[lang.ToString()].Replace("\\n", "\n");
-                LocalizeDic[r.Int("ID")] = word;
             }
 
             MaxZombieID = ZombieDic.Keys.Max();

@@ -4,7 +4,8 @@ using UniRx;
 
 /// <summary>
 /// The settings window that the config button opens: music, sound effects, energy save, sleep
-/// prevention and push notices, each kept in UserProperty's options and saved when changed.
+/// prevention and push notices, each kept in UserProperty's options and saved when changed, and the
+/// language, kept in PhoneInfo.
 /// </summary>
 public class UIConfig : MonoBehaviour
 {
@@ -18,6 +19,8 @@ public class UIConfig : MonoBehaviour
     public Text SleepText;
     public Button PushNoticeButton;
     public Text PushNoticeText;
+    public Button LanguageButton;
+    public Text LanguageText;
     public Button CloseButton;
 
     void Awake()
@@ -31,6 +34,12 @@ public class UIConfig : MonoBehaviour
         {
             up.PushNotice = !up.PushNotice;
             App.Instance.ShowPushConsentResult();
+        }));
+        // The language steps through App.LanguageWord in its order.
+        LanguageButton.onClick.AddListener(() => change(up =>
+        {
+            var langs = new System.Collections.Generic.List<eLang>(App.Instance.LanguageWord.Keys);
+            App.Instance.ChangeLanguage(langs[(langs.IndexOf(App.Instance.Lang.Current) + 1) % langs.Count]);
         }));
         CloseButton.onClick.AddListener(() => App.Instance.FadeOutWindow(gameObject).Subscribe());
     }
@@ -61,5 +70,6 @@ public class UIConfig : MonoBehaviour
         EnergySaveText.text = string.Format(lang.Word(5400003), Application.targetFrameRate);
         SleepText.text = lang.Word(up.PreventSleep ? 5400001 : 5400002);
         PushNoticeText.text = lang.Word(up.PushNotice ? 5400001 : 5400002);
+        LanguageText.text = App.Instance.LanguageWord[lang.Current];
     }
 }

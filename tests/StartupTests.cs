@@ -42,6 +42,11 @@ public class StartupTests
             Assert.True(GameRun.RunUntil(() => app.Blocker.activeSelf && !app.UIPopupWindow.gameObject.activeSelf));
             Assert.True(GameRun.RunUntil(() => popupShown("Invalid Game Data")), "the retry did not read the tables again");
 
+            Assert.True(Host.Click("LButton"));
+            Assert.True(popupShown("Quit"));
+            Assert.True(Host.Click("RButton"));
+            Assert.True(GameRun.RunUntil(() => popupShown("Invalid Game Data")));
+
             File.WriteAllText(path, shipped);
             Assert.True(Host.Click("MButton"));
             Assert.True(GameRun.RunUntil(() => app.CurrentScene == eScene.Title));

@@ -241,6 +241,26 @@ public class WindowsTests : IDisposable
     }
 
     [Fact]
+    public void TheOptionsLanguageTurnsTheLobbyKoreanAndStays()
+    {
+        var dir = GameRun.NewDataDir();
+        lobbyWith(u => { }, dir);
+        click("CandyShopButton");
+        click("ConfigButton");
+        Assert.Equal("English", GameRun.Text("LanguageText"));
+
+        click("LanguageButton");
+        click("LanguageButton");
+        click("LanguageButton");
+
+        Assert.Equal("한국어", GameRun.Text("LanguageText"));
+        Assert.Equal("켜짐", GameRun.Text("BGMText"));
+        Assert.StartsWith("팁:", GameRun.Text("HelpMessage"));
+        Assert.Equal("캔디 100개", GameObject.Find("Goods Item 0").GetComponent<UICandyShopItem>().GoodsName.text);
+        Assert.Equal(eLang.KR, GameRun.ToTitle(dir).Lang.Current);
+    }
+
+    [Fact]
     public void HelpMessagesTurnEverySevenSeconds()
     {
         lobbyWith(u => { });
