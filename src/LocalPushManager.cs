@@ -70,7 +70,7 @@ public class LocalPushManager : MonoBehaviour {
 			
 			var curIndexPushTime = pushDictionary[pushIndex];
 
-			if (TimeSpan.Zero < _pd.Value && (!haveNextPush || _pd.Value <= curIndexPushTime))
+			if (TimeSpan.Zero < _pd.Value && curIndexPushTime <= _pd.Value)
 			{
 				// 카오스메이커가 0일때는 무시하는 부분
 				if (_pd.Key == PushType.Showdown && userProperty.MonsterKillCountDic[2001] == 0)

@@ -123,11 +123,11 @@ public class TitlePage : App.Page
                     var introAnimation = Observable.FromCoroutine(StartIntroAnimation).Subscribe();
                     OnDisposed.SubscribeOnce(introAnimation.Dispose);
 
-                    // A cloud copy other than this phone's last save is offered against the local
-                    // data.
+                    // To a signed-in player, a cloud copy other than this phone's last save is
+                    // offered against the local data.
                     var cloud = this.App.CloudSaveMgr;
                     cloud.SynchroniseManually();
-                    if (!string.IsNullOrEmpty(cloud.CloudString) && cloud.CloudString != "Empty"
+                    if (this.App.GameServiceMgr.IsConnected && !string.IsNullOrEmpty(cloud.CloudString) && cloud.CloudString != "Empty"
                         && cloud.CloudString != this.App.UserProperty.GetSaveDataForCloud())
                         this.App.UserProperty.LoadUserPropertyFromCloud(cloud.CloudString);
 

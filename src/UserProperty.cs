@@ -860,6 +860,9 @@ public class UserProperty
         // refreshed for each of the other files.
         SaveVersion();
 
+        // Only a signed-in player's save goes to the cloud; a guest could never take it back.
+        if (!app.GameServiceMgr.IsConnected)
+            return;
         app.CloudSaveMgr.SetString(GetSaveDataForCloud());
         app.CloudSaveMgr.SynchroniseManually();
     }
@@ -1385,8 +1388,8 @@ public class UserProperty
 
             // DateTime.Parse can throw here if the cloud DateTime field is empty or not a date.
             window.ServerInfo.text = string.Format(app.Lang.Word(90091041), dataForCloudDic["Device"], DateTime.Parse(dataForCloudDic["DateTime"]), dataForCloudDic["Level"]);
-            window.ServerGold.text = string.Format("{0:#,##0}", dataForCloudDic["Gold"]);
-            window.ServerCandy.text = string.Format("{0:#,##0}", dataForCloudDic["Candy"]);
+            window.ServerGold.text = string.Format("{0:#,##0}", Int64.Parse(dataForCloudDic["Gold"]));
+            window.ServerCandy.text = string.Format("{0:#,##0}", Int64.Parse(dataForCloudDic["Candy"]));
             window.LocalInfo.text = string.Format(app.Lang.Word(90091041), PhoneInfo.Model, LastSavedTime, AccountLevel);
             window.LocalGold.text = string.Format("{0:#,##0}", Gold.Value);
             window.LocalCandy.text = string.Format("{0:#,##0}", Gem.Value);

@@ -280,7 +280,7 @@ public class ServicesTests
     }
 
     [Fact]
-    public void TheNearestPushIsChosenOutsideTheQuietHoursWhilePushNoticeIsOn()
+    public void TheLatestPushIsChosenOutsideTheQuietHoursWhilePushNoticeIsOn()
     {
         GameRun.ToLobby();
         var app = App.Instance;
@@ -288,18 +288,19 @@ public class ServicesTests
         var pushes = NPBinding.NotificationService.Scheduled;
         var daytime = untilDaytime();
 
-        // The nearest of the dispatch and the overload, with or without a dispatch.
-        up.CoolTimeDic[eCoolTime.Overload] = app.CurrentTime + daytime;
+        // The overload alone; then the latest of the dispatch, the showdown's opening (boss 2001
+        // beaten) and the overload.
+        up.CoolTimeDic[eCoolTime.Overload] = app.CurrentTime + daytime + TimeSpan.FromHours(1);
         app.LocalPushMgr.RegisterNotification();
         Assert.Equal(app.Lang.Word(81000021), pushes.Single().AndroidProperties.ContentTitle);
 
-        dispatchEndsIn(app, daytime + TimeSpan.FromHours(1));
+        dispatchEndsIn(app, daytime);
+        up.MonsterKillCountDic[2001] = 1;
+        up.CoolTimeDic[eCoolTime.ShowdownClose] = app.CurrentTime + daytime + TimeSpan.FromHours(2) + app.GameData.ShowdownOpenDuration;
         app.LocalPushMgr.RegisterNotification();
-        Assert.Equal(app.Lang.Word(81000021), pushes.Single().AndroidProperties.ContentTitle);
-
-        dispatchEndsIn(app, daytime - TimeSpan.FromMinutes(1));
-        app.LocalPushMgr.RegisterNotification();
-        Assert.Equal(app.Lang.Word(81000001), pushes.Single().AndroidProperties.ContentTitle);
+        Assert.Equal(app.Lang.Word(81000011), pushes.Single().AndroidProperties.ContentTitle);
+        Assert.True((pushes[0].FireDate - (DateTime.Now + daytime + TimeSpan.FromHours(2))).Duration() < TimeSpan.FromMinutes(1));
+        up.MonsterKillCountDic[2001] = 0;
 
         // None that would come between 21:00 and 08:00.
         up.CoolTimeDic[eCoolTime.Overload] = app.CurrentTime - TimeSpan.FromMinutes(1);
@@ -324,53 +325,57 @@ public class ServicesTests
     [Fact]
     public void ASaveGoesToTheCloudAndADifferentCloudCopyIsOfferedAtStart()
     {
-        var phone = GameRun.NewDataDir();
-        GameRun.ToLobby(phone);
-        var app = App.Instance;
-        app.ChangeGold(500, false, false);
-        Host.Quit();
-        Assert.Contains("\"Gold\":\"600\"", File.ReadAllText(cloudFile(phone)));
+        try
+        {
+            Social.SignedInUserForTests = "player-1";
+            var phone = GameRun.NewDataDir();
+            GameRun.ToLobby(phone);
+            var app = App.Instance;
+            app.ChangeGold(99900, false, false);
+            Host.Quit();
+            Assert.Contains("\"Gold\":\"100000\"", File.ReadAllText(cloudFile(phone)));
 
-        // A new phone with that cloud copy: the player keeps the local data.
-        var other = GameRun.NewDataDir();
-        File.Copy(cloudFile(phone), cloudFile(other));
-        app = GameRun.ToTitle(other);
-        Assert.True(GameRun.RunUntil(() => app.SelectDataWindow.gameObject.activeSelf, 2f));
-        Host.Run(1f);
-        Assert.Equal("600", GameRun.Text("ServerGold"));
-        Assert.Equal("100", GameRun.Text("LocalGold"));
+            // A new phone with that cloud copy: the player keeps the local data.
+            var other = GameRun.NewDataDir();
+            File.Copy(cloudFile(phone), cloudFile(other));
+            app = GameRun.ToTitle(other);
+            Assert.True(GameRun.RunUntil(() => app.SelectDataWindow.gameObject.activeSelf, 2f));
+            Host.Run(1f);
+            Assert.Equal("100,000", GameRun.Text("ServerGold"));
+            Assert.Equal("100", GameRun.Text("LocalGold"));
 
-        Assert.True(Host.Click("SelectLocal"));
-        Assert.False(app.SelectDataWindow.gameObject.activeSelf);
-        Assert.False(app.Blocker.activeSelf);
-        Assert.Equal(100, app.UserProperty.Gold.Value);
-        Host.Quit();
+            Assert.True(Host.Click("SelectLocal"));
+            Assert.False(app.SelectDataWindow.gameObject.activeSelf);
+            Assert.False(app.Blocker.activeSelf);
+            Assert.Equal(100, app.UserProperty.Gold.Value);
+            Host.Quit();
 
-        // The first phone again: its cloud copy is its own save.
-        app = GameRun.ToTitle(phone);
-        Host.Run(1f);
-        Assert.False(app.SelectDataWindow.gameObject.activeSelf);
+            // The first phone again: its cloud copy is its own save.
+            app = GameRun.ToTitle(phone);
+            Host.Run(1f);
+            Assert.False(app.SelectDataWindow.gameObject.activeSelf);
+        }
+        finally
+        {
+            Social.SignedInUserForTests = null;
+        }
     }
 
     [Fact]
-    public void AGuestCannotTakeTheCloudCopy()
+    public void AGuestSendsNothingToTheCloudAndIsOfferedNothing()
     {
         var phone = GameRun.NewDataDir();
         GameRun.ToLobby(phone);
         var app = App.Instance;
+        var cloudCopy = app.UserProperty.GetSaveDataForCloud();
+        File.WriteAllText(cloudFile(phone), cloudCopy);
         app.ChangeGold(500, false, false);
         Host.Quit();
-        var other = GameRun.NewDataDir();
-        File.Copy(cloudFile(phone), cloudFile(other));
+        Assert.Equal(cloudCopy, File.ReadAllText(cloudFile(phone)));
 
-        // Only a signed-in player's cloud save is taken; the sign-in here is a guest's.
-        app = GameRun.ToTitle(other);
-        Assert.True(GameRun.RunUntil(() => app.SelectDataWindow.gameObject.activeSelf, 2f));
+        app = GameRun.ToTitle(phone);
         Host.Run(1f);
-        Assert.True(Host.Click("SelectServer"));
-        Assert.True(GameRun.RunUntil(() => GameRun.Text("Content") == app.Lang.Word(90091031), 2f));
         Assert.False(app.SelectDataWindow.gameObject.activeSelf);
-        Assert.Equal(100, app.UserProperty.Gold.Value);
     }
 
     [Fact]

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Social API (the phone's game service). Sign-in answers as a guest (no
-// account is signed in) unless a test names the account.
+// account is signed in) unless the setting GAME_ACCOUNT or a test names the account.
 using System;
 
 namespace UnityEngine.SocialPlatforms
@@ -24,13 +24,16 @@ namespace UnityEngine
 
     public static class Social
     {
-        /// <summary>Tests only: the account that signs in; while null, sign-in answers as a guest.</summary>
+        /// <summary>Tests only: the account that signs in; while null, GAME_ACCOUNT says.</summary>
         public static string SignedInUserForTests;
+
+        /// <summary>The account that signs in: a test's, else the one that GAME_ACCOUNT names.</summary>
+        static string account { get { return SignedInUserForTests ?? Environment.GetEnvironmentVariable("GAME_ACCOUNT"); } }
 
         class LocalUser : ILocalUser
         {
-            public bool authenticated { get { return SignedInUserForTests != null; } }
-            public string id { get { return SignedInUserForTests ?? string.Empty; } }
+            public bool authenticated { get { return !string.IsNullOrEmpty(account); } }
+            public string id { get { return account ?? string.Empty; } }
             public void Authenticate(Action<bool> callback)
             {
                 Debug.Log("[social] sign-in: " + (authenticated ? id : "guest"));
