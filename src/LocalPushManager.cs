@@ -44,12 +44,12 @@ public class LocalPushManager : MonoBehaviour {
 			return;
 		}
 
-		CancelAllNotification();
-
 		if (userProperty != null && !userProperty.PushNotice)
 		{
 			return;
 		}
+
+		CancelAllNotification();
 
 		// 컨텐츠별 등록알림을 위해 시간 구하기
 		var dispatchNotIgniteCoolTime = userProperty.Dispatch.ScheduledFinishTime - app.CurrentTime;
@@ -89,7 +89,7 @@ public class LocalPushManager : MonoBehaviour {
 		}
 
 		// 카오스메이커가 30분 전인 경우라면, 카오스메이커가 나타날 시간에 알림이 온다.
-		if (pushIndex == PushType.Showdown && pushDictionary[pushIndex].TotalMinutes < 30f && userProperty.MonsterKillCountDic[2001] > 0)
+		if (pushIndex != PushType.Dispatch && pushDictionary[pushIndex].TotalMinutes < 30f && userProperty.MonsterKillCountDic[2001] > 0)
 		{
 			pushIndex = PushType.ShowDownOpened;
 		}
@@ -155,6 +155,11 @@ public class LocalPushManager : MonoBehaviour {
 	}
 	public void CancelAllNotification()
 	{
+		// At the title the user's data is not loaded yet, and what the last session scheduled is taken back.
+		if (userProperty != null && !userProperty.PushNotice)
+		{
+			return;
+		}
 		NPBinding.NotificationService.CancelAllLocalNotification();
 	}
 	

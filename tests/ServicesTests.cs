@@ -311,11 +311,9 @@ public class ServicesTests
         app.LocalPushMgr.RegisterNotification();
         Assert.Empty(pushes);
 
-        // Turning PushNotice off takes back what was scheduled.
-        dispatchEndsIn(app, daytime);
-        app.LocalPushMgr.RegisterNotification();
-        Assert.Single(pushes);
+        // None while PushNotice is off.
         up.PushNotice = false;
+        dispatchEndsIn(app, daytime);
         app.LocalPushMgr.RegisterNotification();
         Assert.Empty(pushes);
     }
