@@ -263,14 +263,15 @@ public class BattlePage : App.Page
     }
 
     /// <summary>
-    /// The bonus character walks in from the right near the top; its taps pay by the stage number.
+    /// The bonus character walks in from the right near the top; its taps pay by the stage number
+    /// (in a showdown, whose table keys are no stage numbers, at its own rate).
     /// </summary>
     private void createJosajang()
     {
         Vector4 fence = CommonResources.PlayFence;
 
         josajang = BossJosajang.Spawn(new Vector2(fence.y + 1f, fence.w - 1f), bind.transform);
-        josajang.Init(stage);
+        josajang.Init(isShowdown ? 1 : stage);
         josajang.StageMoveSpeed = CommonResources.StageSpeed;
         josajang.WannaGo = new Vector2(fence.y - 1f, fence.w - 1f);
         josajang.IsWalk = true;

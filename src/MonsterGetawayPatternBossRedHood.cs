@@ -24,7 +24,7 @@ public class MonsterGetawayPatternBossRedHood : MonsterGetawayPattern
         {
             var zombies = CommonResources.GetZombieOnBattleField();
 
-            // With no zombies on the field nothing happens, and the phase stays unused.
+            // With no zombies on the field nothing happens, and the phase is given back unused.
             if (zombies.Count >= 1)
             {
                 // Get Instant Zombies
@@ -103,6 +103,10 @@ public class MonsterGetawayPatternBossRedHood : MonsterGetawayPattern
                                 phaseMgr.UpdateUsedPhase();
                             }
                         });
+            }
+            else
+            {
+                phaseMgr.ActivatePhase = null;
             }
         }
 

@@ -172,9 +172,14 @@ public class BossTests
     public void RedHoodThrowsTheZombiesAtItsPhaseAndKillsTheMarkedOnesWhenTheyStop()
     {
         var boss = enterBoss<BossRedHood>(8);
-        var zombie = zombieOnField();
         breakShield(boss);
         hitTo(boss, 0.45f);
+
+        // With no zombie standing, a getaway at its phase gives the phase back for a later one.
+        for (int i = 0; i < 100; i++)
+            boss.SetDamage(1f, false, boss.transform.position);
+        Assert.Null(boss.PhaseManager.ActivatePhase);
+        var zombie = zombieOnField();
 
         // A hit sends it away one time in seven or so; while its magic plays it only flinches.
         for (int i = 0; i < 300 && !boss.IsActiveMagic; i++)
@@ -227,17 +232,16 @@ public class BossTests
         var burnOut = monsters<BossNightmareBurnOut>().Single();
         Assert.False(burnOut.gameObject.activeSelf);
 
-        // Each form's HP stops at its next phase, where it turns into the other with that HP.
-        kill(burn);
-        Assert.False(burn.gameObject.activeSelf);
-        Assert.True(burnOut.gameObject.activeSelf);
-        Assert.Equal(burn.MaxHP * 0.9f, burnOut.CurrentHP);
-        kill(burnOut);
-        Assert.True(burn.gameObject.activeSelf);
-        Assert.Equal(burnOut.MaxHP * 0.75f, burn.CurrentHP);
-
+        // Each form's HP stops at its next phase, where it turns into the other with that HP: it
+        // only falls, the two forms sharing one MaxHP.
+        var hps = new System.Collections.Generic.List<float>();
         for (int i = 0; i < 10 && burn.CurrentState != ePawnState.Death; i++)
-            kill(burn.gameObject.activeSelf ? (Monster)burn : burnOut);
+        {
+            var form = burn.gameObject.activeSelf ? (Monster)burn : burnOut;
+            kill(form);
+            hps.Add(Mathf.Round((form == burn ? (Monster)burnOut : burn).CurrentHP));
+        }
+        Assert.Equal(new[] { 18900f, 15750f, 11550f, 7350f, 3150f }, hps);
         Assert.Equal(ePawnState.Death, burn.CurrentState);
         Assert.True(burnOut.gameObject.activeSelf);
 
