@@ -945,6 +945,7 @@ public partial class App : MonoBehaviour
             autoZom1 = currentZombies[i];
             if (autoZom1.LobbyData.IsLock) continue;
             if (autoZom1.LobbyData.IsDispatched) continue;
+            if (!GameData.ZombieDic.ContainsKey(autoZom1.ZombieID + 1)) continue;
             for (int j = i + 1; j < currentZombies.Count; j++)
             {
                 autoZom2 = currentZombies[j];
@@ -982,6 +983,13 @@ public partial class App : MonoBehaviour
         int secondID = zoms[1].ZombieID;
 
         if (firstID != secondID) return;
+
+        // The table's last zombie has no next one: the pair is not merged.
+        if (!GameData.ZombieDic.ContainsKey(firstID + 1))
+        {
+            zoms[0].SetCurrentState(ePawnState.Lobby_Stroll);
+            return;
+        }
 
         // 서브 좀비의 금화
         var cost = GameData.ZombieDic[firstID].CompositeCost;

@@ -522,6 +522,8 @@ public partial class LobbyPage : App.Page
         // 새로운 좀비 대기열 연결
         App.NewbieStartTransform = bind.NewbieStartDummy;
         App.NewbieBlockTransform = bind.NewbieBoundDummy;
+        // A touch on the machine takes one newbie out of the stack.
+        Observable.Repeat(Observable.First(bind.NewbieMachine.OnClickAsObservable())).Subscribe((_) => releaseNewbie());
 
         #region 우측 사이드 버틀 리스너 연결
         // 도전 미션 팝업 열기
@@ -736,18 +738,24 @@ public partial class LobbyPage : App.Page
         {
             SetZombieDisableTouch();
             App.Sound.Fx.Play(eSFXType.UI, "UI_ListOpen");
+            Social.ShowLeaderboardUI();
+            SetZombieEnableTouch();
         });
         // 업적 팝업           
         Observable.Repeat(Observable.First(bind.AchivementButton.OnClickAsObservable())).Subscribe((_) =>
         {
             SetZombieDisableTouch();
             App.Sound.Fx.Play(eSFXType.UI, "UI_ListOpen");
+            Social.ShowAchievementsUI();
+            SetZombieEnableTouch();
         });
         // 더 많은 게임 팝업
         Observable.Repeat(Observable.First(bind.MoreGames.OnClickAsObservable())).Subscribe((_) =>
         {
             SetZombieDisableTouch();
             App.Sound.Fx.Play(eSFXType.UI, "UI_ListOpen");
+            App.OpenVelrovoMoreGames();
+            SetZombieEnableTouch();
         });
         #endregion
 
@@ -788,11 +796,10 @@ public partial class LobbyPage : App.Page
                 Observable.Repeat(Observable.First(bind.AutoProductMsg.FadeInWindow(24).OnFinishedShowAsObservable())).Subscribe((_) =>
                 {
                     bind.AutoProductMsgText.text = App.Lang.Word(ElanIndex.ADS_ALREADY_COMPLETE);
+                    // OK closes this message, though the no-ad message may have disabled it before.
+                    bind.AutoProductOKBttn.enabled = true;
                     IDisposable cancel = Observable.First(bind.AutoProductOKBttn.OnClickAsObservable()).Subscribe(bind.OnOkClick);
                     IDisposable cancel2 = Observable.Repeat(Observable.First(bind.AutoProductIcon.OnClickAsObservable())).Subscribe(bind.Card.Flip);
-                    // Only the OK handler is tracked, and it is cleared straight away at the end
-                    // of this callback, so the OK click is not kept. The icon flip handler is not
-                    // tracked.
                     popupBttnCancelers.Add(cancel);
                     // 말풍선 연출
                     BalloonOption bo = createBalloonOption(baseIconColor, Color.white,
@@ -804,12 +811,11 @@ public partial class LobbyPage : App.Page
                     bo.BodyBackgroundColor = Color.white;
                     bo.BodyBackgroundOutlineColor = bo.AnchorColor = new Color(1, 174f / 255f, 0);
                     bind.MyBalloon.Play(bind.AutoProductMessageTail, bo);
-
-                    clearPopupBttnCanceler();
                 });
 
                 Observable.First(bind.AutoProductMsg.FadeInWindow(24).OnFinishedHideAsObservable()).Subscribe((_) =>
                 {
+                    clearPopupBttnCanceler();
                 });
             }
             // 광고 시청 가능 한 경우
@@ -826,6 +832,8 @@ public partial class LobbyPage : App.Page
                     });
                     IDisposable cancel2 = Observable.Repeat(Observable.First(bind.AutoProductIcon.OnClickAsObservable())).Subscribe(bind.Card.Flip);
                     popupBttnCancelers.Add(cancel);
+                    // OK is disabled here, so a touch on the background closes the message.
+                    popupBttnCancelers.Add(Observable.First(bind.AutoProductMsg.BackgroundBttn.OnClickAsObservable()).Subscribe(bind.OnOkClick));
                     {
                         bind.AutoProductMsgText.text = App.Lang.Word(ElanIndex.ADS_UNAVAILABLE);
                         bind.AutoProductOKBttn.enabled = false;
@@ -842,12 +850,11 @@ bind.AutoProductOKBttn.enabled ? new Color(1, 174f / 255f, 0) : new Color(0.4f, 
                     bo.BodyBackgroundOutlineColor = bo.AnchorColor =
                         bind.AutoProductOKBttn.enabled ? new Color(1, 174f / 255f, 0) : new Color(0.4f, 0.4f, 0.4f);
                     bind.MyBalloon.Play(bind.AutoProductMessageTail, bo);
-
-                    clearPopupBttnCanceler();
                 });
 
                 Observable.First(bind.AutoProductMsg.FadeInWindow(24).OnFinishedHideAsObservable()).Subscribe((_) =>
                 {
+                    clearPopupBttnCanceler();
                 });
             }
         });
@@ -867,6 +874,8 @@ bind.AutoProductOKBttn.enabled ? new Color(1, 174f / 255f, 0) : new Color(0.4f, 
                 Observable.Repeat(Observable.First(bind.AutoCompositeMsg.FadeInWindow(24).OnFinishedShowAsObservable())).Subscribe((_) =>
                 {
                     bind.AutoCompositeMsgText.text = App.Lang.Word(ElanIndex.ADS_ALREADY_COMPLETE);
+                    // OK closes this message, though the no-ad message may have disabled it before.
+                    bind.AutoCompositeOKBttn.enabled = true;
                     IDisposable cancel = Observable.First(bind.AutoCompositeOKBttn.OnClickAsObservable()).Subscribe(bind.OnOkClick);
                     IDisposable cancel2 = Observable.Repeat(Observable.First(bind.AutoCompositeIcon.OnClickAsObservable())).Subscribe(bind.Card.Flip);
                     popupBttnCancelers.Add(cancel);
@@ -883,12 +892,11 @@ bind.AutoProductOKBttn.enabled ? new Color(1, 174f / 255f, 0) : new Color(0.4f, 
                     bo.BodyBackgroundColor = Color.white;
                     bo.BodyBackgroundOutlineColor = bo.AnchorColor = new Color(1, 174f / 255f, 0);
                     bind.MyBalloon.Play(bind.AutoCompositeMessageTail, bo);
-
-                    clearPopupBttnCanceler();
                 });
 
                 Observable.First(bind.AutoCompositeMsg.FadeInWindow(24).OnFinishedHideAsObservable()).Subscribe((_) =>
                 {
+                    clearPopupBttnCanceler();
                 });
             }
             else
@@ -905,6 +913,8 @@ bind.AutoProductOKBttn.enabled ? new Color(1, 174f / 255f, 0) : new Color(0.4f, 
                     });
                     IDisposable cancel2 = Observable.Repeat(Observable.First(bind.AutoCompositeIcon.OnClickAsObservable())).Subscribe(bind.Card.Flip);
                     popupBttnCancelers.Add(cancel);
+                    // OK is disabled here, so a touch on the background closes the message.
+                    popupBttnCancelers.Add(Observable.First(bind.AutoCompositeMsg.BackgroundBttn.OnClickAsObservable()).Subscribe(bind.OnOkClick));
                     bind.AutoCompositeMsgText.text = App.Lang.Word(ElanIndex.ADS_UNAVAILABLE);
                     bind.AutoCompositeOKBttn.enabled = false;
                     ((Image)bind.AutoCompositeOKBttn.targetGraphic).color = new Color(0.4f, 0.4f, 0.4f);
@@ -921,12 +931,11 @@ bind.AutoProductOKBttn.enabled ? new Color(1, 174f / 255f, 0) : new Color(0.4f, 
                     bo.BodyBackgroundOutlineColor = bo.AnchorColor =
                         bind.AutoCompositeOKBttn.enabled ? new Color(1, 174f / 255f, 0) : new Color(0.4f, 0.4f, 0.4f);
                     bind.MyBalloon.Play(bind.AutoCompositeMessageTail, bo);
-
-                    clearPopupBttnCanceler();
                 });
 
                 Observable.First(bind.AutoCompositeMsg.FadeInWindow(24).OnFinishedHideAsObservable()).Subscribe((_) =>
                 {
+                    clearPopupBttnCanceler();
                 });
             }
         });

@@ -1322,28 +1322,36 @@ public partial class LobbyPage : App.Page
                 if (up.AutoProductNewbieTimer >= productTime)
                 {
                     up.AutoProductNewbieTimer = 0f;
-
-                    if (up.NewbieStackCount > 0 && up.ZombieList.Count < App.GameData.MaxZombieInvenCount)
-                    {
-                        up.NewbieStackCount--;
-                        bind.CurrentStackText.text = string.Format("({0}", up.NewbieStackCount);
-
-                        ZombieStatus status = App.GetNewbie();
-                        GameObject zomGo = Instantiate(status.Prefab);
-                        zomGo.transform.SetParent(App.ZombieParent.transform);
-                        zomGo.transform.position = App.NewbieStartTransform.position;
-
-                        Zombie zom = zomGo.GetComponent<Zombie>();
-                        App.AddUserZombies(zom, status);
-                        zomGo.SetActive(true);
-                        zom.InitializeState(ePawnState.Lobby_Create);
-
-                        bind.CurrentZomCountText.text = up.ZombieList.Count.ToString();
-                    }
+                    releaseNewbie();
                 }
             }
 
             yield return null;
+        }
+    }
+
+    /// <summary>
+    /// Takes one newbie out of the stack into the lobby, where it walks in from the machine, while
+    /// the stack holds one and the lobby has room; the machine's touch and auto product use it.
+    /// </summary>
+    private void releaseNewbie()
+    {
+        if (up.NewbieStackCount > 0 && up.ZombieList.Count < App.GameData.MaxZombieInvenCount)
+        {
+            up.NewbieStackCount--;
+            bind.CurrentStackText.text = string.Format("({0}", up.NewbieStackCount);
+
+            ZombieStatus status = App.GetNewbie();
+            GameObject zomGo = Instantiate(status.Prefab);
+            zomGo.transform.SetParent(App.ZombieParent.transform);
+            zomGo.transform.position = App.NewbieStartTransform.position;
+
+            Zombie zom = zomGo.GetComponent<Zombie>();
+            App.AddUserZombies(zom, status);
+            zomGo.SetActive(true);
+            zom.InitializeState(ePawnState.Lobby_Create);
+
+            bind.CurrentZomCountText.text = up.ZombieList.Count.ToString();
         }
     }
 

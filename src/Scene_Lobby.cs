@@ -13,7 +13,8 @@ public class Scene_Lobby : MonoBehaviour
     [Header("Currency and zombies")]
     public Text GoldText;
     public Text GemText;
-    public Text CandyText;
+    /// <summary>The candy count: in the scene it is the one text that GemText names.</summary>
+    public Text CandyText { get { return GemText; } }
     public Text CurrentZomCountText;
     public Text MaxZombieCountText;
     public Text CurrentStackText;
@@ -32,6 +33,8 @@ public class Scene_Lobby : MonoBehaviour
 
     [Header("Side buttons")]
     public Button NewbieButton;
+    /// <summary>The machine: a touch takes one newbie out of the stack into the lobby.</summary>
+    public Button NewbieMachine;
     public Animator NewbieButtonAni;
     public Transform NewbieStartDummy;
     public Transform NewbieBoundDummy;
@@ -137,10 +140,11 @@ public class Scene_Lobby : MonoBehaviour
     }
 
     /// <summary>
-    /// Closes whichever auto message is open.
+    /// Closes whichever auto message is open, and its balloon.
     /// </summary>
     public void OnOkClick(Unit u)
     {
+        MyBalloon.gameObject.SetActive(false);
         if (AutoProductMsg.gameObject.activeSelf)
             App.Instance.FadeOutWindow(AutoProductMsg.gameObject).Subscribe();
         if (AutoCompositeMsg.gameObject.activeSelf)

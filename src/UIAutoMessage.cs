@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using UniRx;
 
 /// <summary>
@@ -6,6 +7,8 @@ using UniRx;
 /// </summary>
 public class UIAutoMessage : MonoBehaviour
 {
+    public Button BackgroundBttn;
+
     public UniRx.IObservable<Unit> FadeInWindow(int speed)
     {
         return App.Instance.FadeInWindow(gameObject, speed);

@@ -245,6 +245,50 @@ public class LobbyTests
     }
 
     [Fact]
+    public void ATouchOnTheMachineTakesANewbieOutOfTheStack()
+    {
+        GameRun.ToLobby(u => { });
+        Assert.Equal(3, up.NewbieStackCount);
+
+        for (int i = 0; i < 3; i++)
+            Assert.True(Host.Click("NewbieMachine"));
+        Assert.Equal("3", GameRun.Text("CurrentZomCountText"));
+        Assert.Equal("(0", GameRun.Text("CurrentStackText"));
+        var newbies = lobbyZombies(101);
+        Assert.All(newbies, z => Assert.Equal(ePawnState.Lobby_Create, z.CurrentState));
+        Assert.True(GameRun.RunUntil(() => newbies.All(z => z.CurrentState == ePawnState.Lobby_Stroll), 10));
+
+        dragOnto(newbies[0], newbies[1]);
+        Assert.Equal(new[] { 101, 102 }, savedIDs());
+        Assert.Equal(50, up.Gold.Value);
+
+        // An empty stack gives nothing.
+        Assert.True(Host.Click("NewbieMachine"));
+        Assert.Equal(new[] { 101, 102 }, savedIDs());
+    }
+
+    [Fact]
+    public void TheTopZombieIsNotMergedByDragNorByAutoComposite()
+    {
+        GameRun.ToLobby(u =>
+        {
+            u.Gold.Value = 100000; u.MaxGradeZombieID = 110; zombies(u, 110, 110, 101, 101);
+            u.ProductLevelDic[eProductFirmType.AutoCompositeTime] = 1;
+        });
+        var pair = lobbyZombies(110);
+
+        dragOnto(pair[0], pair[1]);
+        Assert.Equal(new[] { 101, 101, 110, 110 }, savedIDs());
+        Assert.Equal(100000, up.Gold.Value);
+        Assert.All(pair, z => Assert.Equal(ePawnState.Lobby_Stroll, z.CurrentState));
+
+        // Auto composite merges the 101 pair and passes over the 110 pair.
+        Host.Run(app.GameData.ProductAutoDic[1].AutoCompositeTime * 2 + 1);
+        Assert.Equal(new[] { 102, 110, 110 }, savedIDs());
+        Assert.DoesNotContain(Host.Errors, e => !e.Contains("WWW"));
+    }
+
+    [Fact]
     public void OverloadOpensAtLevel35AndMergesUntilItEnds()
     {
         GameRun.ToLobby(u =>

@@ -1,5 +1,6 @@
 // Stand-in for Unity's Social API (the phone's game service). Sign-in answers as a guest (no
-// account is signed in) unless the setting GAME_ACCOUNT or a test names the account.
+// account is signed in) unless the setting GAME_ACCOUNT or a test names the account; its
+// leaderboard and achievements screens are printed.
 using System;
 
 namespace UnityEngine.SocialPlatforms
@@ -44,5 +45,9 @@ namespace UnityEngine
         public static ILocalUser localUser { get; } = new LocalUser();
 
         public static void LoadAchievements(Action<IAchievement[]> callback) { callback(new IAchievement[0]); }
+
+        /// <summary>The service's own leaderboard and achievements screens: printed, nothing drawn.</summary>
+        public static void ShowLeaderboardUI() { Debug.Log("[social] leaderboard shown"); }
+        public static void ShowAchievementsUI() { Debug.Log("[social] achievements shown"); }
     }
 }
