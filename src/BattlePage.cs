@@ -7,9 +7,10 @@ using UniRx.Triggers;
 
 /// <summary>
 /// The battle page: binds the battle scene, brings in the stage's monsters and the user's zombies,
-/// launches a zombie at each touch, and when the stage is cleared or no zombie is left pays the
-/// reward and goes back to the lobby. A boss stage opens with the boss's alert and music; a
-/// showdown runs the stages of its series one after another with the showdown reward rule.
+/// launches a zombie at each touch (or straight up by itself when none came in the auto-launch
+/// time), and when the stage is cleared or no zombie is left pays the reward and goes back to the
+/// lobby. A boss stage opens with the boss's alert and music; a showdown runs the stages of its
+/// series one after another with the showdown reward rule.
 /// </summary>
 public class BattlePage : App.Page
 {
@@ -35,6 +36,10 @@ public class BattlePage : App.Page
     private HashSet<object> waitQueue = new HashSet<object>();
     private bool isFinished;
     private float playTime;
+    /// <summary>
+    /// Time since the last launch; at the auto-launch time the waiting zombie goes straight up.
+    /// </summary>
+    private float idleTime;
 
     public BattlePage(App app, int stage, bool isShowdown = false)
         : base(app)
@@ -292,7 +297,8 @@ public class BattlePage : App.Page
 
     /// <summary>
     /// A press on the bonus item picks it, one on the bonus character is its own; otherwise the
-    /// release launches the next zombie toward where it was.
+    /// release launches the next zombie toward where it was. No launch in the auto-launch time
+    /// launches it straight up.
     /// </summary>
     private void readTouch()
     {
@@ -323,6 +329,10 @@ public class BattlePage : App.Page
         {
             launchZombie(touchPos - launchPos);
         }
+
+        idleTime += Time.deltaTime;
+        if (idleTime >= App.GameData.AutoLaunchTime)
+            launchZombie(Vector3.up);
     }
 
     /// <summary>
@@ -337,6 +347,7 @@ public class BattlePage : App.Page
         zombie.transform.position = launchPos;
         zombie.Rb.velocity = launchDir.normalized * launchSpeed;
         zombie.Launch(launchDir);
+        idleTime = 0f;
 
         App.AddAchieveValueLaunchCount();
     }

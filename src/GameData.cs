@@ -53,8 +53,10 @@ public class GameData
     public int MaxZombieStackCount;
     public float NewbieProductTime;
     public float UpgradeChance;
+    public float AutoLaunchTime;
 
     float baseNewbieProductTime;
+    float baseAutoLaunchTime;
 
     /// <summary>
     /// Reads every table; false when one is missing or does not parse.
@@ -177,6 +179,7 @@ public class GameData
         OverloadDuration = TimeSpan.FromMinutes(index["OverloadDuration"].Double("Value"));
         OverloadCompositeTime = index["OverloadCompositeTime"].Float("Value");
         ProductExp = index["ProductExp"].Double("Value");
+        baseAutoLaunchTime = index["AutoLaunchTime"].Float("Value");
         foreach (eCoolTime type in Enum.GetValues(typeof(eCoolTime)))
             CoolTimeADBuff[type] = TimeSpan.FromMinutes(index["CoolTime" + type].Double("Value"));
         var traitCosts = index["TraitGemCost"].List("Value");
@@ -201,6 +204,8 @@ public class GameData
         Func<eProductFirmType, int> product = type => up == null ? 0 : up.ProductLevelDic[type];
         Func<eBattleFirmType, int> battle = type => up == null ? 0 : up.BattleLevelDic[type];
         Func<eInvention, float> invention = type => up == null || up.InventionLevelDic[type] == 0 ? 0f : InventionDic[type].Value[up.InventionLevelDic[type]].Factor;
+        // The invention table holds what the descriptions show: a percent, read here as a fraction.
+        Func<eInvention, float> percent = type => invention(type) / 100f;
 
         MaxZombieInvenCount = ProductDic[product(eProductFirmType.MaxZombieInven)].MaxZombieCount;
         MaxZombieStackCount = ProductDic[product(eProductFirmType.MaxNewbieStack)].MaxStackCount;
@@ -213,14 +218,15 @@ public class GameData
         BattleStatusDic[eBattleStatus.CriChance] = gold[battle(eBattleFirmType.CriticalChanceGold)].CriticalChance + gem[battle(eBattleFirmType.CriticalChanceGem)].CriticalChance;
         BattleStatusDic[eBattleStatus.CriRatio] = gold[battle(eBattleFirmType.CriticalRatioGold)].CriticalRatio + gem[battle(eBattleFirmType.CriticalRatioGem)].CriticalRatio;
         BattleStatusDic[eBattleStatus.GoldReward] = gold[battle(eBattleFirmType.AddGoldGold)].AddMoney + gem[battle(eBattleFirmType.AddGoldGem)].AddMoney;
+        AutoLaunchTime = baseAutoLaunchTime * (1f - AutoAttackTimeDic[battle(eBattleFirmType.ReduceAutoAttackGem)].ReduceRatio);
         BattleStatusDic[eBattleStatus.AtkCount] = invention(eInvention.AddAttCount);
-        BattleStatusDic[eBattleStatus.MoveSpeed] = invention(eInvention.MoveSpeed);
-        BattleStatusDic[eBattleStatus.DeriveChance] = invention(eInvention.DeriveChance);
-        BattleStatusDic[eBattleStatus.DeathCandy] = invention(eInvention.DeathCandy);
+        BattleStatusDic[eBattleStatus.MoveSpeed] = percent(eInvention.MoveSpeed);
+        BattleStatusDic[eBattleStatus.DeriveChance] = percent(eInvention.DeriveChance);
+        BattleStatusDic[eBattleStatus.DeathCandy] = percent(eInvention.DeathCandy);
 
-        LobbyStatusDic[eLobbyStatus.AddAccountLvExp] = invention(eInvention.AddAccountLvExp);
-        LobbyStatusDic[eLobbyStatus.DiscountComposite] = 1f - invention(eInvention.DiscountComposite);
-        LobbyStatusDic[eLobbyStatus.AddDispatchReward] = invention(eInvention.AddDispatchReward);
+        LobbyStatusDic[eLobbyStatus.AddAccountLvExp] = percent(eInvention.AddAccountLvExp);
+        LobbyStatusDic[eLobbyStatus.DiscountComposite] = 1f - percent(eInvention.DiscountComposite);
+        LobbyStatusDic[eLobbyStatus.AddDispatchReward] = percent(eInvention.AddDispatchReward);
     }
 
     /// <summary>

@@ -189,8 +189,8 @@ public partial class LobbyPage : App.Page
 			}
 		}
 
-		// Fallback for float edge cases. If every invention is at max, orderBy is empty and this
-		// index throws.
+		// Fallback for float edge cases. The pick never draws with every invention at max, when
+		// orderBy would be empty.
 		return orderBy[0];
 	}
 	void inventionUIRefresh(UIInventionItem itemInfo)

@@ -997,8 +997,9 @@ public partial class LobbyPage : App.Page
         float currValue = getBattleFactor(b.Itemtype, lv);
         float levelUpValue = isMaxLevel ? 0 : getBattleFactor(b.Itemtype, lv + 1);
 
-        b.ItemValue.text = string.Format("{0} %", currValue);
-        b.LevelUpValue.text = string.Format("+ {0} %", levelUpValue - currValue);
+        // The tables hold fractions; the rows show them as percent with at most one decimal.
+        b.ItemValue.text = string.Format("{0:##0.#} %", currValue * 100f);
+        b.LevelUpValue.text = string.Format("+ {0:##0.#} %", (levelUpValue - currValue) * 100f);
         b.Level.text = isMaxLevel ? "MAX" : lv.ToString();
         b.IsMaxLevel = isMaxLevel;
         b.MaxLevelMask.SetActive(isMaxLevel);
@@ -1142,7 +1143,9 @@ public partial class LobbyPage : App.Page
 
         var pickSub = bind.InventionUI.AddInvention.OnClickAsObservable().Subscribe(_ =>
         {
-            if (!changeGem(-App.GameData.InventionPickGemCost, true, false))
+            // With every invention at max the button stays enabled under its mask: the pick takes
+            // nothing and gives nothing.
+            if (isInventionAllMax || !changeGem(-App.GameData.InventionPickGemCost, true, false))
                 return;
 
             eInvention type = getRandomInvention();

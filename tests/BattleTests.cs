@@ -168,6 +168,31 @@ public class BattleTests
     }
 
     [Fact]
+    public void WithoutATouchInTheAutoLaunchTimeLessItsResearchTheNextZombieLaunchesStraightUp()
+    {
+        var app = lobbyWith(103, 1, eTraitType.NoTrait, 3);
+        int last = app.GameData.AutoAttackTimeDic.Count - 1;
+        app.UserProperty.BattleLevelDic[eBattleFirmType.ReduceAutoAttackGem] = last;
+        app.GameData.RefreshStatusValues();
+        // The Index table's 10 s, less the research's ratio.
+        float interval = 10f * (1f - app.GameData.AutoAttackTimeDic[last].ReduceRatio);
+        enterStage(1);
+        var zombies = CommonResources.CurrentZombie.ToList();
+
+        // A touch launches the first and starts the time again, as each launch by itself does.
+        Host.Run(3f);
+        launchAt(GameObject.Find("TouchPad").transform.position + Vector3.up);
+        for (int i = 1; i < 3; i++)
+        {
+            float start = Time.time;
+            Assert.True(GameRun.RunUntil(() => zombies[i].CurrentState != ePawnState.Spawn, 20f), "no zombie launched by itself");
+            Assert.InRange(Time.time - start, interval - 0.05f, interval + 0.05f);
+            Assert.Equal(0f, zombies[i].Rb.velocity.x);
+            Assert.True(zombies[i].Rb.velocity.y > 0f);
+        }
+    }
+
+    [Fact]
     public void ClearingTheStageUnlocksTheNextPaysAndCountsThenShowsTheInterstitial()
     {
         var app = lobbyWith(103, 100, eTraitType.NoTrait);

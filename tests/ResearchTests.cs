@@ -14,10 +14,13 @@ public class ResearchTests
     static GameData gd { get { return App.Instance.GameData; } }
     static Scene_Lobby bind { get { return UnityEngine.Object.FindObjectOfType<Scene_Lobby>(); } }
 
-    /// <summary>Runs to the lobby, gives it the gold and candy, sets it up and opens research.</summary>
-    static void openResearch(long gold = 0, long gem = 0, Action setUp = null, string dir = null)
+    /// <summary>Runs to the lobby (from a save set up as given), gives it the gold and candy, sets it up and opens research.</summary>
+    static void openResearch(long gold = 0, long gem = 0, Action setUp = null, string dir = null, Action<UserProperty> saved = null)
     {
-        GameRun.ToLobby(dir);
+        if (saved != null)
+            GameRun.ToLobby(saved, dir);
+        else
+            GameRun.ToLobby(dir);
         app.ChangeGold(gold, false, false);
         app.ChangeGem(gem, false, false);
         setUp?.Invoke();
@@ -306,5 +309,23 @@ public class ResearchTests
         up.InventionLevelDic[eInvention.DeathCandy] = gd.InventionDic[eInvention.DeathCandy].Value.Count - 1;
         click("InventionUI/AddInvention");
         Assert.True(bind.InventionUI.InventionMaxLevelMask.activeSelf);
+    }
+
+    [Fact]
+    public void WithEveryInventionAtItsMaxAPickTakesNothingAndGivesNothing()
+    {
+        openResearch(gem: 200, saved: u =>
+        {
+            foreach (eInvention type in Enum.GetValues(typeof(eInvention)))
+                u.InventionLevelDic[type] = gd.InventionDic[type].Value.Count;
+        });
+        Assert.True(bind.InventionUI.InventionMaxLevelMask.activeSelf);
+        var levels = up.InventionLevelDic.ToDictionary(p => p.Key, p => p.Value);
+        int errors = Host.Errors.Count;
+
+        click("InventionUI/AddInvention");
+        Assert.Equal(200, up.Gem.Value);
+        Assert.Equal(levels, up.InventionLevelDic);
+        Assert.Equal(errors, Host.Errors.Count);
     }
 }
