@@ -256,8 +256,10 @@ public class BattleTests
     [Fact]
     public void TheBonusCharacterPaysForEachTapAndRunsAwayWhenItsTapsAreSpent()
     {
-        lobbyWith(101, 1, eTraitType.NoTrait);
+        var app = lobbyWith(101, 1, eTraitType.NoTrait);
         enterStage(1);
+        // No zombie launches by itself while the character is tapped.
+        app.GameData.AutoLaunchTime = float.MaxValue;
 
         long reward = 0;
         while (Host.Drag("BossJo(Clone)", 0f, 0f))
