@@ -209,8 +209,9 @@ public class GameData
 
         MaxZombieInvenCount = ProductDic[product(eProductFirmType.MaxZombieInven)].MaxZombieCount;
         MaxZombieStackCount = ProductDic[product(eProductFirmType.MaxNewbieStack)].MaxStackCount;
-        NewbieProductTime = baseNewbieProductTime - ProductDic[product(eProductFirmType.NewbieReduceProductTime)].ReduceProductTime;
-        UpgradeChance = UpgradeChanceDic[product(eProductFirmType.UpgradeChance)].UpgradeChance;
+        // The production tables hold what the research rows show: percents, read here as fractions.
+        NewbieProductTime = baseNewbieProductTime * (1f - ProductDic[product(eProductFirmType.NewbieReduceProductTime)].ReduceProductTime / 100f);
+        UpgradeChance = UpgradeChanceDic[product(eProductFirmType.UpgradeChance)].UpgradeChance / 100f;
 
         var gold = BattleFactorDic;
         var gem = BattleFactorGemDic;

@@ -730,6 +730,7 @@ public partial class LobbyPage : App.Page
                 else
                 {
                     gpgsBttnOpen = false;
+                    SetZombieEnableTouch();
                 }
             });
         }
@@ -796,11 +797,13 @@ public partial class LobbyPage : App.Page
                 Observable.Repeat(Observable.First(bind.AutoProductMsg.FadeInWindow(24).OnFinishedShowAsObservable())).Subscribe((_) =>
                 {
                     bind.AutoProductMsgText.text = App.Lang.Word(ElanIndex.ADS_ALREADY_COMPLETE);
-                    // OK closes this message, though the no-ad message may have disabled it before.
+                    // OK closes this message, though the no-ad message may have disabled and greyed it before.
                     bind.AutoProductOKBttn.enabled = true;
+                    ((Image)bind.AutoProductOKBttn.targetGraphic).color = Color.white;
                     IDisposable cancel = Observable.First(bind.AutoProductOKBttn.OnClickAsObservable()).Subscribe(bind.OnOkClick);
                     IDisposable cancel2 = Observable.Repeat(Observable.First(bind.AutoProductIcon.OnClickAsObservable())).Subscribe(bind.Card.Flip);
                     popupBttnCancelers.Add(cancel);
+                    popupBttnCancelers.Add(cancel2);
                     // 말풍선 연출
                     BalloonOption bo = createBalloonOption(baseIconColor, Color.white,
         new Color(1, 174f / 255f, 0), new Color(1, 174f / 255f, 0),
@@ -832,6 +835,7 @@ public partial class LobbyPage : App.Page
                     });
                     IDisposable cancel2 = Observable.Repeat(Observable.First(bind.AutoProductIcon.OnClickAsObservable())).Subscribe(bind.Card.Flip);
                     popupBttnCancelers.Add(cancel);
+                    popupBttnCancelers.Add(cancel2);
                     // OK is disabled here, so a touch on the background closes the message.
                     popupBttnCancelers.Add(Observable.First(bind.AutoProductMsg.BackgroundBttn.OnClickAsObservable()).Subscribe(bind.OnOkClick));
                     {
@@ -874,11 +878,13 @@ bind.AutoProductOKBttn.enabled ? new Color(1, 174f / 255f, 0) : new Color(0.4f, 
                 Observable.Repeat(Observable.First(bind.AutoCompositeMsg.FadeInWindow(24).OnFinishedShowAsObservable())).Subscribe((_) =>
                 {
                     bind.AutoCompositeMsgText.text = App.Lang.Word(ElanIndex.ADS_ALREADY_COMPLETE);
-                    // OK closes this message, though the no-ad message may have disabled it before.
+                    // OK closes this message, though the no-ad message may have disabled and greyed it before.
                     bind.AutoCompositeOKBttn.enabled = true;
+                    ((Image)bind.AutoCompositeOKBttn.targetGraphic).color = Color.white;
                     IDisposable cancel = Observable.First(bind.AutoCompositeOKBttn.OnClickAsObservable()).Subscribe(bind.OnOkClick);
                     IDisposable cancel2 = Observable.Repeat(Observable.First(bind.AutoCompositeIcon.OnClickAsObservable())).Subscribe(bind.Card.Flip);
                     popupBttnCancelers.Add(cancel);
+                    popupBttnCancelers.Add(cancel2);
                     App.Sound.Fx.Play(eSFXType.UI, "UI_Print_NewMessage");
                     // 말풍선 연출
                     // "#1473BC"
@@ -913,6 +919,7 @@ bind.AutoProductOKBttn.enabled ? new Color(1, 174f / 255f, 0) : new Color(0.4f, 
                     });
                     IDisposable cancel2 = Observable.Repeat(Observable.First(bind.AutoCompositeIcon.OnClickAsObservable())).Subscribe(bind.Card.Flip);
                     popupBttnCancelers.Add(cancel);
+                    popupBttnCancelers.Add(cancel2);
                     // OK is disabled here, so a touch on the background closes the message.
                     popupBttnCancelers.Add(Observable.First(bind.AutoCompositeMsg.BackgroundBttn.OnClickAsObservable()).Subscribe(bind.OnOkClick));
                     bind.AutoCompositeMsgText.text = App.Lang.Word(ElanIndex.ADS_UNAVAILABLE);

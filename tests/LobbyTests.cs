@@ -111,7 +111,7 @@ public class LobbyTests
             u.ProductLevelDic[eProductFirmType.NewbieReduceProductTime] = 7;
             app.GameData.RefreshStatusValues();
         }, dir);
-        Assert.Equal(25, app.GameData.NewbieProductTime);
+        Assert.Equal(39, app.GameData.NewbieProductTime);
 
         Host.Run(app.GameData.NewbieProductTime - 1);
         Assert.Equal("(4", GameRun.Text("CurrentStackText"));
@@ -121,7 +121,7 @@ public class LobbyTests
         Assert.Equal(5, up.NewbieStackCount);
         Assert.Equal("(5", GameRun.Text("CurrentStackText"));
 
-        // Saved 55 s ago with two in the stack: the start adds the two made in that time.
+        // Saved 80 s ago with two in the stack: the start adds the two made in that time.
         up.NewbieStackCount = 2;
         Host.Quit();
         var coolTimes = Enum.GetNames(typeof(eCoolTime)).ToDictionary(n => n, n => (object)"2017-10-01 00:00:00");
@@ -129,7 +129,7 @@ public class LobbyTests
         {
             { "CoolTime", coolTimes }, { "OverloadRemainTime", "00:00:00" }, { "NewbieTimer", 0 }, { "AutoCompositeTimer", 0 },
             { "AutoProductNewbieTimer", 0 }, { "ShowdownClearTime", new Dictionary<string, object>() },
-            { "SavedTime", DateTime.UtcNow.AddSeconds(-55).ToString("yyyy-MM-dd HH:mm:ss") },
+            { "SavedTime", DateTime.UtcNow.AddSeconds(-80).ToString("yyyy-MM-dd HH:mm:ss") },
         }));
         GameRun.ToLobby(u => { }, dir);
         Assert.Equal("(4", GameRun.Text("CurrentStackText"));
@@ -286,6 +286,54 @@ public class LobbyTests
         Host.Run(app.GameData.ProductAutoDic[1].AutoCompositeTime * 2 + 1);
         Assert.Equal(new[] { 102, 110, 110 }, savedIDs());
         Assert.DoesNotContain(Host.Errors, e => !e.Contains("WWW"));
+    }
+
+    [Fact]
+    public void TheAutoMessagesIconFlipsOnceATouchAtEachOpeningAndAWorkingOKIsNotGrey()
+    {
+        GameRun.ToLobby(u => { });
+        var grey = new Color(0.4f, 0.4f, 0.4f);
+        foreach (var name in new[] { "AutoProduct", "AutoComposite" })
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.True(Host.Click(name + "Bttn"));
+                Host.Run(1f);
+                Assert.True(Host.Click(name + "Icon"));
+                Assert.Equal(-1f, bind.Card.transform.localScale.x);
+                Assert.True(Host.Click(name + "Icon"));
+                Assert.Equal(1f, bind.Card.transform.localScale.x);
+                Assert.True(Host.Click(name + "Msg/BackgroundBttn"));
+                Host.Run(1f);
+            }
+        }
+
+        // Once bought, the message's OK closes it and is drawn in its plain tint.
+        up.ProductLevelDic[eProductFirmType.AutoProductTime] = 1;
+        up.ProductLevelDic[eProductFirmType.AutoCompositeTime] = 1;
+        foreach (var ok in new[] { bind.AutoProductOKBttn, bind.AutoCompositeOKBttn })
+        {
+            Assert.Equal(grey, ((UnityEngine.UI.Image)ok.targetGraphic).color);
+            Assert.True(Host.Click(ok == bind.AutoProductOKBttn ? "AutoProductBttn" : "AutoCompositeBttn"));
+            Host.Run(1f);
+            Assert.NotEqual(grey, ((UnityEngine.UI.Image)ok.targetGraphic).color);
+            Assert.True(Host.Click(ok.name));
+            Host.Run(1f);
+        }
+    }
+
+    [Fact]
+    public void ClosingTheGameServiceGroupGivesTheZombiesTheirTouchBack()
+    {
+        GameRun.ToLobby(u => { u.Gold.Value = 1000; zombies(u, 101, 101); });
+        Assert.True(Host.Click("GameServiceButton"));
+        Host.Run(1f);
+        Assert.True(Host.Click("GameServiceButton"));
+        Host.Run(1f);
+
+        var pair = lobbyZombies(101);
+        dragOnto(pair[0], pair[1]);
+        Assert.Equal(new[] { 102 }, savedIDs());
     }
 
     [Fact]

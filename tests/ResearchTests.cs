@@ -101,8 +101,10 @@ public class ResearchTests
 
         Assert.Equal("/" + gd.ProductDic[1].MaxZombieCount, GameRun.Text("MaxZombieCountText"));
         Assert.Equal("/" + gd.ProductDic[1].MaxStackCount + ")", GameRun.Text("MaxStackText"));
-        Assert.Equal(60f - gd.ProductDic[1].ReduceProductTime, gd.NewbieProductTime);
-        Assert.Equal(gd.UpgradeChanceDic[1].UpgradeChance, gd.UpgradeChance);
+        Assert.Equal(57, gd.NewbieProductTime);
+        Assert.Equal(0.02f, gd.UpgradeChance);
+        var chanceRow = bind.FirmingProductUI.Item[(int)eProductFirmType.UpgradeChance];
+        Assert.Equal("2 % / + 2 %", chanceRow.ItemValue.text + " / " + chanceRow.LevelUpValue.text);
         Assert.True(bind.AutoCompositeObj.activeSelf && bind.AutoProductObj.activeSelf);
         // Overload opens at account level 35.
         Assert.False(bind.FirmingProductUI.Item[(int)eProductFirmType.Overload].gameObject.activeSelf);
