@@ -806,9 +806,10 @@ public partial class App : MonoBehaviour
         {
             ++UserProperty.AccountLevel;
             UserProperty.EXP -= nextNeedExp;
-            // nextNeedExp is re-read after each increment, so once the loop reaches 998 it uses
-            // the table value for 998, not MaxValue.
+            // nextNeedExp is re-read after each increment, with the same 998 rule as above.
             nextNeedExp = GameData.AccountDic[UserProperty.AccountLevel].EXP;
+            if (UserProperty.AccountLevel == 998)
+                nextNeedExp = double.MaxValue;
             updateLvText(UserProperty.AccountLevel);
         }
     }
@@ -1804,7 +1805,7 @@ public partial class App : MonoBehaviour
         const double mill100 = 100000000;
 
         const double bill = 1000000000;
-        const double bill100 = 1000000000000;
+        const double bill100 = 100000000000;
         #endregion
 
         #endregion
@@ -1878,7 +1879,9 @@ public partial class App : MonoBehaviour
         // 만약 지금 팝업 보여지는 중이 아니면.
         if (popupWindowQueue.Count == 0 || (popupWindowQueue.Count > 0 && !UIPopupWindow.gameObject.activeSelf))
         {
-            popupWindowQueue.Enqueue(popupInfo);
+            // A queued popup that is shown next is already the head.
+            if (popupWindowQueue.Count == 0 || popupWindowQueue.Peek() != popupInfo)
+                popupWindowQueue.Enqueue(popupInfo);
 
             //팝업창에서 뒷 레이어의 좀비 터치 무시
             SetZombieDisableTouch();
@@ -1903,12 +1906,11 @@ public partial class App : MonoBehaviour
                 popupWindowQueue.Dequeue();                 // 현재 보이는 팝업 정보 삭제
                 if (popupWindowQueue.Count > 0)             // 팝업 대기 리스트에 팝업 창이 있으면
                 {
-                    // The next entry is dequeued and shown again. The window is already inactive,
-                    // so it is enqueued as the new head.
-                    ShowPopupWindow(popupWindowQueue.Dequeue());  // 다시 창 보여주기
+                    // The next entry, now the head, is shown; the window is already inactive.
+                    ShowPopupWindow(popupWindowQueue.Peek());  // 다시 창 보여주기
                 }
-
-                SetZombieEnableTouch();
+                else
+                    SetZombieEnableTouch();
 
                 for (int i = 0; i < disposer.Count; i++)
                 {
@@ -2088,7 +2090,7 @@ public partial class App : MonoBehaviour
         errorWindow.WidthSize = 135;
         errorWindow.HeightSize = _height;
         
-        errorWindow.BackAction = () => { errorWindow.LBttnAction(); };
+        errorWindow.BackAction = () => { BlockerNoIndicator.SetActive(false); onClose(); };
         
         ShowPopupWindow(errorWindow);
     }

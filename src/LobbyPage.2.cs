@@ -169,11 +169,9 @@ public partial class LobbyPage : App.Page
 		float rand = UnityEngine.Random.value * maxValue;
 
 		var orderBy = new List<eInvention>(basePercentDic.Keys);
-		// A random comparer shuffles the order so the cumulative walk below does not favour the
-		// dictionary order.
-		orderBy.Sort((item1, item2) => {
-			return UnityEngine.Random.Range(-1, 2);
-		});
+		// A random key for each item shuffles the order so the cumulative walk below does not
+		// favour the dictionary order.
+		orderBy = orderBy.OrderBy(item => UnityEngine.Random.value).ToList();
 
 		int compareValue = 0;
 
@@ -987,7 +985,7 @@ public partial class LobbyPage : App.Page
 			}
 			
 			var sumRectT = itemInfo.gameObject.GetComponent<RectTransform>();
-			oldPos = sumRectT.anchoredPosition3D;
+			sumRectT.anchoredPosition3D = oldPos;
 		}
 
 		// The bottom of the content is stretched to just below the last unlocked card, including

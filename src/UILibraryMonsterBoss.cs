@@ -209,14 +209,14 @@ public class UILibraryMonsterBoss : UILibraryMonsterTab
     }
 
     /// <summary>
-    /// Looks only at boss IDs from 2000 to 3000 and returns true at the first one with an unclaimed
-    /// step.
+    /// Looks only at the boss IDs that have rows (2000 to allowMaxID) and returns true at the first
+    /// one with an unclaimed step.
     /// </summary>
     public bool IsExistLibMonBossReward()
     {
         foreach (int monID in this.up.MonsterKillCountDic.Keys)
         {
-            if (monID < 2000 || monID > 3000) continue;
+            if (monID < 2000 || monID > allowMaxID) continue;
 
             if (this.up.MonsterKillCountDic[monID] == 0) continue;
 

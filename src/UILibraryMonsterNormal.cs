@@ -222,13 +222,14 @@ public class UILibraryMonsterNormal : UILibraryMonsterTab
     }
 
     /// <summary>
-    /// Treats every ID up to 2000 as a normal monster and returns at the first unclaimed step.
+    /// Looks only at the IDs that have rows (up to allowMaxID) and returns at the first unclaimed
+    /// step.
     /// </summary>
     public bool IsExistLibMonNormalReward()
     {
         foreach (int monID in this.up.MonsterKillCountDic.Keys)
         {
-            if (monID > 2000) continue;
+            if (monID > allowMaxID) continue;
 
             if (this.up.MonsterKillCountDic[monID] == 0) continue;
 

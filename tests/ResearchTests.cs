@@ -155,6 +155,18 @@ public class ResearchTests
             .OrderBy(c => c.transform.GetSiblingIndex()).ToArray();
         Assert.Equal(gd.ZombieDic.Keys.OrderBy(id => id), cards.Select(c => c.ID));
         Assert.Equal(new[] { 101, 102, 103 }, cards.Where(c => c.gameObject.activeSelf).Select(c => c.ID));
+
+        // Each card stands a card's height below the one before; a zombie past level 100 shows its
+        // trait area, which pushes the cards below it further down.
+        Func<int, float> gap = i => cards[i].transform.localPosition.y - cards[i + 1].transform.localPosition.y;
+        float step = gap(0);
+        Assert.True(step > 0);
+        Assert.Equal(step, gap(1));
+        up.ZombieLevelDic[101] = 100;
+        app.ChangeGold(gd.ZombieDic[101].LevelProperty[100].LevelUpCost, false, false);
+        click("FirmingZombieUI/Item/LevelUpBttn");
+        Assert.Equal(step + bind.FirmingZombieUI.Item.TraitObj.GetComponent<RectTransform>().rect.height, gap(0));
+        Assert.Equal(step, gap(1));
     }
 
     [Fact]

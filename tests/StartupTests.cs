@@ -167,6 +167,31 @@ public class StartupTests
     }
 
     [Fact]
+    public void PopupsAskedForWhileOneIsShownComeEachOnceInTurn()
+    {
+        var app = GameRun.ToTitle();
+        foreach (var title in new[] { "A", "B", "C", "D" })
+            app.ShowOneButtonPopup(title, "", "OK", () => { }, false);
+
+        foreach (var title in new[] { "A", "B", "C", "D" })
+        {
+            Assert.True(popupShown(title), "expected " + title + ", got " + GameRun.Text("Title"));
+            Assert.True(Host.Click("LButton"));
+        }
+        Assert.False(app.UIPopupWindow.gameObject.activeSelf);
+        Assert.Empty(app.BackKeyExecute);
+
+        // A popup with no button is closed by the back key alone, and the touch block goes with it.
+        bool closed = false;
+        app.ShowOneButtonPopup("No button", "", "", () => closed = true, false);
+        Host.Key(KeyCode.Escape);
+        Assert.True(closed);
+        Assert.False(app.UIPopupWindow.gameObject.activeSelf);
+        Assert.False(app.BlockerNoIndicator.activeSelf);
+        Assert.DoesNotContain(Host.Errors, e => !e.Contains("WWW"));
+    }
+
+    [Fact]
     public void NumbersAndTimesAreWrittenWithTheirUnits()
     {
         GameRun.ToTitle();
