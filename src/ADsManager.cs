@@ -109,12 +109,16 @@ public class ADsManager : MonoBehaviour
             adUnitId = test_banner_id;
         }
 
+        // A banner that failed or timed out earlier is taken down; the new one starts with its
+        // own handlers and a cleared failure flag.
+        if (banner != null)
+            banner.Destroy();
         banner = new BannerView(adUnitId, AdSize.Banner, AdPosition.Top);
+        IsRegistedCallBack = false;
+        IsBannerFailedtoLoad = false;
         AdRequest request = new AdRequest.Builder().Build();
         banner.LoadAd(request);
 
-        // Handlers are attached only to the first BannerView; banners created later never set the
-        // load flags.
         if (!IsRegistedCallBack)
         {
             banner.OnAdLoaded += (sender, args) =>

@@ -115,6 +115,29 @@ public class ServicesTests
         Assert.Equal(Vector2.zero, lobbyScene.TopBannerGuide.offsetMax);
     }
 
+    [Fact]
+    public void ABannerThatFailedToLoadIsLoadedByTheNextSetup()
+    {
+        try
+        {
+            MobileAds.Fill = false;
+            GameRun.ToLobby();
+            var app = App.Instance;
+            Assert.True(GameRun.RunUntil(() => app.ADs.IsBannerFailedtoLoad, 2f));
+
+            // The next lobby load sets the banner up again, and this time it loads.
+            MobileAds.Fill = true;
+            app.TopBannerControl(lobbyScene.UICanvas, lobbyScene.TopBannerGuide);
+            Assert.True(GameRun.RunUntil(() => app.ADs.IsBannerInitialized, 2f));
+            Assert.True(app.ADs.IsBannerLoaded);
+        }
+        finally
+        {
+            MobileAds.Fill = true;
+            adLoadFailCount.SetValue(null, 0);
+        }
+    }
+
     // ----- interstitial ad -----
 
     [Fact]

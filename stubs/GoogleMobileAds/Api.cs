@@ -10,8 +10,8 @@ namespace GoogleMobileAds.Api
         public static bool Fill = true;
 
         // The service answers a load on the next frame, as a network service answers later; a load that finds
-        // no ad answers after a second.
-        internal static void Load(object ad, string name, Action onLoaded, EventHandler<AdFailedToLoadEventArgs> onFailed)
+        // no ad answers after a second, to the handlers attached by then.
+        internal static void Load(object ad, string name, Action onLoaded, Func<EventHandler<AdFailedToLoadEventArgs>> onFailed)
         {
             if (!Fill)
             {
@@ -19,7 +19,7 @@ namespace GoogleMobileAds.Api
                 {
                     var args = new AdFailedToLoadEventArgs { Message = "No fill" };
                     Console.WriteLine("[ads] " + name + " failed to load: " + args.Message);
-                    Call(onFailed, ad, args);
+                    Call(onFailed(), ad, args);
                 });
                 return;
             }
@@ -84,7 +84,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            MobileAds.Load(this, name, () => MobileAds.Raise(this, name, "loaded", OnAdLoaded), OnAdFailedToLoad);
+            MobileAds.Load(this, name, () => MobileAds.Raise(this, name, "loaded", OnAdLoaded), () => OnAdFailedToLoad);
         }
 
         public void Hide()
@@ -115,7 +115,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            MobileAds.Load(this, name, () => { loaded = true; MobileAds.Raise(this, name, "loaded", OnAdLoaded); }, OnAdFailedToLoad);
+            MobileAds.Load(this, name, () => { loaded = true; MobileAds.Raise(this, name, "loaded", OnAdLoaded); }, () => OnAdFailedToLoad);
         }
 
         public bool IsLoaded()
@@ -164,7 +164,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request, string adUnitId)
         {
             name = "rewarded video " + adUnitId;
-            MobileAds.Load(this, name, () => { loaded = true; MobileAds.Raise(this, name, "loaded", OnAdLoaded); }, OnAdFailedToLoad);
+            MobileAds.Load(this, name, () => { loaded = true; MobileAds.Raise(this, name, "loaded", OnAdLoaded); }, () => OnAdFailedToLoad);
         }
 
         public bool IsLoaded()
