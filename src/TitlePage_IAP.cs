@@ -40,7 +40,7 @@ public class TitlePage_Mobile : TitlePage
 
         int tryCount = 0;
         // Leaves the loop once the store connects or the player skips.
-        while (!this.App.InAppMgr.IsConnected && !ignoreIAPInit)
+        while (!ignoreIAPInit)
         {
             tryCount++;
 
@@ -91,9 +91,9 @@ public class TitlePage_Mobile : TitlePage
                 };
 
                 showRetryConnectPopup(retryConnect);
-                // Stays here while the popup is open; Skip alone never sets retryIAPInit, but
-                // ignoreIAPInit still lets the title continue.
-                while (!retryIAPInit)
+                // Stays here while the popup is open; Skip sets ignoreIAPInit, which lets the title
+                // continue and ends this loop.
+                while (!retryIAPInit && !ignoreIAPInit)
                     yield return null;
             }
             yield return null;
