@@ -124,6 +124,9 @@ public class UICrossPromotion : MonoBehaviour
                         SelfDestroy();
                     }).AddTo(gameObject);
 
+            }, (Exception e) =>
+            {
+                SelfDestroy();
             }).AddTo(gameObject);
         }
         catch (Exception)
