@@ -196,7 +196,10 @@ public class UserProperty
     LoadType LoadAllUserDataCloud()
     {
         // The cloud Version entry is decrypted and run through the same user and device checks as
-        // a local load. The other files are loaded only when the result is Player.
+        // a local load. The other files are loaded only when the result is Player; otherwise this
+        // phone's user and device stay as they were.
+        string localUserID = UserID;
+        string localDevice = UserDevice;
         var type = LoadVersionData(getDecryptData(eFile.Version, dataForCloudDic[eFile.Version.ToString()]));
         if (type == LoadType.Player)
         {
@@ -226,6 +229,11 @@ public class UserProperty
             // Writes the cloud state straight to local files, so the local save and its hashes now
             // match what was loaded.
             SaveAllData();
+        }
+        else
+        {
+            UserID = localUserID;
+            UserDevice = localDevice;
         }
         return type;
     }
@@ -750,8 +758,8 @@ public class UserProperty
     }
 
     /// <summary>
-    /// Tries the current per-file keys, then the legacy keys, then reads the file as plain JSON
-    /// text. A result only counts as decrypted if it is non-empty and starts with '{' or '[' and
+    /// Tries the current per-file keys, then the legacy keys, then takes the given text as plain
+    /// JSON. A result only counts as decrypted if it is non-empty and starts with '{' or '[' and
     /// ends with '}' or ']'.
     /// </summary>
     static string getDecryptData(eFile type, string encStr)
@@ -786,7 +794,7 @@ public class UserProperty
             if (!(!string.IsNullOrEmpty(result) && ((result[0] == '{' || result[0] == '[') && (result[lastIndex] == '}' || result[lastIndex] == ']'))))
             {
                 // 언패킹만
-                result = File.ReadAllText(PhoneInfo.GetSavePath(type), Encoding.UTF8); // 값만 받아오기
+                result = encStr; // 값만 받아오기
                 lastIndex = result.Length - 1;
                 if (!string.IsNullOrEmpty(result) && (result[0] == '{' || result[0] == '[') && (result[lastIndex] == '}' || result[lastIndex] == ']')) // 제이슨 형식
                     isOldType = true;

@@ -427,6 +427,39 @@ public class ServicesTests
         }
     }
 
+    [Fact]
+    public void AnotherAccountsCloudCopyIsNotTakenAndTheLocalSaveGoesOn()
+    {
+        try
+        {
+            Social.SignedInUserForTests = "player-1";
+            var phone = GameRun.NewDataDir();
+            GameRun.ToLobby(phone);
+            App.Instance.ChangeGold(500, false, false);
+            Host.Quit();
+
+            Social.SignedInUserForTests = "player-2";
+            var other = GameRun.NewDataDir();
+            File.Copy(cloudFile(phone), cloudFile(other));
+            var app = GameRun.ToTitle(other);
+            Assert.True(GameRun.RunUntil(() => app.SelectDataWindow.gameObject.activeSelf, 2f));
+            Host.Run(1f);
+            Assert.True(Host.Click("SelectServer"));
+            Assert.True(GameRun.RunUntil(() => GameRun.Text("Content") == app.Lang.Word(90091031), 2f));
+            Assert.True(Host.Click("LButton"));
+
+            // This phone's own play is still saved under its own account.
+            app.ChangeGold(200, false, false);
+            Host.Quit();
+            app = GameRun.ToTitle(other);
+            Assert.Equal(300, app.UserProperty.Gold.Value);
+        }
+        finally
+        {
+            Social.SignedInUserForTests = null;
+        }
+    }
+
     // ----- cross-promotion -----
 
     static string serverScript()
