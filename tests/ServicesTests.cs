@@ -115,6 +115,29 @@ public class ServicesTests
         Assert.Equal(Vector2.zero, lobbyScene.TopBannerGuide.offsetMax);
     }
 
+    [Fact]
+    public void ABannerThatFailedToLoadIsLoadedByTheNextSetup()
+    {
+        try
+        {
+            MobileAds.Fill = false;
+            GameRun.ToLobby();
+            var app = App.Instance;
+            Assert.True(GameRun.RunUntil(() => app.ADs.IsBannerFailedtoLoad, 2f));
+
+            // The next lobby load sets the banner up again, and this time it loads.
+            MobileAds.Fill = true;
+            app.TopBannerControl(lobbyScene.UICanvas, lobbyScene.TopBannerGuide);
+            Assert.True(GameRun.RunUntil(() => app.ADs.IsBannerInitialized, 2f));
+            Assert.True(app.ADs.IsBannerLoaded);
+        }
+        finally
+        {
+            MobileAds.Fill = true;
+            adLoadFailCount.SetValue(null, 0);
+        }
+    }
+
     // ----- interstitial ad -----
 
     [Fact]
@@ -397,6 +420,39 @@ public class ServicesTests
             Assert.True(GameRun.RunUntil(() => GameRun.Text("Title") == app.Lang.Word(90091011), 2f));
             Assert.Equal(600, app.UserProperty.Gold.Value);
             Assert.Equal("Empty", File.ReadAllText(cloudFile(other)));
+        }
+        finally
+        {
+            Social.SignedInUserForTests = null;
+        }
+    }
+
+    [Fact]
+    public void AnotherAccountsCloudCopyIsNotTakenAndTheLocalSaveGoesOn()
+    {
+        try
+        {
+            Social.SignedInUserForTests = "player-1";
+            var phone = GameRun.NewDataDir();
+            GameRun.ToLobby(phone);
+            App.Instance.ChangeGold(500, false, false);
+            Host.Quit();
+
+            Social.SignedInUserForTests = "player-2";
+            var other = GameRun.NewDataDir();
+            File.Copy(cloudFile(phone), cloudFile(other));
+            var app = GameRun.ToTitle(other);
+            Assert.True(GameRun.RunUntil(() => app.SelectDataWindow.gameObject.activeSelf, 2f));
+            Host.Run(1f);
+            Assert.True(Host.Click("SelectServer"));
+            Assert.True(GameRun.RunUntil(() => GameRun.Text("Content") == app.Lang.Word(90091031), 2f));
+            Assert.True(Host.Click("LButton"));
+
+            // This phone's own play is still saved under its own account.
+            app.ChangeGold(200, false, false);
+            Host.Quit();
+            app = GameRun.ToTitle(other);
+            Assert.Equal(300, app.UserProperty.Gold.Value);
         }
         finally
         {
