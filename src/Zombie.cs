@@ -17,6 +17,7 @@ public class Zombie : Pawn
 	private bool							isFreeze;
 	private float							freezeElapsedTime;
 	private IDisposable						canceler;
+	private IEnumerator						pushRoutine;
 	public bool IsFreeze{get{return isFreeze;}}
 
 
@@ -26,8 +27,11 @@ public class Zombie : Pawn
 			decreaseAttackCount();
 		}
 
-		StopCoroutine(corPushZombie(targetPos));
-		StartCoroutine(corPushZombie(targetPos));
+		if(pushRoutine != null){
+			StopCoroutine(pushRoutine);
+		}
+		pushRoutine = corPushZombie(targetPos);
+		StartCoroutine(pushRoutine);
 	}
 
 	IEnumerator corPushZombie(Vector2 targetPos)
@@ -57,7 +61,7 @@ public class Zombie : Pawn
 
 		// Death is decided only after the push has stopped, so a zombie whose last strike was
 		// spent by the push slides to rest before dying.
-		if(remainAttCount == 0){
+		if(remainAttCount <= 0){
 			SetCurrentState(ePawnState.Death);
 		}
 	}
@@ -70,7 +74,9 @@ public class Zombie : Pawn
 		}
 		
 
-		StopCoroutine(corPushSlowZombie(targetPos, breakForce));
+		if(pushRoutine != null){
+			StopCoroutine(pushRoutine);
+		}
 
 		// Only the next wall hit damps speed to a tenth; OnCollisionEnter2D resets the handler
 		// after firing it once.
@@ -79,7 +85,8 @@ public class Zombie : Pawn
 		};
 
 
-		StartCoroutine(corPushSlowZombie(targetPos, breakForce));
+		pushRoutine = corPushSlowZombie(targetPos, breakForce);
+		StartCoroutine(pushRoutine);
 	}
 	IEnumerator corPushSlowZombie(Vector2 targetPos, float _breakForce)
 	{
@@ -103,7 +110,7 @@ public class Zombie : Pawn
 			yield break;
 		}
 
-		if(remainAttCount == 0){
+		if(remainAttCount <= 0){
 			SetCurrentState(ePawnState.Death);
 		}
 	}
@@ -137,7 +144,7 @@ public class Zombie : Pawn
 			yield break;
 		}
 
-		if(remainAttCount == 0){
+		if(remainAttCount <= 0){
 			SetCurrentState(ePawnState.Death);
 		}
 	}
@@ -153,22 +160,26 @@ public class Zombie : Pawn
 
 	public void decreaseAttackCount()
 	{
-		// There is no floor here, so several pushes can drive the count below zero. Checks
-		// elsewhere use <= 0 except the push coroutines, which test == 0.
+		// There is no floor here, so several pushes can drive the count below zero; the checks
+		// elsewhere use <= 0.
 		remainAttCount	-= 1;
 		AttackCountIcon.Attacked();
 	}
 
 	public void freeze()
 	{
+		// A freeze while frozen starts the running one's second again and keeps its backups.
+		if(isFreeze){
+			freezeElapsedTime		= 0f;
+			return;
+		}
+
 		isFreeze					= true;
 		SetCurrentState(ePawnState.Idle);
 
 		// Idle must be registered in StateList, which happens only in the Battle scene.
 		ZombieStateIdle idleState	= StateList[ePawnState.Idle] as ZombieStateIdle;
-		// Saved values are restored when the freeze coroutine completes. The restore lambda closes
-		// over these locals, so a second freeze during the first captures the already-frozen
-		// values (speed 0) as its backups.
+		// Saved values are restored when the freeze coroutine completes.
 		float backUpIdiotTime		= idleState.IdiotTime;
 		float backUpMoveSpeed		= MoveSpeed;
 		float backUpAnimatorSpeed	= Animator.speed;
@@ -754,8 +765,7 @@ public class Zombie : Pawn
 	{
 		// adjust percentage by difficulty of the monster
 		float percentage = TraitFactor;
-		// IDs above 2000 get a zero chance. Random.value can still return exactly 0, so the roll
-		// below can pass at zero odds on rare frames.
+		// IDs above 2000 get a zero chance.
 		if(lastCrashedMonster.MonsterID > 2000){		// over 2000 is bosses
 			percentage = 0;
 		}else{
@@ -769,7 +779,7 @@ public class Zombie : Pawn
 			else if(lastDigit == 0)	percentage *= 0.75f;
 		}
 
-		bool isActive = UnityEngine.Random.value <= percentage;
+		bool isActive = UnityEngine.Random.value < percentage;
 		if(isActive)
 		{
 			GameObject effectObject	= Instantiate(TraitFX.gameObject) as GameObject;
@@ -977,14 +987,14 @@ public class Zombie : Pawn
 		{
 			Monster hitMonster = coll.gameObject.GetComponent<Monster>();
 			// In StaffFirst boss stages a boss is hit only from Launch, or once it is the last
-			// monster left. Otherwise the collision is ignored, including the state's own handler.
+			// active monster left. Otherwise the collision is ignored, including the state's own handler.
 			if(CommonResources.IsBossID(hitMonster.MonsterID)){
 				if(CommonResources.bossAttackOrder.AttackOrder == BossStageAttackOrder.eAttackOrder.StaffFirst)
 				{
 					if(CurrentState == ePawnState.Launch){
 						AttackByCollisionEnter(coll, hitMonster);
 					}
-					else if(CommonResources.CurrentMonsters.Count <= 1){
+					else if(CommonResources.CurrentMonsters.FindAll(mon => mon.gameObject.activeSelf).Count <= 1){
 						AttackByCollisionEnter(coll, hitMonster);
 					}
 					else{

@@ -55,6 +55,27 @@ public class BattleTests
         }
     }
 
+    /// <summary>The user's zombie launched to the empty lower left of stage 1, held once it stands on the field.</summary>
+    static Zombie standingZombie()
+    {
+        lobbyWith(103, 1, eTraitType.NoTrait);
+        enterStage(1);
+        holdMonsters(new Vector3(2f, 8f, 0f), new Vector3(1f, 8f, 0f), new Vector3(2.5f, 7f, 0f));
+        var zombie = firstZombie;
+        launchAt(GameObject.Find("TouchPad").transform.position + new Vector3(-2f, 2f, 0f));
+        Assert.True(GameRun.RunUntil(() => zombie.CurrentState == ePawnState.Idle || zombie.CurrentState == ePawnState.Move, 10f));
+        zombie.MoveSpeed = 0f;
+        return zombie;
+    }
+
+    static void push(Zombie zombie, Vector2 velocity, bool slow, bool noDamage)
+    {
+        if (slow)
+            zombie.PushSlowZombie(velocity, 5, noDamage);
+        else
+            zombie.pushZombie(velocity, noDamage);
+    }
+
     static bool backInLobby()
     {
         return App.Instance.CurrentPage is LobbyPage && App.Instance.LoadingCurtain.Process >= 1f;
@@ -327,6 +348,51 @@ public class BattleTests
         {
             CommonResources.IsUnderBuffGold = false;
         }
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void APushWhileAnotherBrakesTakesItsPlace(bool slow)
+    {
+        var zombie = standingZombie();
+        push(zombie, Vector2.right * 4f, slow, true);
+        Host.Run(0.1f);
+        float once = zombie.Rb.velocity.x;
+
+        push(zombie, Vector2.left * 4f, slow, true);
+        Host.Run(0.1f);
+        Assert.Equal(-once, zombie.Rb.velocity.x, 4);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AZombieWhosePushesCostMoreThanItsStrikesDiesWhenItStops(bool slow)
+    {
+        var zombie = standingZombie();
+        for (int i = zombie.RemainAttCount; i >= 0; i--)
+            push(zombie, Vector2.right * 2f, slow, false);
+        Assert.Equal(-1, zombie.RemainAttCount);
+        Assert.True(GameRun.RunUntil(() => zombie.CurrentState == ePawnState.Death, 3f), "the zombie lived");
+    }
+
+    [Fact]
+    public void AFreezeWhileFrozenGivesTheZombieItsSpeedBackWhenItEnds()
+    {
+        var zombie = standingZombie();
+        zombie.MoveSpeed = 1.5f;
+        zombie.freeze();
+        // Frozen again halfway through.
+        for (int i = 0; i < 31; i++)
+            Host.Frame();
+        zombie.freeze();
+        Assert.Equal(0f, zombie.MoveSpeed);
+
+        Host.Run(2f);
+        Assert.False(zombie.IsFreeze);
+        Assert.Equal(1.5f, zombie.MoveSpeed);
+        Assert.Equal(1f, zombie.Animator.speed);
     }
 
     [Fact]
