@@ -287,7 +287,7 @@ public static class CommonResources
 
         /// <summary>
         /// Returns the nearest active monster, or null if none; in a boss stage with StaffFirst,
-        /// bosses are skipped while any other monster is in the list.
+        /// bosses are skipped while any other monster is active.
         /// </summary>
         public static Monster GetClosestMonster(Vector3 pos)
         {
@@ -326,10 +326,7 @@ public static class CommonResources
                                                 continue;
                                         }
 
-                                        // Count includes inactive monsters, so a boss can be
-                                        // skipped even when every other monster is inactive,
-                                        // leaving null.
-                                        if (IsBossID(checkMonster.MonsterID) && CurrentMonsters.Count > 1)
+                                        if (IsBossID(checkMonster.MonsterID) && CurrentMonsters.FindAll(mon => mon.gameObject.activeSelf).Count > 1)
                                         {
                                                 continue;
                                         }
@@ -634,9 +631,8 @@ public static class CommonResources
                 float halfHeight = mainCamera.orthographicSize;
 
                 ScreenTopPos = halfHeight + mainCamera.transform.position.y;
-                // Computed as halfHeight minus camera y, not camera y minus halfHeight; used as
-                // the lower edge of the zombie spawn area.
-                ScreenBottomPos = halfHeight - mainCamera.transform.position.y;
+                // Used as the lower edge of the zombie spawn area.
+                ScreenBottomPos = mainCamera.transform.position.y - halfHeight;
 
                 float right = halfHeight * width;
                 float left = -right;

@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// Electric wave: touch is blocked, zombies are pushed and slowed to 10% speed, then given an
-/// electric state every 0.1 s until 0.8 s. At 1.15 s speed and touch are restored.
+/// electric state every 0.1 s until 0.8 s. At 1.15 s, or when the boss dies first, speed and
+/// touch are restored.
 /// </summary>
 public class MonsterGetawayPatternBossRadiowaveTV : MonsterGetawayPattern
 {
@@ -44,6 +45,12 @@ public class MonsterGetawayPatternBossRadiowaveTV : MonsterGetawayPattern
 
                         if (bossRadiowaveTV.CurrentState == ePawnState.Death)
                         {
+                            // A boss that dies in the wave gives back the speed and touch it took.
+                            if (bossRadiowaveTV.IsActiveWholeElectric)
+                            {
+                                bossRadiowaveTV.SetZombieMoveSpeed(1.65f);
+                                App.Instance.TouchBlockInBattle = false;
+                            }
                             bossRadiowaveTV.IsActiveWholeElectric = false;
                             GameObject.Destroy(fxObj);
                             return;
@@ -62,8 +69,8 @@ public class MonsterGetawayPatternBossRadiowaveTV : MonsterGetawayPattern
                             nextTargetTime += FREEZE_ATTACK_PER;
                         }
 
-                        // Touch block and slow speed are lifted only here, or never if the boss
-                        // dies first.
+                        // Touch block and slow speed are lifted here, or above if the boss dies
+                        // first.
                         if (elapsedTime >= 1.15f)
                         {
                             bossRadiowaveTV.IsActiveWholeElectric = false;

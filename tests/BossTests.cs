@@ -226,6 +226,21 @@ public class BossTests
     }
 
     [Fact]
+    public void RadiowaveTVDyingInItsShockGivesBackTouchAndTheZombiesSpeed()
+    {
+        var boss = enterBoss<BossRadiowaveTV>(9);
+        var zombie = zombieOnField();
+        hitTo(boss, 0.95f);
+        Host.Run(0.5f);
+        Assert.True(App.Instance.TouchBlockInBattle);
+
+        boss.InstantDeath(false);
+        Host.Frame();
+        Assert.False(App.Instance.TouchBlockInBattle);
+        Assert.Equal(1.65f, zombie.MoveSpeed);
+    }
+
+    [Fact]
     public void NightmareBurnAndBurnOutTurnIntoEachOtherKeepingTheirHPUntilBurnsPhasesAreSpent()
     {
         var burn = enterBoss<BossNightmareBurn>(10);
@@ -394,5 +409,27 @@ public class BossTests
 
         hitTo(boss, 0.25f);
         Assert.Equal(new[] { true, true, true, true, false }, boss.PhaseMgr.phaseList.Select(p => p.IsUsed));
+    }
+
+    [Fact]
+    public void StaffFirstSendsTheZombiesAtTheBossOnceItIsTheLastActiveMonster()
+    {
+        // RadiowaveTV's SuperStar waits in the list, inactive.
+        var boss = enterBoss<BossRadiowaveTV>(9);
+        var zombie = zombieOnField();
+        // The other zombie stays home: only this one's walk can strike the boss.
+        App.Instance.GameData.AutoLaunchTime = float.MaxValue;
+        CommonResources.bossAttackOrder.AttackOrder = BossStageAttackOrder.eAttackOrder.StaffFirst;
+        try
+        {
+            Assert.Same(boss, CommonResources.GetClosestMonster(zombie.transform.position));
+            float hp = boss.CurrentHP;
+            zombie.MoveSpeed = 3f;
+            Assert.True(GameRun.RunUntil(() => boss.CurrentHP < hp, 10f), "the zombie did not strike the boss");
+        }
+        finally
+        {
+            CommonResources.bossAttackOrder.AttackOrder = BossStageAttackOrder.eAttackOrder.Free;
+        }
     }
 }
