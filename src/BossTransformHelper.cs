@@ -25,8 +25,8 @@ public class BossTransformHelper
         origin.gameObject.GetComponent<CircleCollider2D>().enabled = false;
         origin.gameObject.SetActive(false);
 
-        // HP is carried over as an absolute value, and the bar fraction uses the old boss's MaxHP.
-        float div = 1f / origin.MaxHP;
+        // HP is carried over as an absolute value, and the bar fraction uses the new boss's MaxHP.
+        float div = 1f / targetTransformBoss.MaxHP;
 
         targetTransformBoss.CurrentHP = originHp;
         targetTransformBoss.HPBar.Value = originHp * div;

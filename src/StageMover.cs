@@ -35,8 +35,6 @@ public class StageMover : MonoBehaviour
         {
             stageObj[id] = Instantiate(_stage);
             stageObj[id].transform.parent = transform;
-            // Lets components in the new copy place themselves for their starting position.
-            stageObj[id].BroadcastMessage("OnPosChanged", SendMessageOptions.DontRequireReceiver);
         }
 
         // Half the renderer height; the first copy sits with its bottom at y = 0 and the second
@@ -44,6 +42,9 @@ public class StageMover : MonoBehaviour
         stageHeightHalf = stageObj[0].GetComponent<Renderer>().bounds.size.y * 0.5f;
         stageObj[0].transform.position = new Vector3(0, stageHeightHalf, 0);
         stageObj[1].transform.position = getNextBackPos(1);
+        // Lets components in the new copies place themselves for their starting position.
+        foreach( var p in stageObj )
+            p.BroadcastMessage("OnPosChanged", SendMessageOptions.DontRequireReceiver);
 
         // The 3:4 screen is widened by 10% horizontally, applied to both copies.
         if( PhoneInfo.ScreenType == eScreenType.Wide3_4 )
