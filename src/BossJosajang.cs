@@ -144,6 +144,10 @@ public class BossJosajang : MonoBehaviour
 
     void OnMouseDown()
     {
+        // Once its taps are spent it runs away and pays no more.
+        if (HP <= 0)
+            return;
+
         IsStroll = false;
 
         // 20% of taps give a gem and play the damage animation; the rest give gold with the attack

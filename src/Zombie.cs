@@ -206,8 +206,8 @@ public class Zombie : Pawn
 
 	IEnumerator corUpdateFreezeTime()
 	{
-		// freezeElapsedTime is reset only in the completion handler; the freeze lasts about one
-		// second of game time.
+		// freezeElapsedTime is reset in the completion handler and by a freeze while frozen; the
+		// freeze lasts about one second of game time.
 		while(freezeElapsedTime < 1.0f){
 			freezeElapsedTime += Time.deltaTime;
 

@@ -282,13 +282,23 @@ public class BattleTests
         // No zombie launches by itself while the character is tapped.
         app.GameData.AutoLaunchTime = float.MaxValue;
 
+        // Each tap pays until its taps (1 to 6) are spent; running away, it pays no more.
         long reward = 0;
+        int paid = 0;
+        bool spent = false;
         while (Host.Drag("BossJo(Clone)", 0f, 0f))
         {
             long now = CommonResources.PopupGoldReward.Value + CommonResources.PopupGemReward.Value;
-            Assert.True(now > reward, "a tap paid nothing");
+            if (now > reward)
+            {
+                Assert.False(spent, "a tap paid after one that paid nothing");
+                paid++;
+            }
+            else
+                spent = true;
             reward = now;
         }
+        Assert.InRange(paid, 1, 6);
         Assert.Null(UnityEngine.Object.FindObjectOfType<BossJosajang>());
         Assert.Equal(ePawnState.Spawn, firstZombie.CurrentState);
     }
