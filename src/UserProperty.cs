@@ -48,7 +48,7 @@ public class UserProperty
 
     // Crypt Key
     private static bool isOldType = false;
-    private static Dictionary<eFile, string[]> addressDic = new Dictionary<eFile, string[]>()
+    private static Dictionary<eFile, string[]> cryptKeyDic = new Dictionary<eFile, string[]>()
     {
         { eFile.Lobby,      new string[2]{ "LOBBY_KEY_1", "LOBBY_KEY_2" } },
         { eFile.GroupInfo,  new string[2]{ "GROUPINFO_KEY_1", "GROUPINFO_KEY_2" } },
@@ -285,16 +285,16 @@ public class UserProperty
                 return LoadType.NewGuest;
         }
 
-        string um = string.Empty;
-        string dm = string.Empty;
+        string savedUserID = string.Empty;
+        string savedDevice = string.Empty;
 
         try
         {
             // Deserialize로 언패킹
             var versionData = Json.Deserialize(loadedData);
             var dic = (Dictionary<string, object>)versionData;
-            um = dic[eVersion.UserID.ToString()].ToString();
-            dm = dic[eVersion.DeviceID.ToString()].ToString();
+            savedUserID = dic[eVersion.UserID.ToString()].ToString();
+            savedDevice = dic[eVersion.DeviceID.ToString()].ToString();
             // For plain-JSON (old-format) saves the Version data holds no hashes, so hashDic is
             // left untouched.
             if (!isOldType)
@@ -314,8 +314,8 @@ public class UserProperty
             return LoadType.FileError;
         }
 
-        UserID = um;
-        UserDevice = dm;
+        UserID = savedUserID;
+        UserDevice = savedDevice;
 
         // 시나리오
         // 1. Player
@@ -492,7 +492,7 @@ public class UserProperty
         var invesLvDic = (Dictionary<string, object>)groupDic[eResearch.Firm_Invention.ToString()];
         var invesEndDateDic = (Dictionary<string, object>)groupDic[eResearch.Date_Invention.ToString()];
         var achieveStatusDic = (Dictionary<string, object>)groupDic[eResearch.Achivement.ToString()];
-        var newbieCordCount = (int)groupDic[eResearch.NewbieStackCount.ToString()];
+        var newbieStackCount = (int)groupDic[eResearch.NewbieStackCount.ToString()];
 
         foreach (var type in Enum.GetValues(typeof(eBattleFirmType)))
             BattleLevelDic[(eBattleFirmType)type] = (int)battleLvDic[type.ToString()];
@@ -514,7 +514,7 @@ public class UserProperty
         foreach (var type in Enum.GetValues(typeof(eAchieveItem)))
             AchievementStatusDic[(eAchieveItem)type] = Convert.ToInt64(achieveStatusDic[type.ToString()]);
 
-        NewbieStackCount = newbieCordCount;
+        NewbieStackCount = newbieStackCount;
     }
 
     public void LoadTimeData(string loadedData)
@@ -538,7 +538,7 @@ public class UserProperty
         var newbieTimer = Convert.ToInt32(groupDic[eTime.NewbieTimer.ToString()]);
         var autoCompositeTimer = Convert.ToInt32(groupDic[eTime.AutoCompositeTimer.ToString()]);
         var autoProductTimer = Convert.ToInt32(groupDic[eTime.AutoProductNewbieTimer.ToString()]);
-        var DTStr = DateTime.Parse(groupDic[eTime.SavedTime.ToString()].ToString());
+        var savedTime = DateTime.Parse(groupDic[eTime.SavedTime.ToString()].ToString());
         var showdownClearDic = (Dictionary<string, object>)groupDic[eTime.ShowdownClearTime.ToString()];
 
         foreach (var type in Enum.GetValues(typeof(eCoolTime)))
@@ -579,7 +579,7 @@ public class UserProperty
         NewbieTimer = newbieTimer;
         AutoCompositeTimer = autoCompositeTimer;
         AutoProductNewbieTimer = autoProductTimer;
-        LastSavedTime = DTStr;
+        LastSavedTime = savedTime;
     }
 
     public void LoadPropertyData(string loadedData)
@@ -772,7 +772,7 @@ public class UserProperty
         // 현재 방식으로 우선 복호화
         try
         {
-            result = Encrypt.DecryptAES(encStr, addressDic[type][0], addressDic[type][1], false);
+            result = Encrypt.DecryptAES(encStr, cryptKeyDic[type][0], cryptKeyDic[type][1], false);
         }
         catch (Exception)
         {
@@ -1049,7 +1049,7 @@ public class UserProperty
     /// </summary>
     static void setSaveData(eFile type, string data)
     {
-        var encryptedData = Encrypt.EncodeEncrypt(data, addressDic[type][0], addressDic[type][1]);
+        var encryptedData = Encrypt.EncodeEncrypt(data, cryptKeyDic[type][0], cryptKeyDic[type][1]);
         hashDic[type.ToString()] = encryptedData[ENCODEKEY.Hash];
         dataForCloudDic[type.ToString()] = encryptedData[ENCODEKEY.Content];
         byte[] buffer = Encoding.UTF8.GetBytes(encryptedData[ENCODEKEY.Content]);
@@ -1410,8 +1410,8 @@ public class UserProperty
                 // button is chosen, so the other button does nothing afterwards.
                 disposer.Add(window.SelectServer.OnClickAsObservable().First().Subscribe(s =>
                 {
-                    var bLoadSuccess = LoadAllUserDataCloud();
-                    if (bLoadSuccess == LoadType.Player)
+                    var loadType = LoadAllUserDataCloud();
+                    if (loadType == LoadType.Player)
                     {
                         SaveAllData();
 
