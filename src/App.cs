@@ -849,19 +849,19 @@ public partial class App : MonoBehaviour
         // 유저 레벨의 좀비 레벨을 가져온다.
         int curLevel = UserProperty.ZombieLevelDic[zombieID];
         // 레벨에 맞는 좀비 스테이터스를 넘긴다.
-        var el = GameData.GetZombieStatus(zombieID, curLevel);
+        var status = GameData.GetZombieStatus(zombieID, curLevel);
         
         //특성 정보가 있다면 추가.
         eTraitType traitType = UserProperty.ZombieTraitDic[zombieID];
         if (traitType != eTraitType.TraitType_NONE)
         {
-            el.TraitType = traitType;
+            status.TraitType = traitType;
             // One trait factor entry per 100 levels. Example: level 250 gives index 2.
-            int arrayCount = (int)(curLevel * 0.01);  //100레벨단위
-            el.TraitFactor = GameData.TraitDic[traitType].LevelFactor[arrayCount];
+            int factorIndex = (int)(curLevel * 0.01);  //100레벨단위
+            status.TraitFactor = GameData.TraitDic[traitType].LevelFactor[factorIndex];
         }
 
-        return el;
+        return status;
     }
 
     public ZombieStatus GetNewbie()
