@@ -95,7 +95,7 @@ public class LocalPushManager : MonoBehaviour {
 		}
 
 		// 카오스메이커 시간을 초기화한다.
-		DateTime outestTime = DateTime.Now - TimeSpan.FromSeconds(1f);
+		DateTime notificationTime = DateTime.Now - TimeSpan.FromSeconds(1f);
 		
 		
 		switch (pushIndex)
@@ -104,21 +104,21 @@ public class LocalPushManager : MonoBehaviour {
 				if (userProperty.Dispatch.IsDispatched)
 				{
 					SetNotification(81000001, 81000002, dispatchNotIgniteCoolTime);
-					outestTime += dispatchNotIgniteCoolTime;
+					notificationTime += dispatchNotIgniteCoolTime;
 				}
 				break;
 			case PushType.Showdown :
 				if (userProperty.MonsterKillCountDic[2001] > 0 && notIgniteCoolTime > TimeSpan.Zero)
 				{
 					SetNotification(81000011, 81000012, notIgniteCoolTime);
-					outestTime += notIgniteCoolTime;
+					notificationTime += notIgniteCoolTime;
 				}
 				break;
 			case PushType.Overload:
 				if (overloadAdBuffCoolTime > TimeSpan.Zero && overloadAdBuffCoolTime < gameData.CoolTimeADBuff[eCoolTime.Overload])
 				{
 					SetNotification(81000021, 81000022, overloadAdBuffCoolTime);
-					outestTime += overloadAdBuffCoolTime;
+					notificationTime += overloadAdBuffCoolTime;
 				}
 				break;
 			case PushType.ShowDownOpened :
@@ -127,21 +127,21 @@ public class LocalPushManager : MonoBehaviour {
 					var openTime = userProperty.CoolTimeDic[eCoolTime.ShowdownClose] + gameData.ShowdownCoolTime - app.CurrentTime;
 					SetNotification(81000011, 81000012,
 						openTime);
-					outestTime += openTime;
+					notificationTime += openTime;
 				}
 				break;
 		}
 		// 만일 오후 9시 이후, 아침 8시 이전이라면, 알람을 보내지 않고 기존 알람을 지운다.
 			
-		if (outestTime > DateTime.Now)
+		if (notificationTime > DateTime.Now)
 		{
 			var cannotNotificaitonTime = false;
 			
-			if (outestTime.Hour >= 21)
+			if (notificationTime.Hour >= 21)
 			{
 				cannotNotificaitonTime = true;
 			}
-			else if (outestTime.Hour < 8)
+			else if (notificationTime.Hour < 8)
 			{
 				cannotNotificaitonTime = true;
 			}
