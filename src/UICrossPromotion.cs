@@ -75,8 +75,7 @@ public class UICrossPromotion : MonoBehaviour
             // Only the first notilist entry is used; any others are ignored.
             ObservableWWW.Get(url).Subscribe(www =>
             {
-                object result_json = MiniJSON.Json.Deserialize(www);
-                var result_dic = (Dictionary<string, object>)result_json;
+                var result_dic = (Dictionary<string, object>)MiniJSON.Json.Deserialize(www);
 
                 // A zero count ends here before notilist is read, so an empty list is never
                 // indexed.
@@ -135,13 +134,13 @@ public class UICrossPromotion : MonoBehaviour
         }
 
         // Once the lobby is reached without a loaded banner, it is dropped.
-        this.UpdateAsObservable().Where(beforeLobby => app.CurrentScene == eScene.Lobby).Where(x => app.IsLoadedCrossPromotion == false).Subscribe(_ =>
+        this.UpdateAsObservable().Where(_ => app.CurrentScene == eScene.Lobby).Where(x => app.IsLoadedCrossPromotion == false).Subscribe(_ =>
         {
             SelfDestroy();
         });
 
         // In the lobby, a tutorial value of 200 or less also drops the banner.
-        this.UpdateAsObservable().Where(beforeLobby => app.CurrentScene == eScene.Lobby).Where(x => app.UserProperty.Tutorial <= 200).Subscribe(_ =>
+        this.UpdateAsObservable().Where(_ => app.CurrentScene == eScene.Lobby).Where(x => app.UserProperty.Tutorial <= 200).Subscribe(_ =>
         {
             SelfDestroy();
         });
