@@ -395,8 +395,7 @@ public class ADsManager : MonoBehaviour
 
     public bool IsTestDevice()
     {
-        bool isTarget = TestDeviceList.Contains(PhoneInfo.UID);
-        return isTarget;
+        return TestDeviceList.Contains(PhoneInfo.UID);
 
     }
 

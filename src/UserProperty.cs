@@ -248,8 +248,7 @@ public class UserProperty
         try
         {
             // Deserialize로 언패킹
-            var json = Json.Deserialize(savedData);
-            var dic = (Dictionary<string, object>)json;
+            var dic = (Dictionary<string, object>)Json.Deserialize(savedData);
             foreach (var key in dic.Keys)
             {
                 if (dataForCloudDic.ContainsKey(key))
@@ -291,8 +290,7 @@ public class UserProperty
         try
         {
             // Deserialize로 언패킹
-            var versionData = Json.Deserialize(loadedData);
-            var dic = (Dictionary<string, object>)versionData;
+            var dic = (Dictionary<string, object>)Json.Deserialize(loadedData);
             savedUserID = dic[eVersion.UserID.ToString()].ToString();
             savedDevice = dic[eVersion.DeviceID.ToString()].ToString();
             // For plain-JSON (old-format) saves the Version data holds no hashes, so hashDic is
@@ -444,8 +442,7 @@ public class UserProperty
             return;
         }
 
-        var json = Json.Deserialize(loadedData);
-        var groupDic = (Dictionary<string, object>)json;
+        var groupDic = (Dictionary<string, object>)Json.Deserialize(loadedData);
 
         // Level
         var lvDic = (Dictionary<string, object>)groupDic[eZomFirm.Level.ToString()];
@@ -484,8 +481,7 @@ public class UserProperty
             return;
         }
 
-        var json = Json.Deserialize(loadedData);
-        var groupDic = (Dictionary<string, object>)json;
+        var groupDic = (Dictionary<string, object>)Json.Deserialize(loadedData);
 
         var battleLvDic = (Dictionary<string, object>)groupDic[eResearch.Firm_Battle.ToString()];
         var productLvDic = (Dictionary<string, object>)groupDic[eResearch.Firm_Product.ToString()];
@@ -530,8 +526,7 @@ public class UserProperty
         }
 
         var app = App.Instance;
-        var json = Json.Deserialize(loadedData);
-        var groupDic = (Dictionary<string, object>)json;
+        var groupDic = (Dictionary<string, object>)Json.Deserialize(loadedData);
 
         var ctDic = (Dictionary<string, object>)groupDic[eTime.CoolTime.ToString()];
         var overloadTS = TimeSpan.Parse(groupDic[eTime.OverloadRemainTime.ToString()].ToString());
@@ -592,8 +587,7 @@ public class UserProperty
             return;
         }
 
-        var json = Json.Deserialize(loadedData);
-        var groupDic = (Dictionary<string, object>)json;
+        var groupDic = (Dictionary<string, object>)Json.Deserialize(loadedData);
 
         var lastSerial = Convert.ToInt64(groupDic[eProperty.ZombieLastSerial.ToString()]);
         var exp = Convert.ToDouble(groupDic[eProperty.EXP.ToString()]);
@@ -621,8 +615,7 @@ public class UserProperty
             return;
         }
 
-        var json = Json.Deserialize(loadedData);
-        var groupDic = (Dictionary<string, object>)json;
+        var groupDic = (Dictionary<string, object>)Json.Deserialize(loadedData);
 
         var isDispatched = (bool)groupDic[eDispatch.IsDispatched.ToString()];
         var finishTime = DateTime.Parse(groupDic[eDispatch.FinishTime.ToString()].ToString());
@@ -654,8 +647,7 @@ public class UserProperty
             return;
         }
 
-        var json = Json.Deserialize(loadedData);
-        var groupDic = (Dictionary<string, object>)json;
+        var groupDic = (Dictionary<string, object>)Json.Deserialize(loadedData);
 
         var zomCountDic = (Dictionary<string, object>)groupDic[eScore.ZombieMakeCount.ToString()];
         var zomSetDic = (Dictionary<string, object>)groupDic[eScore.Lib_Zom_Set.ToString()];
@@ -722,8 +714,7 @@ public class UserProperty
             return;
         }
 
-        var json = Json.Deserialize(loadedData);
-        var groupDic = (Dictionary<string, object>)json;
+        var groupDic = (Dictionary<string, object>)Json.Deserialize(loadedData);
 
         PauseAutoProduct = (bool)groupDic[eOption.PauseAutoProduct.ToString()];
         PauseAutoComposite = (bool)groupDic[eOption.PauseAutoComposite.ToString()];
@@ -883,9 +874,7 @@ public class UserProperty
         dataForCloudDic["Candy"] = Gem.Value.ToString();
         dataForCloudDic["DateTime"] = LastSavedTime.ToString();
 
-        var serialized = Json.Serialize(dataForCloudDic);
-
-        return serialized;
+        return Json.Serialize(dataForCloudDic);
     }
 
     public void SaveZombieData()
