@@ -5,4 +5,3 @@ namespace VelraBex.SOD { }
 namespace VelraBex.Core { }
 namespace UnityEngine.Assertions { }
 namespace UnityEngine.Networking { }
-namespace Stateless.Graphs { }

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Prilarix;
-using Stateless.Graphs;
+using Stateless.Graph;
 using System.Linq;
 using UniRx;
 using UniRx.Triggers;
