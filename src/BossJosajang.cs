@@ -36,7 +36,7 @@ public class BossJosajang : MonoBehaviour
 
     public static BossJosajang Spawn(Vector2 _pos, Transform _parent)
     {   
-        var newObj = (GameObject)GameObject.Instantiate(App.Instance.FXElements.BossJo.gameObject);
+        var newObj = GameObject.Instantiate(App.Instance.FXElements.BossJo.gameObject);
         newObj.transform.SetParent(_parent);
 
         newObj.transform.position = _pos;

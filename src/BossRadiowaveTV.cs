@@ -78,7 +78,7 @@ public class BossRadiowaveTV : Monster
 			currentHP = maxHP * 0.30f;
 
         // HPTic scales HP to the bar's range; the bar reads 0 once HP reaches 0.
-        HPBar.Value = (currentHP > 0) ? (float)currentHP * HPTic : 0.0f;
+        HPBar.Value = (currentHP > 0) ? currentHP * HPTic : 0.0f;
 
 		pushDir = (transform.position - hitPos).normalized;
 

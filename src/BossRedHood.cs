@@ -102,12 +102,12 @@ public class BossRedHood : Monster
 		if (CurrentShHP > 0)
 		{
 			CurrentShHP -= damage;
-			ShHPBar.Value       = (CurrentShHP > 0) ? (float)CurrentShHP * SHHPTic : 0.0f;
+			ShHPBar.Value       = (CurrentShHP > 0) ? CurrentShHP * SHHPTic : 0.0f;
 		}
 		else
 		{
 			currentHP -= damage;
-			HPBar.Value = (currentHP > 0) ? (float)currentHP * HPTic : 0.0f;
+			HPBar.Value = (currentHP > 0) ? currentHP * HPTic : 0.0f;
 		}
 
 		pushDir = (transform.position - hitPos).normalized;

@@ -11,7 +11,7 @@ public class MonsterGetawayPatternNormal : MonsterGetawayPattern
     public override void EnterAction()
     {
         // The target is the current position plus PushDir times PushDist.
-        pushPos = (Vector2)(owner.transform.position + owner.PushDir * owner.PushDist);
+        pushPos = owner.transform.position + owner.PushDir * owner.PushDist;
         
         // Read as the fence bounds: x is minX, y is maxX, z is minY, w is maxY. Each bound is
         // pulled in by 0.5.

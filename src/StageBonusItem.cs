@@ -68,7 +68,7 @@ public class StageBonusItem : MonoBehaviour
             // waypoint; MoveSpeedRatio scales that rate.
             transform.position = Vector3.Slerp(transform.position, movePath[movePhase], Time.deltaTime * speed * this.MoveSpeedRatio);
 
-            Vector2 curPos = (Vector2)transform.position;
+            Vector2 curPos = transform.position;
             float distance = (movePath[movePhase] - curPos).magnitude;
             // A waypoint counts as reached within 1 unit, since the easing approach would be slow
             // to close the last gap.

@@ -392,17 +392,17 @@ public class Zombie : Pawn
 			ZomCollider.radius	+= 0.15f;
 			LobbyTouchEnable	= true;
 
-			LockObj			= Instantiate(app.FXElements.ZombieLockObject) as GameObject;
+			LockObj			= Instantiate(app.FXElements.ZombieLockObject);
 			LockObj.transform.parent			= transform;
 			LockObj.transform.localPosition		= new Vector3(-0.3f, -0.45f, 0);
 			LockObj.SetActive(false);
 
-			GameObject lockFX	= Instantiate(app.FXElements.ZombieLockFX.gameObject) as GameObject;
+			GameObject lockFX	= Instantiate(app.FXElements.ZombieLockFX.gameObject);
 			lockFX.transform.parent				= transform;
 			lockFX.transform.localPosition		= Vector3.zero;
 			LockFX				= lockFX.GetComponent<FXDeactiveSelf>();
 
-			GameObject unlockFX = Instantiate(app.FXElements.ZombieUnLockFX.gameObject) as GameObject;
+			GameObject unlockFX = Instantiate(app.FXElements.ZombieUnLockFX.gameObject);
 			unlockFX.transform.parent			= transform;
 			unlockFX.transform.localPosition	= Vector3.zero;
 			UnLockFX			= unlockFX.GetComponent<FXDeactiveSelf>();
@@ -413,21 +413,21 @@ public class Zombie : Pawn
 		{
 			LobbyTouchEnable	= false;
 
-			GameObject rocketFX	= Instantiate(app.FXElements.ZomRocketFX.gameObject) as GameObject;
+			GameObject rocketFX	= Instantiate(app.FXElements.ZomRocketFX.gameObject);
 			rocketFX.transform.parent			= transform;
 			rocketFX.transform.rotation			= transform.rotation;
 			rocketFX.transform.position			= transform.position;
 			LaunchRocket		= rocketFX.GetComponent<FXDeactiveSelf>();
 
 			if(App.Instance.GameData.BattleStatusDic[eBattleStatus.DeriveChance] > 0){
-				GameObject deriveRocketFX		= Instantiate(app.FXElements.ZomDeriveRocketFX.gameObject) as GameObject;
+				GameObject deriveRocketFX		= Instantiate(app.FXElements.ZomDeriveRocketFX.gameObject);
 				deriveRocketFX.transform.parent			= transform;
 				deriveRocketFX.transform.rotation		= transform.rotation;
 				deriveRocketFX.transform.position		= transform.position;
 				LaunchDeriveRocket	= deriveRocketFX.GetComponent<FXDeactiveSelf>();
 			}
 
-			GameObject attackCountObj			= Instantiate(app.FXElements.AttackCount.gameObject) as GameObject;
+			GameObject attackCountObj			= Instantiate(app.FXElements.AttackCount.gameObject);
 			attackCountObj.transform.parent		= transform;
 			AttackCountIcon 					= attackCountObj.GetComponent<UIAttackCount>();
 
@@ -437,7 +437,7 @@ public class Zombie : Pawn
 			AttackCountIcon.gameObject.SetActive(false);
 
 			Func<GameObject, ZombieTraitAffect> makeTraitFX	= delegate(GameObject fxObj) {
-				GameObject effectObj		= Instantiate(fxObj) as GameObject;
+				GameObject effectObj		= Instantiate(fxObj);
 				effectObj.transform.parent			= transform;
 				effectObj.transform.localPosition	= Vector3.zero;
 
@@ -661,7 +661,7 @@ public class Zombie : Pawn
 		bool isActive = UnityEngine.Random.value <= TraitFactor;
 		if(isActive)
 		{
-			GameObject effectObject	= Instantiate(TraitFX.gameObject) as GameObject;
+			GameObject effectObject	= Instantiate(TraitFX.gameObject);
 			effectObject.transform.SetParent(transform.parent);
 			effectObject.transform.position		= hitPos;
 
@@ -711,7 +711,7 @@ public class Zombie : Pawn
 		bool isActive = UnityEngine.Random.value <= TraitFactor;
 		if(isActive)
 		{
-			GameObject effectObject	= Instantiate(TraitFX.gameObject) as GameObject;
+			GameObject effectObject	= Instantiate(TraitFX.gameObject);
 			effectObject.transform.SetParent(transform.parent);
 			effectObject.transform.position		= hitPos;
 
@@ -782,7 +782,7 @@ public class Zombie : Pawn
 		bool isActive = UnityEngine.Random.value < percentage;
 		if(isActive)
 		{
-			GameObject effectObject	= Instantiate(TraitFX.gameObject) as GameObject;
+			GameObject effectObject	= Instantiate(TraitFX.gameObject);
 			effectObject.transform.SetParent(transform.parent);
 			effectObject.transform.position		= hitPos;
 			ZombieTraitAffect traitAffect = effectObject.GetComponent<ZombieTraitAffect>();
@@ -803,7 +803,7 @@ public class Zombie : Pawn
 		bool isActive = UnityEngine.Random.value <= TraitFactor;
 		if(isActive)
 		{
-			GameObject effectObject		= Instantiate(TraitFX.gameObject) as GameObject;
+			GameObject effectObject		= Instantiate(TraitFX.gameObject);
 			effectObject.transform.parent= lastCrashedMonster.transform;
 			effectObject.transform.localPosition = Vector3.zero;
 
@@ -840,7 +840,7 @@ public class Zombie : Pawn
 	//"ExploDeath";
 	void traitAffectExploDeath()
 	{
-		GameObject effectObject	= Instantiate(TraitFX.gameObject) as GameObject;
+		GameObject effectObject	= Instantiate(TraitFX.gameObject);
 		effectObject.transform.SetParent(transform.parent);
 		effectObject.transform.position		= transform.position;
 

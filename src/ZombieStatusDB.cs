@@ -68,7 +68,7 @@ public class ZombieStatusDB
                 if (i % 100 == 0)
                 {
                     // Only exact multiples of 100 get a reward. i=300 gives 3*LvRewardSeed.
-                    LibraryLvRewardDic.Add(i, (int)(tmp * LvRewardSeed));
+                    LibraryLvRewardDic.Add(i, tmp * LvRewardSeed);
                 }
             }
             else
