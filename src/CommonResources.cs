@@ -253,8 +253,8 @@ public static class CommonResources
         /// </summary>
         public static void AddPopupGold(long gold, out long applyBonusGold)
         {
-                float spanBonusRatio = BonusGoldAffectSum * BuffGoldAffect;
-                gold += System.Convert.ToInt64(gold * spanBonusRatio);
+                float bonusRatio = BonusGoldAffectSum * BuffGoldAffect;
+                gold += System.Convert.ToInt64(gold * bonusRatio);
                 PopupGoldReward.Value += gold;
                 applyBonusGold = gold;
         }
@@ -624,27 +624,27 @@ public static class CommonResources
         private static void calcFences()
         {
                 var mainCamera = App.Instance.MainCamera;
-                var rectXMax = mainCamera.rect.yMax;
-                // Width here is the screen aspect ratio corrected by the camera viewport height,
-                // so right = halfHeight * aspect in world units.
-                float width = (float)Screen.width / ((float)Screen.height * rectXMax);
+                var rectYMax = mainCamera.rect.yMax;
+                // The screen aspect ratio corrected by the camera viewport height, so right =
+                // halfHeight * aspect in world units.
+                float aspect = (float)Screen.width / ((float)Screen.height * rectYMax);
                 float halfHeight = mainCamera.orthographicSize;
 
                 ScreenTopPos = halfHeight + mainCamera.transform.position.y;
                 // Used as the lower edge of the zombie spawn area.
                 ScreenBottomPos = mainCamera.transform.position.y - halfHeight;
 
-                float right = halfHeight * width;
+                float right = halfHeight * aspect;
                 float left = -right;
 
                 // Top 이 차지하는 비중에서 Top과 Banner, UI 빼고 남은 부분이 Play 공간
                 float bottom = ScreenTopPos * 0.24f;
-                float top = (BannerSpace + 0.053f + 0.09f);
-                float top2 = ScreenTopPos * (1f - top);
+                float topShare = (BannerSpace + 0.053f + 0.09f);
+                float top = ScreenTopPos * (1f - topShare);
 
-                PlayFence = new Vector4(left, right, bottom, top2);
+                PlayFence = new Vector4(left, right, bottom, top);
 
-                PlayCenter = new Vector2(0f, (bottom + top2) / 2f);
+                PlayCenter = new Vector2(0f, (bottom + top) / 2f);
 
                 //좀비의 위치는 몬스터 fence 에서 일정 범위 패딩을 둔다
                 float zombieSpawnPadding = 0.9f;
@@ -660,8 +660,7 @@ public static class CommonResources
                 ZombieSpawnHeightCenter = ( ZombieSpawnArea.z + ZombieSpawnArea.w ) / 2.0f;
         }
         /// <summary>
-        /// Lobby bounds use fixed horizontal edges; right is negative here, so LobbyFence.x holds
-        /// -2.75 and y holds 2.75.
+        /// Lobby bounds use fixed horizontal edges: LobbyFence.x holds -2.75 and y holds 2.75.
         /// </summary>
         public static void CalcLobbyFence()
         {
@@ -670,14 +669,14 @@ public static class CommonResources
 
                 ScreenTopPos = halfHeight + mainCamera.transform.position.y;
 
-                float right = -2.75f;
-                float left = -right;
+                float left = -2.75f;
+                float right = -left;
 
                 // Top 이 차지하는 비중에서 Top과 Banner, UI 빼고 남은 부분이 Play 공간
                 float bottom = ScreenTopPos * 0.25f;
                 float top = ScreenTopPos * (1f - BannerSpace) * 0.825f;
 
-                LobbyFence = new Vector4(right, left, bottom, top);
+                LobbyFence = new Vector4(left, right, bottom, top);
 
                 LobbyCenter = new Vector2(0f, (bottom + top) / 2);
         }
