@@ -2,22 +2,22 @@ using UnityEngine;
 
 
 /// <summary>
-/// In an active phase it summons into the grid, with 0.33 passed as the summon chance. It always
-/// returns to Idle.
+/// In an active phase it summons its grid of monsters, each with 0.33 s as its state duration, and
+/// uses up the phase. It always returns to Idle.
 /// </summary>
 public class MonsterGetawayPatternBossDustFlower : MonsterGetawayPattern
 {
     public override void EnterAction()
     {
-        BossDustFlower prince = this.owner as BossDustFlower;
+        BossDustFlower dustFlower = this.owner as BossDustFlower;
 
-        if (prince.PhaseMgr.IsActivePhase(prince))
+        if (dustFlower.PhaseMgr.IsActivePhase(dustFlower))
         {
             // 삽질 몬스터 소환 할 확율 고려
-            prince.createMonsterInGridLayout(0.33f, true);
+            dustFlower.createMonsterInGridLayout(0.33f, true);
 
             // Update Pattern Num
-            prince.PhaseMgr.UpdateUsedPhase();
+            dustFlower.PhaseMgr.UpdateUsedPhase();
         }
 
         owner.SetCurrentState(ePawnState.Idle);

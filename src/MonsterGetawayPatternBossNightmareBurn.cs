@@ -9,34 +9,34 @@ public class MonsterGetawayPatternBossNightmareBurn : MonsterGetawayPattern
 {
     public override void EnterAction()
     {
-        BossNightmareBurn enigma = this.owner as BossNightmareBurn;
+        BossNightmareBurn nightmareBurn = this.owner as BossNightmareBurn;
 
         bool isSpecialPush = false;
 
-        if (enigma.IsPossibleSummonsMonster())
+        if (nightmareBurn.IsPossibleSummonsMonster())
         {
-            var summons = enigma.CreateStaffMonster();
-            enigma.PlaySummonsMonsterSpawnFX(summons.transform.position);
+            var summons = nightmareBurn.CreateStaffMonster();
+            nightmareBurn.PlaySummonsMonsterSpawnFX(summons.transform.position);
             App.Instance.Sound.Fx.Play(eSFXType.Battle, "Battle_Monster_Summons_Spawn");
         }
 
-        bool isActivePhase = enigma.PhaseMgr.IsActivePhase(enigma);
+        bool isActivePhase = nightmareBurn.PhaseMgr.IsActivePhase(nightmareBurn);
 
         if (isActivePhase)
         {
-            enigma.BurnOut();
+            nightmareBurn.BurnOut();
 
             // Update Pattern Num
-            enigma.PhaseMgr.UpdateUsedPhase();
+            nightmareBurn.PhaseMgr.UpdateUsedPhase();
 
-            isSpecialPush = enigma.IsPassibleDeathNightmareBurn();
+            isSpecialPush = nightmareBurn.IsPassibleDeathNightmareBurn();
         }
 
-        if (enigma.AttackedZombie != null && isSpecialPush == false)
+        if (nightmareBurn.AttackedZombie != null && isSpecialPush == false)
         {
-            enigma.PlayBurnToZombieFX(enigma.AttackedZombie.transform.position);
+            nightmareBurn.PlayBurnToZombieFX(nightmareBurn.AttackedZombie.transform.position);
             App.Instance.Sound.Fx.Play(eSFXType.Battle, "Battle_Boss_BurnToZombie");
-            enigma.BurnAttack();
+            nightmareBurn.BurnAttack();
         }
 
         // With the special push, the state is left as it is, so whatever set it during this call

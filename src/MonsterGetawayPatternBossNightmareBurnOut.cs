@@ -8,20 +8,20 @@ public class MonsterGetawayPatternBossNightmareBurnOut : MonsterGetawayPattern
 {
     public override void EnterAction()
     {
-        BossNightmareBurnOut enigma = this.owner as BossNightmareBurnOut;
+        BossNightmareBurnOut burnOut = this.owner as BossNightmareBurnOut;
 
-        bool isActivePhase = enigma.PhaseMgr.IsActivePhase(enigma);
+        bool isActivePhase = burnOut.PhaseMgr.IsActivePhase(burnOut);
 
         if (isActivePhase)
         {
-            enigma.Burn();
+            burnOut.Burn();
 
             // Update Pattern Num
-            enigma.PhaseMgr.UpdateUsedPhase();
+            burnOut.PhaseMgr.UpdateUsedPhase();
         }
         else
         {
-            enigma.SetCurrentState(ePawnState.Move);
+            burnOut.SetCurrentState(ePawnState.Move);
         }
     }
 
