@@ -21,7 +21,7 @@ public class Zombie : Pawn
 	public bool IsFreeze{get{return isFreeze;}}
 
 
-	public void pushZombie(Vector2 targetPos, bool noDamage = false)
+	public void pushZombie(Vector2 velocity, bool noDamage = false)
 	{
 		if(noDamage == false){
 			decreaseAttackCount();
@@ -30,16 +30,16 @@ public class Zombie : Pawn
 		if(pushRoutine != null){
 			StopCoroutine(pushRoutine);
 		}
-		pushRoutine = corPushZombie(targetPos);
+		pushRoutine = corPushZombie(velocity);
 		StartCoroutine(pushRoutine);
 	}
 
-	IEnumerator corPushZombie(Vector2 targetPos)
+	IEnumerator corPushZombie(Vector2 velocity)
 	{
 		float breakSum		= 0.0f;
 		float breakForce	= 1.1f;
 
-		Rb.velocity = targetPos;
+		Rb.velocity = velocity;
 
 		while(Rb.velocity.magnitude >= 0.1f){
 			if(CurrentState == ePawnState.Death){
@@ -67,7 +67,7 @@ public class Zombie : Pawn
 	}
 
 	public Action				OnCollisionWall		= delegate{};
-	public void PushSlowZombie(Vector2 targetPos, float breakForce = 5, bool noDamage = false)
+	public void PushSlowZombie(Vector2 velocity, float breakForce = 5, bool noDamage = false)
 	{
 		if(noDamage == false){
 			decreaseAttackCount();
@@ -85,15 +85,15 @@ public class Zombie : Pawn
 		};
 
 
-		pushRoutine = corPushSlowZombie(targetPos, breakForce);
+		pushRoutine = corPushSlowZombie(velocity, breakForce);
 		StartCoroutine(pushRoutine);
 	}
-	IEnumerator corPushSlowZombie(Vector2 targetPos, float _breakForce)
+	IEnumerator corPushSlowZombie(Vector2 velocity, float _breakForce)
 	{
 		float breakSum		= 0.0f;
 		float breakForce	= _breakForce;
 
-		Rb.velocity = targetPos;
+		Rb.velocity = velocity;
 
 		while(Rb.velocity.magnitude >= 0.1f){
 			if(CurrentState == ePawnState.Death){
@@ -118,16 +118,16 @@ public class Zombie : Pawn
 	/// <summary>
 	/// Costs no strike, unlike the other pushes.
 	/// </summary>
-	public void pushZombieToScreenBottom(Vector2 targetPos)
+	public void pushZombieToScreenBottom(Vector2 velocity)
 	{
-		StartCoroutine(corPushZombieScreenBottom(targetPos));
+		StartCoroutine(corPushZombieScreenBottom(velocity));
 	}
-	IEnumerator corPushZombieScreenBottom(Vector2 targetPos)
+	IEnumerator corPushZombieScreenBottom(Vector2 velocity)
 	{
 		float breakSum		= 0.0f;
 		float breakForce	= 1.1f;
 
-		Rb.velocity = targetPos;
+		Rb.velocity = velocity;
 
 		while(Rb.velocity.magnitude >= 0.1f){
 			if(CurrentState == ePawnState.Death){
@@ -888,9 +888,9 @@ public class Zombie : Pawn
 
 	// =========================================================================================== //
 	Transform						zombieParent;
-	public void OnStageChange(eStageState _stageStage)
+	public void OnStageChange(eStageState _stageState)
 	{
-		switch(_stageStage){
+		switch(_stageState){
 			case eStageState.Ready:		// spawn zombie
 				zombieParent		= transform.parent;
 				InitializeState(ePawnState.Spawn);
