@@ -19,18 +19,18 @@ public class BossBasicPhaseManager
 
     public readonly List<BossBasicPhase> phaseList;
 
-    public BossBasicPhase ActivatePhase { get; set; }
+    public BossBasicPhase ActivePhase { get; set; }
 
     public Boolean IsActivePhase( Monster boss )
     {        
         // No new phase while one is still running.
-        if (ActivatePhase != null)
+        if (ActivePhase != null)
             return false;
 
         var phase = findConditionalPhase(boss);
         if (phase != null && !phase.IsUsed )
         {
-            ActivatePhase = phase;
+            ActivePhase = phase;
             return true;
         }
 
@@ -84,20 +84,20 @@ public class BossBasicPhaseManager
     /// </summary>
     public void UpdateUsedPhase()
     {
-        var notUsedPhases = phaseList.FindAll(phase =>
+        var passedPhases = phaseList.FindAll(phase =>
         {
-            if (ActivatePhase.HpCondition <= phase.HpCondition)
+            if (ActivePhase.HpCondition <= phase.HpCondition)
                 return true;
             return false;
         });
 
-        foreach (var nu in notUsedPhases)
+        foreach (var passed in passedPhases)
         {
-            nu.IsUsed = true;
+            passed.IsUsed = true;
         }
 
-        ActivatePhase.IsUsed = true;
-        ActivatePhase = null;
+        ActivePhase.IsUsed = true;
+        ActivePhase = null;
     }
 
     public Boolean IsFinishWholePhase()

@@ -96,7 +96,7 @@ public class BossPhantomShip : Monster
 	{
 		// The cast assumes every phase in PhaseManager is a BossSummonsPhase, which setBossInfo
 		// guarantees.
-		var num = ((BossSummonsPhase)PhaseManager.ActivatePhase).SummonsMonsterNum;
+		var num = ((BossSummonsPhase)PhaseManager.ActivePhase).SummonsMonsterNum;
 		for (int i = 0; i < num; i++)
 		{
 			PlaySummonsMonsterFX(transform.position);

@@ -27,7 +27,7 @@ public class MonsterGetawayPatternBossHeadhunter : MonsterGetawayPattern
             }
             else
             {
-                headhunter.PhaseMgr.ActivatePhase = null;
+                headhunter.PhaseMgr.ActivePhase = null;
             }
         }
 

@@ -106,7 +106,7 @@ public class MonsterGetawayPatternBossRedHood : MonsterGetawayPattern
             }
             else
             {
-                phaseMgr.ActivatePhase = null;
+                phaseMgr.ActivePhase = null;
             }
         }
 

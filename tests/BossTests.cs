@@ -178,7 +178,7 @@ public class BossTests
         // With no zombie standing, a getaway at its phase gives the phase back for a later one.
         for (int i = 0; i < 100; i++)
             boss.SetDamage(1f, false, boss.transform.position);
-        Assert.Null(boss.PhaseManager.ActivatePhase);
+        Assert.Null(boss.PhaseManager.ActivePhase);
         var zombie = zombieOnField();
 
         // A hit sends it away one time in seven or so; while its magic plays it only flinches.
@@ -398,7 +398,7 @@ public class BossTests
         // No zombie stands on the field to push: the phase waits for the next getaway.
         hitTo(boss, 0.85f);
         Assert.Equal(0, used(boss.PhaseMgr));
-        Assert.Null(boss.PhaseMgr.ActivatePhase);
+        Assert.Null(boss.PhaseMgr.ActivePhase);
 
         var zombie = zombieOnField();
         int strikes = zombie.RemainAttCount;
