@@ -189,11 +189,11 @@ public class BossDrChicken : Monster
         createWireFence( 3043, new Vector3( pos.x + minusWireFenceVtX, pos.y, 0.0f ), transform.parent );
 
         // 가로 진짜 울타리
-        var fenceTopOver = createWireFence( 3044, new Vector3( 0.0f, pos.y - radius, 0.0f )
-                                          , transform.parent );
+        var fenceBottom = createWireFence( 3044, new Vector3( 0.0f, pos.y - radius, 0.0f )
+                                         , transform.parent );
 
-        var fenceTopUnder = createWireFence( 3044, new Vector3( 0.0f, pos.y + radius, 0.0f )
-                                           , transform.parent );
+        var fenceTop = createWireFence( 3044, new Vector3( 0.0f, pos.y + radius, 0.0f )
+                                      , transform.parent );
 
         // 세로 진짜 울타리
         var fenceLeft = createWireFence( 3045, new Vector3( pos.x - radius, pos.y, 0.0f )
@@ -204,8 +204,8 @@ public class BossDrChicken : Monster
 
         // Each handler fires at most once, and the returned actions let the other three be
         // cancelled once one fence has fallen.
-        var cancelA = fenceTopOver.OnEnterDeathState.SubscribeOnce( DestroyPhase1LastFence );
-        var cancelB = fenceTopUnder.OnEnterDeathState.SubscribeOnce( DestroyPhase1LastFence );
+        var cancelA = fenceBottom.OnEnterDeathState.SubscribeOnce( DestroyPhase1LastFence );
+        var cancelB = fenceTop.OnEnterDeathState.SubscribeOnce( DestroyPhase1LastFence );
         var cancelC = fenceLeft.OnEnterDeathState.SubscribeOnce( DestroyPhase1LastFence );
         var cancelD = fenceRight.OnEnterDeathState.SubscribeOnce( DestroyPhase1LastFence );
 

@@ -119,10 +119,10 @@ public class BossDustFlower : Monster
 
         for ( var yCount = 0; yCount < 5; yCount++ )
         {
-            for ( var rCount = 0; rCount < 9; rCount++ )
+            for ( var xCount = 0; xCount < 9; xCount++ )
             {
                 // 중간 위치는 스킵 기입...
-                if ( yCount == 2 && rCount == 4 )
+                if ( yCount == 2 && xCount == 4 )
                 {
                     // The skipped cell still advances x, so the columns stay aligned.
                     spawnStartX += offset;

@@ -119,7 +119,7 @@ public class BossNightmareBurn : Monster
 
         currentHP -= damage;
 
-        float phaseY = 0;
+        float hpFloorRatio = 0;
 
         // Takes the first unused threshold in list order, so the phases must stay sorted from
         // highest to lowest.
@@ -127,19 +127,19 @@ public class BossNightmareBurn : Monster
         {
             if ( phase.IsUsed == false )
             {
-                phaseY = phase.HpCondition;
+                hpFloorRatio = phase.HpCondition;
                 break;
             }
         }
 
         // 해골 체력 확인하여 체력 고정하기 ( 사용 시점보다 나중에 체력이 다닳았을경우 페이스를 변경하지 않기 위해 강제 보정)
-        if ( phaseY != 0 )
+        if ( hpFloorRatio != 0 )
         {
             // HP cannot drop below the pending threshold. At max 1000 and phase 0.55, a hit to 400
             // stays at 550 until that phase is used.
-            if ( currentHP <= maxHP * phaseY )
+            if ( currentHP <= maxHP * hpFloorRatio )
             {
-                currentHP = maxHP * phaseY;
+                currentHP = maxHP * hpFloorRatio;
             }
         }
 

@@ -98,7 +98,7 @@ public class BossNightmareBurnOut : Monster
 
         currentHP -= damage;
 
-        float phaseY = 0;
+        float hpFloorRatio = 0;
 
         // The first unused phase in list order sets the HP floor, so the list must stay in
         // descending order.
@@ -106,19 +106,19 @@ public class BossNightmareBurnOut : Monster
         {
             if ( phase.IsUsed == false )
             {
-                phaseY = phase.HpCondition;
+                hpFloorRatio = phase.HpCondition;
                 break;
             }
         }
 
         // 해골 체력 확인하여 체력 고정하기 ( 사용 시점보다 나중에 체력이 다닳았을경우 페이스를 변경하지 않기 위해 강제 보정)
-        if ( phaseY != 0 )
+        if ( hpFloorRatio != 0 )
         {
             // Clamped at the pending threshold. At max 800 and phase 0.75, HP stops at 600 until
             // that phase is marked used.
-            if ( currentHP <= maxHP * phaseY )
+            if ( currentHP <= maxHP * hpFloorRatio )
             {
-                currentHP = maxHP * phaseY;
+                currentHP = maxHP * hpFloorRatio;
             }
         }
 

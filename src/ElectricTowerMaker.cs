@@ -90,28 +90,28 @@ public class ElectricTowerMaker
                 towerObj.transform.parent = boss.transform;
 
                 // Each tower sits 1 unit inside its corner on both axes.
-                float offsetY = 1f;
+                float inset = 1f;
 
                 Vector2 spawnPos = Vector2.zero;
                 if (currentCreateNum == 0)
                 {
                         //화면 왼쪽 위
-                        spawnPos = new Vector2(min.x + offsetY, max.y - offsetY);
+                        spawnPos = new Vector2(min.x + inset, max.y - inset);
                 }
                 else if (currentCreateNum == 1)
                 {
                         //화면 오른쪽 위
-                        spawnPos = new Vector2(max.x - offsetY, max.y - offsetY);
+                        spawnPos = new Vector2(max.x - inset, max.y - inset);
                 }
                 else if(currentCreateNum == 2)
                 {
                         //화면 오른쪽 아래
-                        spawnPos = new Vector2(max.x - offsetY, min.y + offsetY);
+                        spawnPos = new Vector2(max.x - inset, min.y + inset);
                 }
                 else if(currentCreateNum == 3)
                 {
                         //화면 왼쪽 아래
-                        spawnPos = new Vector2(min.x + offsetY, min.y + offsetY);
+                        spawnPos = new Vector2(min.x + inset, min.y + inset);
                 }
 
                 towerObj.transform.position = spawnPos;
