@@ -131,7 +131,7 @@ public abstract class MonsterDeathPattern
                 {
                     CommonResources.PopupGemReward.Value += candyReward;
 
-                    var cutCandyReward = candyReward;
+                    var remainCandyReward = candyReward;
 
                     var cutCount = 10;
 
@@ -140,16 +140,14 @@ public abstract class MonsterDeathPattern
                     // 7.
                     var partCandyReward = (int)(candyReward * (.1f));
 
-                    var Candy = App.Instance.FXElements.Candy.gameObject;
-
                     for (int i = 0; i < cutCount; i++)
                     {
                         var battleCandyObj = battleCandy.PopBattleObj(selfPosition);
-                        var reward = ((i + 1 == cutCount) ? cutCandyReward : partCandyReward);
+                        var reward = ((i + 1 == cutCount) ? remainCandyReward : partCandyReward);
 
                         battleCandyObj.Gem = reward;
 
-                        cutCandyReward -= partCandyReward;
+                        remainCandyReward -= partCandyReward;
                     }
                 }
             }

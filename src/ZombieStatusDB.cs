@@ -59,16 +59,16 @@ public class ZombieStatusDB
             LevelProperty[i].AttackCount = baseAttackCount + additionalCount;
             if (i >= 100)
             {
-                int tmp = i / 100;
-                // tmp*100 is computed as an int and then widened to long.
-                long tmp2 = tmp * 100;
+                int hundreds = i / 100;
+                // hundreds*100 is computed as an int and then widened to long.
+                long extraLevels = hundreds * 100;
                 // Each full hundred adds another hundred multiples of the seed. With seed 10,
                 // i=150 costs 10*(150+100)=2500 and i=250 costs 10*(250+200)=4500.
-                LevelProperty[i].LevelUpCost = seedMoney * (i + tmp2);
+                LevelProperty[i].LevelUpCost = seedMoney * (i + extraLevels);
                 if (i % 100 == 0)
                 {
                     // Only exact multiples of 100 get a reward. i=300 gives 3*LvRewardSeed.
-                    LibraryLvRewardDic.Add(i, tmp * LvRewardSeed);
+                    LibraryLvRewardDic.Add(i, hundreds * LvRewardSeed);
                 }
             }
             else
