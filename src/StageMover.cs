@@ -58,7 +58,7 @@ public class StageMover : MonoBehaviour
         stageMoveCancel = 
             this.UpdateAsObservable().Subscribe(_ =>
             {
-                for (int id = 0; id < 2; id++)
+                for (int id = 0; id < stageObj.Length; id++)
                     moveBackground(id);
             });
     }
