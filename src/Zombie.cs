@@ -180,11 +180,11 @@ public class Zombie : Pawn
 		// Idle must be registered in StateList, which happens only in the Battle scene.
 		ZombieStateIdle idleState	= StateList[ePawnState.Idle] as ZombieStateIdle;
 		// Saved values are restored when the freeze coroutine completes.
-		float backUpIdiotTime		= idleState.IdiotTime;
+		float backUpIdleTime		= idleState.IdleTime;
 		float backUpMoveSpeed		= MoveSpeed;
 		float backUpAnimatorSpeed	= Animator.speed;
 
-		idleState.IdiotTime			= 1.5f;
+		idleState.IdleTime			= 1.5f;
 		MoveSpeed					= 0f;
 		Animator.speed				= 0f;
 
@@ -193,7 +193,7 @@ public class Zombie : Pawn
 		// for a zombie that is dying anyway.
 		canceler = Observable.FromCoroutine(corUpdateFreezeTime, false).Subscribe(_ => {
 			freezeElapsedTime		= 0f;
-			idleState.IdiotTime		= backUpIdiotTime;
+			idleState.IdleTime		= backUpIdleTime;
 			MoveSpeed				= backUpMoveSpeed;
 			Animator.speed			= backUpAnimatorSpeed;
 			isFreeze				= false;

@@ -11,13 +11,13 @@ public class ZombieStateIdle : FSMState
     /// <summary>
     /// How long the zombie stands still.
     /// </summary>
-    public float IdiotTime { get; set; }
+    public float IdleTime { get; set; }
 
     public ZombieStateIdle(Zombie _owner)
     {
         owner = _owner;
         zombie = _owner;
-        IdiotTime = 1f;
+        IdleTime = 1f;
     }
 
     public override void Enter()
@@ -27,14 +27,14 @@ public class ZombieStateIdle : FSMState
     }
 
     /// <summary>
-    /// IdiotTime is read each frame, so a freeze that changes it right after entering still
+    /// IdleTime is read each frame, so a freeze that changes it right after entering still
     /// counts.
     /// </summary>
     public override void Doing()
     {
         elapsedTime += Time.deltaTime;
 
-        if (elapsedTime >= IdiotTime)
+        if (elapsedTime >= IdleTime)
         {
             zombie.SetCurrentState(ePawnState.Move);
         }
