@@ -21,7 +21,7 @@ public class Zombie : Pawn
 	public bool IsFreeze{get{return isFreeze;}}
 
 
-	public void pushZombie(Vector2 targetPos, bool noDamage = false)
+	public void pushZombie(Vector2 velocity, bool noDamage = false)
 	{
 		if(noDamage == false){
 			decreaseAttackCount();
@@ -30,16 +30,16 @@ public class Zombie : Pawn
 		if(pushRoutine != null){
 			StopCoroutine(pushRoutine);
 		}
-		pushRoutine = corPushZombie(targetPos);
+		pushRoutine = corPushZombie(velocity);
 		StartCoroutine(pushRoutine);
 	}
 
-	IEnumerator corPushZombie(Vector2 targetPos)
+	IEnumerator corPushZombie(Vector2 velocity)
 	{
 		float breakSum		= 0.0f;
 		float breakForce	= 1.1f;
 
-		Rb.velocity = targetPos;
+		Rb.velocity = velocity;
 
 		while(Rb.velocity.magnitude >= 0.1f){
 			if(CurrentState == ePawnState.Death){
@@ -67,7 +67,7 @@ public class Zombie : Pawn
 	}
 
 	public Action				OnCollisionWall		= delegate{};
-	public void PushSlowZombie(Vector2 targetPos, float breakForce = 5, bool noDamage = false)
+	public void PushSlowZombie(Vector2 velocity, float breakForce = 5, bool noDamage = false)
 	{
 		if(noDamage == false){
 			decreaseAttackCount();
@@ -85,15 +85,15 @@ public class Zombie : Pawn
 		};
 
 
-		pushRoutine = corPushSlowZombie(targetPos, breakForce);
+		pushRoutine = corPushSlowZombie(velocity, breakForce);
 		StartCoroutine(pushRoutine);
 	}
-	IEnumerator corPushSlowZombie(Vector2 targetPos, float _breakForce)
+	IEnumerator corPushSlowZombie(Vector2 velocity, float _breakForce)
 	{
 		float breakSum		= 0.0f;
 		float breakForce	= _breakForce;
 
-		Rb.velocity = targetPos;
+		Rb.velocity = velocity;
 
 		while(Rb.velocity.magnitude >= 0.1f){
 			if(CurrentState == ePawnState.Death){
@@ -118,16 +118,16 @@ public class Zombie : Pawn
 	/// <summary>
 	/// Costs no strike, unlike the other pushes.
 	/// </summary>
-	public void pushZombieToScreenBottom(Vector2 targetPos)
+	public void pushZombieToScreenBottom(Vector2 velocity)
 	{
-		StartCoroutine(corPushZombieScreenBottom(targetPos));
+		StartCoroutine(corPushZombieScreenBottom(velocity));
 	}
-	IEnumerator corPushZombieScreenBottom(Vector2 targetPos)
+	IEnumerator corPushZombieScreenBottom(Vector2 velocity)
 	{
 		float breakSum		= 0.0f;
 		float breakForce	= 1.1f;
 
-		Rb.velocity = targetPos;
+		Rb.velocity = velocity;
 
 		while(Rb.velocity.magnitude >= 0.1f){
 			if(CurrentState == ePawnState.Death){
@@ -180,11 +180,11 @@ public class Zombie : Pawn
 		// Idle must be registered in StateList, which happens only in the Battle scene.
 		ZombieStateIdle idleState	= StateList[ePawnState.Idle] as ZombieStateIdle;
 		// Saved values are restored when the freeze coroutine completes.
-		float backUpIdiotTime		= idleState.IdiotTime;
+		float backUpIdleTime		= idleState.IdleTime;
 		float backUpMoveSpeed		= MoveSpeed;
 		float backUpAnimatorSpeed	= Animator.speed;
 
-		idleState.IdiotTime			= 1.5f;
+		idleState.IdleTime			= 1.5f;
 		MoveSpeed					= 0f;
 		Animator.speed				= 0f;
 
@@ -193,7 +193,7 @@ public class Zombie : Pawn
 		// for a zombie that is dying anyway.
 		canceler = Observable.FromCoroutine(corUpdateFreezeTime, false).Subscribe(_ => {
 			freezeElapsedTime		= 0f;
-			idleState.IdiotTime		= backUpIdiotTime;
+			idleState.IdleTime		= backUpIdleTime;
 			MoveSpeed				= backUpMoveSpeed;
 			Animator.speed			= backUpAnimatorSpeed;
 			isFreeze				= false;
@@ -392,17 +392,17 @@ public class Zombie : Pawn
 			ZomCollider.radius	+= 0.15f;
 			LobbyTouchEnable	= true;
 
-			LockObj			= Instantiate(app.FXElements.ZombieLockObject) as GameObject;
+			LockObj			= Instantiate(app.FXElements.ZombieLockObject);
 			LockObj.transform.parent			= transform;
 			LockObj.transform.localPosition		= new Vector3(-0.3f, -0.45f, 0);
 			LockObj.SetActive(false);
 
-			GameObject lockFX	= Instantiate(app.FXElements.ZombieLockFX.gameObject) as GameObject;
+			GameObject lockFX	= Instantiate(app.FXElements.ZombieLockFX.gameObject);
 			lockFX.transform.parent				= transform;
 			lockFX.transform.localPosition		= Vector3.zero;
 			LockFX				= lockFX.GetComponent<FXDeactiveSelf>();
 
-			GameObject unlockFX = Instantiate(app.FXElements.ZombieUnLockFX.gameObject) as GameObject;
+			GameObject unlockFX = Instantiate(app.FXElements.ZombieUnLockFX.gameObject);
 			unlockFX.transform.parent			= transform;
 			unlockFX.transform.localPosition	= Vector3.zero;
 			UnLockFX			= unlockFX.GetComponent<FXDeactiveSelf>();
@@ -413,21 +413,21 @@ public class Zombie : Pawn
 		{
 			LobbyTouchEnable	= false;
 
-			GameObject rocketFX	= Instantiate(app.FXElements.ZomRocketFX.gameObject) as GameObject;
+			GameObject rocketFX	= Instantiate(app.FXElements.ZomRocketFX.gameObject);
 			rocketFX.transform.parent			= transform;
 			rocketFX.transform.rotation			= transform.rotation;
 			rocketFX.transform.position			= transform.position;
 			LaunchRocket		= rocketFX.GetComponent<FXDeactiveSelf>();
 
 			if(App.Instance.GameData.BattleStatusDic[eBattleStatus.DeriveChance] > 0){
-				GameObject deriveRocketFX		= Instantiate(app.FXElements.ZomDeriveRocketFX.gameObject) as GameObject;
+				GameObject deriveRocketFX		= Instantiate(app.FXElements.ZomDeriveRocketFX.gameObject);
 				deriveRocketFX.transform.parent			= transform;
 				deriveRocketFX.transform.rotation		= transform.rotation;
 				deriveRocketFX.transform.position		= transform.position;
 				LaunchDeriveRocket	= deriveRocketFX.GetComponent<FXDeactiveSelf>();
 			}
 
-			GameObject attackCountObj			= Instantiate(app.FXElements.AttackCount.gameObject) as GameObject;
+			GameObject attackCountObj			= Instantiate(app.FXElements.AttackCount.gameObject);
 			attackCountObj.transform.parent		= transform;
 			AttackCountIcon 					= attackCountObj.GetComponent<UIAttackCount>();
 
@@ -437,7 +437,7 @@ public class Zombie : Pawn
 			AttackCountIcon.gameObject.SetActive(false);
 
 			Func<GameObject, ZombieTraitAffect> makeTraitFX	= delegate(GameObject fxObj) {
-				GameObject effectObj		= Instantiate(fxObj) as GameObject;
+				GameObject effectObj		= Instantiate(fxObj);
 				effectObj.transform.parent			= transform;
 				effectObj.transform.localPosition	= Vector3.zero;
 
@@ -661,7 +661,7 @@ public class Zombie : Pawn
 		bool isActive = UnityEngine.Random.value <= TraitFactor;
 		if(isActive)
 		{
-			GameObject effectObject	= Instantiate(TraitFX.gameObject) as GameObject;
+			GameObject effectObject	= Instantiate(TraitFX.gameObject);
 			effectObject.transform.SetParent(transform.parent);
 			effectObject.transform.position		= hitPos;
 
@@ -711,7 +711,7 @@ public class Zombie : Pawn
 		bool isActive = UnityEngine.Random.value <= TraitFactor;
 		if(isActive)
 		{
-			GameObject effectObject	= Instantiate(TraitFX.gameObject) as GameObject;
+			GameObject effectObject	= Instantiate(TraitFX.gameObject);
 			effectObject.transform.SetParent(transform.parent);
 			effectObject.transform.position		= hitPos;
 
@@ -782,7 +782,7 @@ public class Zombie : Pawn
 		bool isActive = UnityEngine.Random.value < percentage;
 		if(isActive)
 		{
-			GameObject effectObject	= Instantiate(TraitFX.gameObject) as GameObject;
+			GameObject effectObject	= Instantiate(TraitFX.gameObject);
 			effectObject.transform.SetParent(transform.parent);
 			effectObject.transform.position		= hitPos;
 			ZombieTraitAffect traitAffect = effectObject.GetComponent<ZombieTraitAffect>();
@@ -803,7 +803,7 @@ public class Zombie : Pawn
 		bool isActive = UnityEngine.Random.value <= TraitFactor;
 		if(isActive)
 		{
-			GameObject effectObject		= Instantiate(TraitFX.gameObject) as GameObject;
+			GameObject effectObject		= Instantiate(TraitFX.gameObject);
 			effectObject.transform.parent= lastCrashedMonster.transform;
 			effectObject.transform.localPosition = Vector3.zero;
 
@@ -840,7 +840,7 @@ public class Zombie : Pawn
 	//"ExploDeath";
 	void traitAffectExploDeath()
 	{
-		GameObject effectObject	= Instantiate(TraitFX.gameObject) as GameObject;
+		GameObject effectObject	= Instantiate(TraitFX.gameObject);
 		effectObject.transform.SetParent(transform.parent);
 		effectObject.transform.position		= transform.position;
 
@@ -888,9 +888,9 @@ public class Zombie : Pawn
 
 	// =========================================================================================== //
 	Transform						zombieParent;
-	public void OnStageChange(eStageState _stageStage)
+	public void OnStageChange(eStageState _stageState)
 	{
-		switch(_stageStage){
+		switch(_stageState){
 			case eStageState.Ready:		// spawn zombie
 				zombieParent		= transform.parent;
 				InitializeState(ePawnState.Spawn);
