@@ -805,9 +805,9 @@ public partial class LobbyPage : App.Page
 					}
 				}
 
-				// The trait area shows only above the candyADReward level; the cost is taken from
+				// The trait area shows only above level 100; the cost is taken from
 				// the tier lookup.
-				if (lv > candyADReward)
+				if (lv > 100)
 				{
 					itemInfo.TraitObj.gameObject.SetActive(true);
 					int traitLv = (int)(lv * 0.01);
@@ -880,10 +880,10 @@ public partial class LobbyPage : App.Page
 			float levelUpAttPower = gd.ZombieDic[zomID].LevelProperty[lv + 1].AttackPower;
 			int AttackPowerValue = Mathf.RoundToInt(levelUpAttPower - currAttPower);
 
-			if (lv > candyADReward)
+			if (lv > 100)
 			{
 				// 캔디 광고 레벨 제외 100레벨마다 특성 출현
-				if ((lv + 1) % candyADReward != 0)
+				if ((lv + 1) % 100 != 0)
 				{
 					itemInfo.LevelUpValue.text = string.Format(App.Lang.Word(100011), App.Lang.Unit(AttackPowerValue));
 				}
@@ -896,9 +896,9 @@ public partial class LobbyPage : App.Page
 			{
 				int levelUpAttCount = gd.ZombieDic[zomID].LevelProperty[lv + 1].AttackCount;
 
-				// At exactly candyADReward the next step unlocks the trait, so only the power gain
+				// At exactly level 100 the next step unlocks the trait, so only the power gain
 				// is shown.
-				if (lv == candyADReward)
+				if (lv == 100)
 				{
 					// 특성 해금의 경우 임시로 강화 상승 비율만 보여줌
 					itemInfo.LevelUpValue.text = string.Format(App.Lang.Word(100013), App.Lang.Unit(AttackPowerValue));
@@ -915,7 +915,7 @@ public partial class LobbyPage : App.Page
 			}
 		}
 
-		if (lv > candyADReward)
+		if (lv > 100)
 		{
 			eTraitType type = up.ZombieTraitDic[zomID];
 			int langKey = (int)type;
@@ -973,7 +973,7 @@ public partial class LobbyPage : App.Page
 				localY = oldPos.y;
 			}
 
-			if (lv > candyADReward)
+			if (lv > 100)
 			{
 				itemInfo.TraitObj.gameObject.SetActive(true);
 				descriptY = offsetY + traitRectT.rect.height;
