@@ -419,8 +419,8 @@ public partial class LobbyPage : App.Page
 				break;
 			case eProductFirmType.NewbieReduceProductTime:
 				isMaxLevel = (lv + 1) == gd.ProductDic.Count;
-				currValue = (float)gd.ProductDic[lv].ReduceProductTime;
-				levelUpValue = isMaxLevel ? 0 : (float)gd.ProductDic[lv + 1].ReduceProductTime;
+				currValue = gd.ProductDic[lv].ReduceProductTime;
+				levelUpValue = isMaxLevel ? 0 : gd.ProductDic[lv + 1].ReduceProductTime;
 
 				b.ItemValue.text = string.Format("- {0} %", currValue);
 				b.LevelUpValue.text = string.Format("- {0} %", (levelUpValue - currValue));
@@ -438,8 +438,8 @@ public partial class LobbyPage : App.Page
 				if (lv > 0)
 				{
 					isMaxLevel = (lv + 1) == gd.ProductAutoDic.Count;
-					currValue = (float)gd.ProductAutoDic[lv].AutoCompositeTime;
-					levelUpValue = isMaxLevel ? 0 : (float)gd.ProductAutoDic[lv + 1].AutoCompositeTime;
+					currValue = gd.ProductAutoDic[lv].AutoCompositeTime;
+					levelUpValue = isMaxLevel ? 0 : gd.ProductAutoDic[lv + 1].AutoCompositeTime;
 
 					b.ItemValue.text = string.Format(App.Lang.Word(300042), currValue);
 					// Times shrink with level, so the sign is flipped to show the reduction as a
@@ -471,8 +471,8 @@ public partial class LobbyPage : App.Page
 				if (lv > 0)
 				{
 					isMaxLevel = (lv + 1) == gd.ProductAutoDic.Count;
-					currValue = (float)gd.ProductAutoDic[lv].AutoProductTime;
-					levelUpValue = isMaxLevel ? 0 : (float)gd.ProductAutoDic[lv + 1].AutoProductTime;
+					currValue = gd.ProductAutoDic[lv].AutoProductTime;
+					levelUpValue = isMaxLevel ? 0 : gd.ProductAutoDic[lv + 1].AutoProductTime;
 
 					b.ItemValue.text = string.Format(App.Lang.Word(300052), currValue);
 					b.LevelUpValue.text = string.Format(App.Lang.Word(300054), -(levelUpValue - currValue));
@@ -499,8 +499,8 @@ public partial class LobbyPage : App.Page
 				break;
 			case eProductFirmType.UpgradeChance:
 				isMaxLevel = (lv + 1) == gd.UpgradeChanceDic.Count;
-				currValue = (float)gd.UpgradeChanceDic[lv].UpgradeChance;
-				levelUpValue = isMaxLevel ? 0 : (float)gd.UpgradeChanceDic[lv + 1].UpgradeChance;
+				currValue = gd.UpgradeChanceDic[lv].UpgradeChance;
+				levelUpValue = isMaxLevel ? 0 : gd.UpgradeChanceDic[lv + 1].UpgradeChance;
 
 				b.ItemValue.text = string.Format("{0} %", currValue);
 				b.LevelUpValue.text = string.Format("+ {0} %", (levelUpValue - currValue));
@@ -624,7 +624,7 @@ public partial class LobbyPage : App.Page
 			if (i > 0)
 			{
 				// The template itself becomes the first card; only later cards are cloned.
-				itemCopy = Instantiate(item) as GameObject;
+				itemCopy = Instantiate(item);
 				itemCopy.name = string.Format("Firm Item {0}", i);
 
 				itemCopy.transform.SetParent(parentT);

@@ -89,7 +89,7 @@ public class UIDispatch : MonoBehaviour {
     {
         var accountLevel = up.AccountLevel;
 
-        var limitTime = (int)gd.DispatchDic[accountLevel].Minutes;
+        var limitTime = gd.DispatchDic[accountLevel].Minutes;
         int maxZobiePossible = gd.DispatchDic[accountLevel].MaxAllowZombieID;
         int allowCount = gd.DispatchDic[accountLevel].AllowCount;
 
