@@ -90,7 +90,7 @@ public class UIDispatch : MonoBehaviour {
         var accountLevel = up.AccountLevel;
 
         var limitTime = gd.DispatchDic[accountLevel].Minutes;
-        int maxZobiePossible = gd.DispatchDic[accountLevel].MaxAllowZombieID;
+        int maxAllowZombieID = gd.DispatchDic[accountLevel].MaxAllowZombieID;
         int allowCount = gd.DispatchDic[accountLevel].AllowCount;
 
         List<Zombie> zombies = App.GetCurrentZombies();
@@ -131,7 +131,7 @@ public class UIDispatch : MonoBehaviour {
             cancelers.Add(cancel1);
         }
 
-        LimitDiscript.text = string.Format(App.Lang.Word(9000021), App.Lang.Word(maxZobiePossible));
+        LimitDiscript.text = string.Format(App.Lang.Word(9000021), App.Lang.Word(maxAllowZombieID));
 
         // Step is 60 for limits over 300 minutes, 30 over 90, else 10; e.g. 120 gives 4 slider
         // steps.
@@ -142,12 +142,12 @@ public class UIDispatch : MonoBehaviour {
         TimeSlider.maxValue = Mathf.RoundToInt(limitTime / timeStep);
         TimeSlider.value = TimeSlider.maxValue;
 
-        Dictionary<int, int> zomLevelGird = up.ZombieLevelDic;
+        Dictionary<int, int> zomLevelDic = up.ZombieLevelDic;
 
         int count = 0;
         for (int i = 0; i < zombies.Count; i++)
         {
-            if (zombies[i].ZombieID > maxZobiePossible)
+            if (zombies[i].ZombieID > maxAllowZombieID)
                 continue;
 
             // One list item per ID; later zombies with that ID are already counted in the run.
@@ -214,9 +214,9 @@ public class UIDispatch : MonoBehaviour {
             });
             cancelers.Add(cancelSelect);
 
-            int grid = zomLevelGird[refZomID];
+            int zomLevel = zomLevelDic[refZomID];
             // Levels of 1000 or more display as MAX.
-            string levelDiscription = grid < 1000 ? grid.ToString() : "MAX";
+            string levelDiscription = zomLevel < 1000 ? zomLevel.ToString() : "MAX";
 
             item.Level.text = string.Format("Lv.{0}", levelDiscription);
 
@@ -245,26 +245,24 @@ public class UIDispatch : MonoBehaviour {
 
     void RefreshExpectGold()
     {
-        var dispatchDid = gd.ZombieDic;
-        long expectPow = 0;
+        var zombieDic = gd.ZombieDic;
+        long goldPerMinute = 0;
         for (int i = 0; i < Slots.Count; i++)
         {
             if (Slots[i].ZomInSlot == null)
                 continue;
 
             int id = Slots[i].ZomInSlot.ZombieID;
-            int perMinute = dispatchDid[id].Dispatch1mReward;
+            int perMinute = zombieDic[id].Dispatch1mReward;
             // Level adds 10% per level, truncated, never below 1; e.g. level 25 gives 2, level 5
             // gives 1.
             int lvCoef = (int)Mathf.Max(1f, up.ZombieLevelDic[id] * 0.1f);
-            long p = perMinute * lvCoef;
-
-            expectPow += p;
+            goldPerMinute += perMinute * lvCoef;
         }
 
         // Sum of per-minute rewards times minutes; e.g. 2 zombies at 30 and 15 for 120 minutes
         // gives 5400.
-        long expectGold = expectPow * CurrentSetMinute;
+        long expectGold = goldPerMinute * CurrentSetMinute;
 
         ExpectGoldText.text = App.Lang.Gold(expectGold);
     }
@@ -306,7 +304,7 @@ public class UIDispatch : MonoBehaviour {
         ClearAllSlots();
 
         var accountLevel = up.AccountLevel;
-        int maxZobiePossible = gd.DispatchDic[accountLevel].MaxAllowZombieID;
+        int maxAllowZombieID = gd.DispatchDic[accountLevel].MaxAllowZombieID;
         int allowCount = gd.DispatchDic[accountLevel].AllowCount;
 
         List<Zombie> zombies = this.App.GetCurrentZombies();
@@ -316,7 +314,7 @@ public class UIDispatch : MonoBehaviour {
         for (int i = 0; i < zombies.Count; i++)
         {
             int id = zombies[i].ZombieID;
-            if (id <= maxZobiePossible)
+            if (id <= maxAllowZombieID)
             {
                 // 가능한 좀비
                 PushToSlot(zombies[i]);
