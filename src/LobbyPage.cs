@@ -620,13 +620,11 @@ public partial class LobbyPage : App.Page
             dispatchZombies.Add(zomList[i]);
 
             int zID = zomList[i].ZombieID;
-            int zGrade = App.GameData.ZombieDic[zID].Dispatch1mReward;
+            int perMinuteReward = App.GameData.ZombieDic[zID].Dispatch1mReward;
             // The level factor is a tenth of the zombie level, at least 1 and truncated, e.g.
             // level 25 gives 2 and level 7 gives 1.
-            int zLv = (int)Mathf.Max(1, up.ZombieLevelDic[zID] * 0.1f);
-            long reward = zGrade * zLv;
-
-            sumReward += reward;
+            int levelFactor = (int)Mathf.Max(1, up.ZombieLevelDic[zID] * 0.1f);
+            sumReward += perMinuteReward * levelFactor;
         }
 
         // Total gold is the per-minute sum times the minutes, e.g. rewards 30 and 20 over 60
