@@ -71,15 +71,15 @@ public partial class LobbyPage : App.Page
 		// grant the reward; 1 and any other code show an error.
 		Action<int> onAdFinish = (int eCode) =>
 		{
-			DateTime adRequestTime = App.CurrentTime;
+			DateTime adFinishTime = App.CurrentTime;
 
-			App.LastSeenInterstitialADTime = adRequestTime;
+			App.LastSeenInterstitialADTime = adFinishTime;
 
-			TimeSpan requestDiff = adRequestTime - adStartTime;
+			TimeSpan adDuration = adFinishTime - adStartTime;
 
 			// Listeners get the time between the request and the callback, e.g. a 30-second ad
 			// gives a TimeSpan of about 00:00:30.
-			onFinishADMIC.Say(requestDiff);
+			onFinishADMIC.Say(adDuration);
 
 			if (eCode == 0)
 			{
