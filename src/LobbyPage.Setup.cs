@@ -595,8 +595,8 @@ public partial class LobbyPage : App.Page
                 bind.RewardNoticeIcon.SetActive(bind.RewardsUI.ShowRewardRedDot || bind.RewardsUI.ShowHourRedDot);
                 // Both the show and hide handlers are disposed once the window closes, so they do
                 // not pile up across openings.
-                canceller(fwCancel);
-                canceller(cancel2);
+                disposeIfSet(fwCancel);
+                disposeIfSet(cancel2);
             });
         });
         // 업적 팝업 열기
@@ -654,7 +654,7 @@ public partial class LobbyPage : App.Page
             {
                 // Any scroll listener from an earlier opening is removed before a new one is
                 // added.
-                canceller(onChangeShopListCanceller);
+                disposeIfSet(onChangeShopListCanceller);
                 onChangeShopListCanceller = bind.ShopListGroup.OnValueChangedAsObservable().Subscribe((position) =>
                 {
                     // sort by alphabet
@@ -695,7 +695,7 @@ public partial class LobbyPage : App.Page
                 bind.CandyShopUI.DisposeDescCanceller();
                 // The scroll listener is dropped when the shop hides, so it does not keep running
                 // while the shop is closed.
-                canceller(onChangeShopListCanceller);
+                disposeIfSet(onChangeShopListCanceller);
             });
 
             bind.CandyShopUI.CandyText.text = bind.CandyText.text;

@@ -880,7 +880,7 @@ public partial class LobbyPage : App.Page
         bind.CurrentStackText.text = string.Format("({0}", up.NewbieStackCount);
     }
 
-    private void canceller(IDisposable cancel)
+    private void disposeIfSet(IDisposable cancel)
     {
         if (cancel != null)
             cancel.Dispose();
