@@ -15,7 +15,7 @@ public class UILibraryZombie : UIScrollView
 
 
     /// <summary>
-    /// Level step per zombie reward; it also serves as the base the set-ID check subtracts.
+    /// Level step per zombie reward.
     /// </summary>
     const int rewardRepeat = 100;
 
@@ -122,7 +122,7 @@ public class UILibraryZombie : UIScrollView
 
             // True for IDs ending a row (105, 110, ...); set claims already made at startup get no
             // handler.
-            if ((zomID - rewardRepeat) % 5 == 0 && !this.up.LibZomSetRewardAcceptDic[zomID])
+            if ((zomID - 100) % 5 == 0 && !this.up.LibZomSetRewardAcceptDic[zomID])
             {
                 System.IDisposable canceler2 = this.setItemList[zomID].Select.OnClickAsObservable().Subscribe(_ =>
                 {
@@ -186,7 +186,7 @@ public class UILibraryZombie : UIScrollView
 
                 // The displayed reward is the next step, accepted + 100, matching what the click
                 // handler will read.
-                int getLevel = this.up.LibZomLvRewardAcceptDic[zomID] + 100;
+                int getLevel = this.up.LibZomLvRewardAcceptDic[zomID] + rewardRepeat;
                 int getCandyAmount = this.gd.ZombieDic[zomID].LibraryLvRewardDic[getLevel];
                 this.itemList[zomID].CandyAmount.text = string.Format("{0:#,###}", getCandyAmount);
                 this.itemList[zomID].CandyAbleObj.SetActive(true);
