@@ -201,10 +201,10 @@ public partial class LobbyPage : App.Page
                 int reward = App.GameData.ZombieDic[zomID].FirstCompositeReward;
                 // The gem reward is passed in as a callback, so the arrival UI decides when it is
                 // granted rather than it being granted here.
-                Action p = new Action(() => changeGem(reward, false, false));
+                Action grantReward = new Action(() => changeGem(reward, false, false));
                 // NewZombieArrived를 열었다는 것은 좀비가 도착한 사운드가 나왔다는 것을 의미
                 // 좀비가 도착하는 사운드가 나왔으면 게임에 입장할 수 없어야 하기에 버튼을 막는다.
-                bind.NewZombieArriveUI.NewZombieArrived(reward, p);
+                bind.NewZombieArriveUI.NewZombieArrived(reward, grantReward);
                 bind.ToBattleButton.enabled = true;
                 // 특정 좀비를 획득하면 레이팅 팝업 표기
                 if (zomID == 106)
@@ -277,18 +277,18 @@ public partial class LobbyPage : App.Page
         // The notice icons must be assigned above before this check reads them.
         checkRewardNotice();
         // 보상을 받으면 도감 보상 알림이 갱신되야 함
-        Action nc = bind.LibraryMonsterUI.NormalTab.OnGetReward
+        Action normalRewardCancel = bind.LibraryMonsterUI.NormalTab.OnGetReward
             .Subscribe(() =>
             {
                 bind.LibraryMonsterUI.IsExistLibMonReward();
             });
-        Action bc = bind.LibraryMonsterUI.BossTab.OnGetReward
+        Action bossRewardCancel = bind.LibraryMonsterUI.BossTab.OnGetReward
             .Subscribe(() =>
             {
                 bind.LibraryMonsterUI.IsExistLibMonReward();
             });
-        OnDisposed.SubscribeOnce(nc);
-        OnDisposed.SubscribeOnce(bc);
+        OnDisposed.SubscribeOnce(normalRewardCancel);
+        OnDisposed.SubscribeOnce(bossRewardCancel);
 
         // If an interstitial is reserved, loading waits until the ad process ends, plus one more
         // frame, before tutorials and experience handling begin.
@@ -777,9 +777,9 @@ public partial class LobbyPage : App.Page
 
         #region 버튼 그룹 리스너 연결
         // 자동 생산 버튼 스프라이트 갱신
-        Action autoProductBttn = () => bind.AutoProductBttn.image.sprite =
+        Action refreshAutoProductSprite = () => bind.AutoProductBttn.image.sprite =
             up.CoolTimeDic[eCoolTime.ADAutoProduct] > App.CurrentTime ? bind.AutoProductSprite[0] : bind.AutoProductSprite[1];
-        autoProductBttn.Invoke();
+        refreshAutoProductSprite.Invoke();
         Observable.Repeat(Observable.First(bind.AutoProductBttn.OnClickAsObservable())).Subscribe((_) =>
         {
             SetZombieDisableTouch();
@@ -864,9 +864,9 @@ bind.AutoProductOKBttn.enabled ? new Color(1, 174f / 255f, 0) : new Color(0.4f, 
         });
 
         // 자동 합성 버튼 스프라이트 갱신
-        Action autoCompBttn = () => bind.AutoCompositeBttn.image.sprite =
+        Action refreshAutoCompositeSprite = () => bind.AutoCompositeBttn.image.sprite =
             up.CoolTimeDic[eCoolTime.ADAutoComposite] > App.CurrentTime ? bind.AutoCompositeSprite[0] : bind.AutoCompositeSprite[1];
-        autoCompBttn.Invoke();
+        refreshAutoCompositeSprite.Invoke();
         Observable.Repeat(Observable.First(bind.AutoCompositeBttn.OnClickAsObservable())).Subscribe((_) =>
         {
             SetZombieDisableTouch();
