@@ -198,11 +198,11 @@ public partial class LobbyPage : App.Page
 		eInvention type = itemInfo.Type;
 		int lv = up.InventionLevelDic[type];
 
-		int lang = (int)type;
+		int langKey = (int)type;
 
-		itemInfo.Name.text = App.Lang.Word(lang);
+		itemInfo.Name.text = App.Lang.Word(langKey);
 		// The description text uses the language key right after the name key.
-		string desc = App.Lang.Word(lang + 1);
+		string desc = App.Lang.Word(langKey + 1);
 		// Factors are indexed by current level, so Value must hold an entry for every level up to
 		// the max.
 		float inventionValue = gd.InventionDic[type].Value[lv].Factor;
