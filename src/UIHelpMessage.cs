@@ -35,8 +35,7 @@ public class UIHelpMessage : MonoBehaviour
                 // Wraps to 0 after the last ID; the first ID shown after the initial text is index
                 // 0.
                 index = index > maxIndex ? 0 : index;
-                int modifyedID = HelpMessageIDs[index];
-                this.selfString.ChangeStringID(modifyedID);
+                this.selfString.ChangeStringID(HelpMessageIDs[index]);
                 elapsedTime = 0f;
             });
         };
