@@ -27,10 +27,10 @@ public class UILibraryMonsterNormal : UILibraryMonsterTab
     /// </summary>
     public IEnumerator Initialize()
     {
-        int MaxGradeID = this.gd.MaxNormalMonsterID;
+        int maxMonsterID = this.gd.MaxNormalMonsterID;
         int knownMaxID = this.getKnownMaxMonsterID();
         // Each step of i is the last ID of a row; the row holds i-4 to i.
-        for (int i = 1005; i < MaxGradeID + 1; i += 5)
+        for (int i = 1005; i < maxMonsterID + 1; i += 5)
         {
             // Skips rows past the allowed limit without building them.
             if (i > allowMaxID) continue;
