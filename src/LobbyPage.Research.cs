@@ -984,8 +984,8 @@ public partial class LobbyPage : App.Page
 				descriptY = offsetY;
 			}
 			
-			var sumRectT = itemInfo.gameObject.GetComponent<RectTransform>();
-			sumRectT.anchoredPosition3D = oldPos;
+			var cardRectT = itemInfo.gameObject.GetComponent<RectTransform>();
+			cardRectT.anchoredPosition3D = oldPos;
 		}
 
 		// The bottom of the content is stretched to just below the last unlocked card, including
