@@ -657,8 +657,7 @@ public partial class LobbyPage : App.Page
         // 파견 취소버튼이 눌려져 있다면 취소 UI 먼저 끄기
         if (bind.DispatchCancelUI.gameObject.activeSelf)
         {
-            GameObject obj = bind.DispatchCancelUI.gameObject;
-            obj.SetActive(false);
+            bind.DispatchCancelUI.gameObject.SetActive(false);
 
             firmingUIClear();
         }
@@ -716,7 +715,7 @@ public partial class LobbyPage : App.Page
         if (UnityEngine.Random.value <= gemRewardChance)
         {
             // Unity's integer Random.Range excludes the upper bound, so 60 minutes gives a maximum
-            // of 27 gives 1 to 26.
+            // of 27 and a candy count of 1 to 26.
             int gemRandomMaxValue = Mathf.RoundToInt(dispatchDuration * 0.45f);
 
             // 어둠의 캔디가 얻어지면, (파견시간(분) * 0.45)랜덤으로 캔디를 지급한다.
