@@ -71,15 +71,15 @@ public partial class LobbyPage : App.Page
 		// grant the reward; 1 and any other code show an error.
 		Action<int> onAdFinish = (int eCode) =>
 		{
-			DateTime adRequestTime = App.CurrentTime;
+			DateTime adFinishTime = App.CurrentTime;
 
-			App.LastSeenInterstitialADTime = adRequestTime;
+			App.LastSeenInterstitialADTime = adFinishTime;
 
-			TimeSpan requestDiff = adRequestTime - adStartTime;
+			TimeSpan adDuration = adFinishTime - adStartTime;
 
 			// Listeners get the time between the request and the callback, e.g. a 30-second ad
 			// gives a TimeSpan of about 00:00:30.
-			onFinishADMIC.Say(requestDiff);
+			onFinishADMIC.Say(adDuration);
 
 			if (eCode == 0)
 			{
@@ -620,13 +620,11 @@ public partial class LobbyPage : App.Page
             dispatchZombies.Add(zomList[i]);
 
             int zID = zomList[i].ZombieID;
-            int zGrade = App.GameData.ZombieDic[zID].Dispatch1mReward;
+            int perMinuteReward = App.GameData.ZombieDic[zID].Dispatch1mReward;
             // The level factor is a tenth of the zombie level, at least 1 and truncated, e.g.
             // level 25 gives 2 and level 7 gives 1.
-            int zLv = (int)Mathf.Max(1, up.ZombieLevelDic[zID] * 0.1f);
-            long reward = zGrade * zLv;
-
-            sumReward += reward;
+            int levelFactor = (int)Mathf.Max(1, up.ZombieLevelDic[zID] * 0.1f);
+            sumReward += perMinuteReward * levelFactor;
         }
 
         // Total gold is the per-minute sum times the minutes, e.g. rewards 30 and 20 over 60
@@ -659,8 +657,7 @@ public partial class LobbyPage : App.Page
         // 파견 취소버튼이 눌려져 있다면 취소 UI 먼저 끄기
         if (bind.DispatchCancelUI.gameObject.activeSelf)
         {
-            GameObject obj = bind.DispatchCancelUI.gameObject;
-            obj.SetActive(false);
+            bind.DispatchCancelUI.gameObject.SetActive(false);
 
             firmingUIClear();
         }
@@ -718,7 +715,7 @@ public partial class LobbyPage : App.Page
         if (UnityEngine.Random.value <= gemRewardChance)
         {
             // Unity's integer Random.Range excludes the upper bound, so 60 minutes gives a maximum
-            // of 27 gives 1 to 26.
+            // of 27 and a candy count of 1 to 26.
             int gemRandomMaxValue = Mathf.RoundToInt(dispatchDuration * 0.45f);
 
             // 어둠의 캔디가 얻어지면, (파견시간(분) * 0.45)랜덤으로 캔디를 지급한다.
@@ -882,7 +879,7 @@ public partial class LobbyPage : App.Page
         bind.CurrentStackText.text = string.Format("({0}", up.NewbieStackCount);
     }
 
-    private void canceller(IDisposable cancel)
+    private void disposeIfSet(IDisposable cancel)
     {
         if (cancel != null)
             cancel.Dispose();

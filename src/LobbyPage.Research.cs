@@ -198,11 +198,11 @@ public partial class LobbyPage : App.Page
 		eInvention type = itemInfo.Type;
 		int lv = up.InventionLevelDic[type];
 
-		int lang = (int)type;
+		int langKey = (int)type;
 
-		itemInfo.Name.text = App.Lang.Word(lang);
+		itemInfo.Name.text = App.Lang.Word(langKey);
 		// The description text uses the language key right after the name key.
-		string desc = App.Lang.Word(lang + 1);
+		string desc = App.Lang.Word(langKey + 1);
 		// Factors are indexed by current level, so Value must hold an entry for every level up to
 		// the max.
 		float inventionValue = gd.InventionDic[type].Value[lv].Factor;
@@ -419,8 +419,8 @@ public partial class LobbyPage : App.Page
 				break;
 			case eProductFirmType.NewbieReduceProductTime:
 				isMaxLevel = (lv + 1) == gd.ProductDic.Count;
-				currValue = (float)gd.ProductDic[lv].ReduceProductTime;
-				levelUpValue = isMaxLevel ? 0 : (float)gd.ProductDic[lv + 1].ReduceProductTime;
+				currValue = gd.ProductDic[lv].ReduceProductTime;
+				levelUpValue = isMaxLevel ? 0 : gd.ProductDic[lv + 1].ReduceProductTime;
 
 				b.ItemValue.text = string.Format("- {0} %", currValue);
 				b.LevelUpValue.text = string.Format("- {0} %", (levelUpValue - currValue));
@@ -438,8 +438,8 @@ public partial class LobbyPage : App.Page
 				if (lv > 0)
 				{
 					isMaxLevel = (lv + 1) == gd.ProductAutoDic.Count;
-					currValue = (float)gd.ProductAutoDic[lv].AutoCompositeTime;
-					levelUpValue = isMaxLevel ? 0 : (float)gd.ProductAutoDic[lv + 1].AutoCompositeTime;
+					currValue = gd.ProductAutoDic[lv].AutoCompositeTime;
+					levelUpValue = isMaxLevel ? 0 : gd.ProductAutoDic[lv + 1].AutoCompositeTime;
 
 					b.ItemValue.text = string.Format(App.Lang.Word(300042), currValue);
 					// Times shrink with level, so the sign is flipped to show the reduction as a
@@ -471,8 +471,8 @@ public partial class LobbyPage : App.Page
 				if (lv > 0)
 				{
 					isMaxLevel = (lv + 1) == gd.ProductAutoDic.Count;
-					currValue = (float)gd.ProductAutoDic[lv].AutoProductTime;
-					levelUpValue = isMaxLevel ? 0 : (float)gd.ProductAutoDic[lv + 1].AutoProductTime;
+					currValue = gd.ProductAutoDic[lv].AutoProductTime;
+					levelUpValue = isMaxLevel ? 0 : gd.ProductAutoDic[lv + 1].AutoProductTime;
 
 					b.ItemValue.text = string.Format(App.Lang.Word(300052), currValue);
 					b.LevelUpValue.text = string.Format(App.Lang.Word(300054), -(levelUpValue - currValue));
@@ -499,8 +499,8 @@ public partial class LobbyPage : App.Page
 				break;
 			case eProductFirmType.UpgradeChance:
 				isMaxLevel = (lv + 1) == gd.UpgradeChanceDic.Count;
-				currValue = (float)gd.UpgradeChanceDic[lv].UpgradeChance;
-				levelUpValue = isMaxLevel ? 0 : (float)gd.UpgradeChanceDic[lv + 1].UpgradeChance;
+				currValue = gd.UpgradeChanceDic[lv].UpgradeChance;
+				levelUpValue = isMaxLevel ? 0 : gd.UpgradeChanceDic[lv + 1].UpgradeChance;
 
 				b.ItemValue.text = string.Format("{0} %", currValue);
 				b.LevelUpValue.text = string.Format("+ {0} %", (levelUpValue - currValue));
@@ -624,7 +624,7 @@ public partial class LobbyPage : App.Page
 			if (i > 0)
 			{
 				// The template itself becomes the first card; only later cards are cloned.
-				itemCopy = Instantiate(item) as GameObject;
+				itemCopy = Instantiate(item);
 				itemCopy.name = string.Format("Firm Item {0}", i);
 
 				itemCopy.transform.SetParent(parentT);
@@ -805,9 +805,9 @@ public partial class LobbyPage : App.Page
 					}
 				}
 
-				// The trait area shows only above the candyADReward level; the cost is taken from
+				// The trait area shows only above level 100; the cost is taken from
 				// the tier lookup.
-				if (lv > candyADReward)
+				if (lv > 100)
 				{
 					itemInfo.TraitObj.gameObject.SetActive(true);
 					int traitLv = (int)(lv * 0.01);
@@ -880,10 +880,10 @@ public partial class LobbyPage : App.Page
 			float levelUpAttPower = gd.ZombieDic[zomID].LevelProperty[lv + 1].AttackPower;
 			int AttackPowerValue = Mathf.RoundToInt(levelUpAttPower - currAttPower);
 
-			if (lv > candyADReward)
+			if (lv > 100)
 			{
 				// 캔디 광고 레벨 제외 100레벨마다 특성 출현
-				if ((lv + 1) % candyADReward != 0)
+				if ((lv + 1) % 100 != 0)
 				{
 					itemInfo.LevelUpValue.text = string.Format(App.Lang.Word(100011), App.Lang.Unit(AttackPowerValue));
 				}
@@ -896,9 +896,9 @@ public partial class LobbyPage : App.Page
 			{
 				int levelUpAttCount = gd.ZombieDic[zomID].LevelProperty[lv + 1].AttackCount;
 
-				// At exactly candyADReward the next step unlocks the trait, so only the power gain
+				// At exactly level 100 the next step unlocks the trait, so only the power gain
 				// is shown.
-				if (lv == candyADReward)
+				if (lv == 100)
 				{
 					// 특성 해금의 경우 임시로 강화 상승 비율만 보여줌
 					itemInfo.LevelUpValue.text = string.Format(App.Lang.Word(100013), App.Lang.Unit(AttackPowerValue));
@@ -915,7 +915,7 @@ public partial class LobbyPage : App.Page
 			}
 		}
 
-		if (lv > candyADReward)
+		if (lv > 100)
 		{
 			eTraitType type = up.ZombieTraitDic[zomID];
 			int langKey = (int)type;
@@ -973,7 +973,7 @@ public partial class LobbyPage : App.Page
 				localY = oldPos.y;
 			}
 
-			if (lv > candyADReward)
+			if (lv > 100)
 			{
 				itemInfo.TraitObj.gameObject.SetActive(true);
 				descriptY = offsetY + traitRectT.rect.height;
@@ -984,8 +984,8 @@ public partial class LobbyPage : App.Page
 				descriptY = offsetY;
 			}
 			
-			var sumRectT = itemInfo.gameObject.GetComponent<RectTransform>();
-			sumRectT.anchoredPosition3D = oldPos;
+			var cardRectT = itemInfo.gameObject.GetComponent<RectTransform>();
+			cardRectT.anchoredPosition3D = oldPos;
 		}
 
 		// The bottom of the content is stretched to just below the last unlocked card, including
